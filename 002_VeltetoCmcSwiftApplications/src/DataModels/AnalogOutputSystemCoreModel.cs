@@ -1,0 +1,83 @@
+using Velteto.CmcSwift.Domain;
+using Velteto.CmcSwift.Domain.Core;
+using Velteto.CmcSwift.Domain.TestSetCapabilities;
+using Velteto.CmcSwift.Domain.TestSetConfigs;
+using Velteto.CmcSwift.Domain.TestSignals;
+using Velteto.CmcSwift.Domain.TestSystems;
+using Velteto.CmcSwift.Applications.Services;
+using Velteto.CmcSwift.Applications.Properties;
+using Velteto.DomainComposition;
+using System.Waf.Foundation;
+
+namespace Velteto.CmcSwift.Applications.DataModels;
+/// <summary>
+/// Base for one output system, holding a group label and a config label per signal, in the same
+/// order as System.Signals.
+/// </summary>
+public abstract class AnalogOutputSystemCoreModel : Model
+{
+    protected AnalogOutputSystemCoreModel(AnalogOutputSystem system)
+    {
+        this.System = system;
+        List<string> stringList1 = new List<string>();
+        List<string> stringList2 = new List<string>();
+        foreach (SystemSignal signal in (IEnumerable<SystemSignal>)system.Signals)
+        {
+            stringList1.Add(AnalogOutputSystemCoreModel.GetGroupName(signal.Signal));
+            stringList2.Add(AnalogOutputSystemCoreModel.GetConfigName(signal.Signal));
+        }
+        this.GroupNames = (IReadOnlyList<string>)stringList1;
+        this.ConfigNames = (IReadOnlyList<string>)stringList2;
+    }
+
+    public AnalogOutputSystem System { get; }
+
+    public IReadOnlyList<string> GroupNames { get; }
+
+    public IReadOnlyList<string> ConfigNames { get; }
+
+    private static string GetGroupName(IAnalogOutputSignal signal)
+    {
+        TestSetCapability testSetCapability = ServiceLocator.Get<ITestSetCapabilityProvider>(signal.Config).Capability;
+        string groupsName1 = testSetCapability.GetGroupsName(signal.SignalType, signal.Config.WiringImageIndex, signal.ConfigChannelIndex);
+        string str = "| " + Resources.Output + " " + groupsName1;
+        if (signal.Config.ZeroConfig != null)
+        {
+            // The neutral part always uses channel index 0, unlike AnalogOutputSignalModel, which
+            // uses the stored channel number.
+            string groupsName2 = testSetCapability.GetGroupsName(signal.SignalType, signal.Config.ZeroConfig.WiringImageIndex, 0);
+            return str + " + " + groupsName2;
+        }
+        else
+            return str;
+    }
+
+    private static string GetConfigName(IAnalogOutputSignal signal)
+    {
+        string str = DisplayHelper.ToSignalDisplay(ServiceLocator.Get<ITestSetCapabilityProvider>(signal.Config).Capability.GetConfig(signal.SignalType, signal.Config.WiringImageIndex));
+        if (signal.Config.ZeroConfig != null)
+        {
+            string resiOutVoltage = signal.SignalType == SignalType.Voltage ? Resources.VNauto : Resources.INauto;
+            str = str + " " + resiOutVoltage;
+        }
+        return str;
+    }
+
+    internal sealed class Comparer : IComparer<AnalogOutputSystemCoreModel>
+    {
+        public static AnalogOutputSystemCoreModel.Comparer Default { get; } = new AnalogOutputSystemCoreModel.Comparer();
+
+        public int Compare(AnalogOutputSystemCoreModel x, AnalogOutputSystemCoreModel y) => AnalogOutputSystemCoreModel.Comparer.GetOrder(x).CompareTo(AnalogOutputSystemCoreModel.Comparer.GetOrder(y));
+
+        /// <summary>
+        /// Sort key: systems of two or more signals come first (0), then single-voltage systems
+        /// (1), then single systems of any other type (2). A null system also gets 0.
+        /// </summary>
+        internal static int GetOrder(AnalogOutputSystemCoreModel obj)
+        {
+            if (obj == null || ((IReadOnlyCollection<SystemSignal>)obj.System.Signals).Count >= 2)
+                return 0;
+            return ((IReadOnlyCollection<SystemSignal>)obj.System.Signals).First<SystemSignal>().Signal.SignalType != SignalType.Voltage ? 2 : 1;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using _Microsoft.Android.Resource.Designer;
+
+namespace Velteto.CmcSwift.MauiSystem;
+
+public class Resource : ResourceConstant
+{
+}

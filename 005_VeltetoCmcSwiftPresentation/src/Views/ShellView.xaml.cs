@@ -1,0 +1,37 @@
+using System.Waf.Applications;
+using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
+using Velteto.CmcSwift.Applications.Services;
+using Velteto.CmcSwift.Applications.Views;
+using Velteto.CmcSwift.Presentation.Extensions;
+using Velteto.Maui.Controls;
+namespace Velteto.CmcSwift.Presentation.Views;
+
+public partial class ShellView : ONavigationPage, IShellView
+{
+    public event EventHandler<NavigationCompletedEventArgs>? NavigationCompleted;
+
+    object IView.BindingContext { get => BindingContext; set => BindingContext = value; }
+
+    #region Functions
+
+    private void OnPushed(object? sender, NavigationEventArgs e)
+    {
+        // On a push, the pushed page is the new top.
+        NavigationCompleted?.Invoke(this, new NavigationCompletedEventArgs(e.Page));
+    }
+
+    private void OnPopped(object? sender, NavigationEventArgs e)
+    {
+        // After a pop, e.Page is the page removed, so the page now on top is read from the end of
+        // the stack. This needs a non-empty stack after the pop.
+        NavigationCompleted?.Invoke
+        (
+            this,
+            new NavigationCompletedEventArgs
+            (
+                Navigation.NavigationStack[^1]
+            )
+        );
+    }
+    #endregion
+}

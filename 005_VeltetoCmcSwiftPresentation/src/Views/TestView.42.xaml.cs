@@ -1,0 +1,8 @@
+using Velteto.CmcSwift.Applications.Views;
+using Velteto.CmcSwift.Presentation.Controls;
+
+namespace Velteto.CmcSwift.Presentation.Views;
+
+public partial class TestView : ExecutionContentPage, ITestView
+{
+}

@@ -1,0 +1,11 @@
+namespace Velteto.TestSetControl.BusinessInfrastructure
+{
+    /// <summary>
+    /// Snapshot of whether one binary input is closed.
+    /// </summary>
+    public interface IBinaryInputState
+    {
+        IBinaryInput BinaryInput { get; }
+        bool IsClosed { get; }
+    }
+}

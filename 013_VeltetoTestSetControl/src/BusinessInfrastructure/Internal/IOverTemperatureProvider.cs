@@ -1,0 +1,7 @@
+namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
+{
+    interface IOverTemperatureProvider
+    {
+        bool OverTemperatureError { get; }
+    }
+}
