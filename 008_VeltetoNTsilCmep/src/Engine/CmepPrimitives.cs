@@ -52,7 +52,7 @@ namespace Velteto.NTsil.Cmep.Engine
             }
             return bytes;
         }
-        public static byte[] GetBytesParam(object value)
+        public static byte[] GetBytesParam(this object value)
         {
             // Null is written as a bare zero length with no value bytes.
             if (value == null)
@@ -78,7 +78,7 @@ namespace Velteto.NTsil.Cmep.Engine
             if (value is long) return 8;
             throw new NotSupportedException(value.GetType().Name);
         }
-        public static int GetParamByteCount(object value)
+        public static int GetParamByteCount(this object value)
         {
             // Adds the 4-byte length prefix to the value size.
             return 4 + GetByteCount(value);

@@ -2,10 +2,12 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
-using Velteto.NTsil.Cmep.Engine;
 
 namespace Velteto.NTsil.Cmep.Foundation
 {
+    // Inside the namespace, so StreamHelper binds to Engine.StreamHelper, not Velteto.NTsil.StreamHelper.
+    using Velteto.NTsil.Cmep.Engine;
+
     /// <summary>
     /// Wraps a stream with big-endian integer reads and writes; disposing this object also disposes
     /// the wrapped stream.
