@@ -1,0 +1,181 @@
+// Stand-in for the CMC relay test set (a device this machine lacks): the CMEP side of its network engine.
+// Listens on 127.0.0.1 only. Reads requests (magic, length, opcode, parameter count, parameters), answers
+// HelloInit with an engine handle and Exec with the results of DeviceCommands; Data frames are skipped.
+using System.Buffers.Binary;
+using System.Net;
+using System.Net.Sockets;
+
+namespace CmcDevice
+{
+    public sealed class DeviceServer : IDisposable
+    {
+        public const int DefaultPort = 2200;
+        const uint magicNumber = 0xAABBCCDB;
+        const int requestHeaderSize = 16;
+        const int replyHeaderSize = 20;
+        const int execOpCode = 14;
+        const int helloInitOpCode = 34;
+        /// <summary>
+        /// A refused command answers with this plus its error number; the client subtracts it again.
+        /// </summary>
+        const int errorStatusBase = 512;
+        const char commandSeparator = '§';
+
+        readonly TcpListener listener;
+        readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        int lastHandle;
+
+        /// <param name="port">0 takes any free port; <see cref="Port"/> tells which.</param>
+        public DeviceServer(int port = DefaultPort)
+        {
+            listener = new TcpListener(IPAddress.Loopback, port);
+        }
+
+        /// <summary>
+        /// Everything the commands set; all connections share it.
+        /// </summary>
+        public DeviceState State { get; } = new DeviceState();
+
+        public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
+
+        public void Start()
+        {
+            listener.Start();
+            _ = AcceptLoop();
+        }
+
+        public void Dispose()
+        {
+            cancel.Cancel();
+            listener.Stop();
+        }
+
+        async Task AcceptLoop()
+        {
+            try
+            {
+                while (true)
+                {
+                    _ = Serve(await listener.AcceptTcpClientAsync(cancel.Token).ConfigureAwait(false));
+                }
+            }
+            catch (Exception ex) when (ex is OperationCanceledException or ObjectDisposedException or SocketException)
+            {
+            }
+        }
+
+        async Task Serve(TcpClient client)
+        {
+            using (client)
+            using (cancel.Token.Register(client.Dispose))
+            {
+                var stream = client.GetStream();
+                var header = new byte[requestHeaderSize];
+                try
+                {
+                    while (true)
+                    {
+                        await stream.ReadExactlyAsync(header, cancel.Token).ConfigureAwait(false);
+                        if (BinaryPrimitives.ReadUInt32BigEndian(header) != magicNumber)
+                        {
+                            return;
+                        }
+                        var body = new byte[BinaryPrimitives.ReadInt32BigEndian(header.AsSpan(4)) - requestHeaderSize];
+                        await stream.ReadExactlyAsync(body, cancel.Token).ConfigureAwait(false);
+                        var opCode = BinaryPrimitives.ReadInt32BigEndian(header.AsSpan(8));
+                        byte[] reply;
+                        if (opCode == helloInitOpCode)
+                        {
+                            reply = Reply(helloInitOpCode, 0, Interlocked.Increment(ref lastHandle));
+                        }
+                        else if (opCode == execOpCode)
+                        {
+                            // Parameters: handle, 0, 1, command, null.
+                            reply = Exec(ReadParameters(body)[3]);
+                        }
+                        else
+                        {
+                            continue;
+                        }
+                        await stream.WriteAsync(reply, cancel.Token).ConfigureAwait(false);
+                    }
+                }
+                catch (Exception ex) when (ex is IOException or OperationCanceledException or ObjectDisposedException)
+                {
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the '§'-joined commands in order and joins their results the same way; the first
+        /// refused command answers for the whole request.
+        /// </summary>
+        byte[] Exec(string commands)
+        {
+            var results = new List<string>();
+            foreach (var command in commands.Split(commandSeparator))
+            {
+                try
+                {
+                    lock (State)
+                    {
+                        results.Add(DeviceCommands.Run(State, command));
+                    }
+                }
+                catch (DeviceError error)
+                {
+                    return Reply(execOpCode, errorStatusBase + error.Number, "", "");
+                }
+            }
+            return Reply(execOpCode, 0, "", string.Join(commandSeparator, results));
+        }
+
+        /// <summary>
+        /// Each parameter is a length and its bytes; only strings are decoded, other values come back empty.
+        /// </summary>
+        static List<string> ReadParameters(byte[] body)
+        {
+            var parameters = new List<string>();
+            for (var offset = 0; offset < body.Length;)
+            {
+                var length = BinaryPrimitives.ReadInt32BigEndian(body.AsSpan(offset));
+                var value = body.AsSpan(offset + 4, length);
+                var text = new char[Math.Max(0, length / 4 - 1)];
+                // A string is one 4-byte unit per UTF-16 unit, the last one the terminator.
+                for (var i = 0; i < text.Length; i++)
+                {
+                    text[i] = (char)BinaryPrimitives.ReadUInt32BigEndian(value.Slice(i * 4));
+                }
+                parameters.Add(new string(text));
+                offset += 4 + length;
+            }
+            return parameters;
+        }
+
+        static byte[] Reply(int opCode, int status, params object[] parameters)
+        {
+            var values = parameters.Select(x => x is int number ? Int32Bytes(number) : StringBytes((string)x)).ToList();
+            var reply = new List<byte>();
+            reply.AddRange(Int32Bytes(unchecked((int)magicNumber)));
+            reply.AddRange(Int32Bytes(replyHeaderSize + values.Sum(x => 4 + x.Length)));
+            reply.AddRange(Int32Bytes(opCode));
+            reply.AddRange(Int32Bytes(status));
+            reply.AddRange(Int32Bytes(parameters.Length));
+            foreach (var value in values)
+            {
+                reply.AddRange(Int32Bytes(value.Length));
+                reply.AddRange(value);
+            }
+            return reply.ToArray();
+        }
+
+        static byte[] Int32Bytes(int value)
+        {
+            var bytes = new byte[4];
+            BinaryPrimitives.WriteInt32BigEndian(bytes, value);
+            return bytes;
+        }
+
+        static byte[] StringBytes(string value) => (value + "\0").SelectMany(x => Int32Bytes(x)).ToArray();
+    }
+}
