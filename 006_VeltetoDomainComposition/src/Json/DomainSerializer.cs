@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
@@ -81,8 +82,12 @@ namespace Velteto.DomainComposition.Json
 
         private sealed class KnownTypesBinder(IReadOnlyList<Type> knownTypes) : ISerializationBinder
         {
+            /// <remarks>
+            /// The type name comes without the version details of generic arguments, as it was written.
+            /// </remarks>
             public Type BindToType(string? assemblyName, string typeName) =>
-                knownTypes.FirstOrDefault(x => x.FullName == typeName && x.Assembly.GetName().Name == assemblyName)
+                knownTypes.FirstOrDefault(x => x.Assembly.GetName().Name == assemblyName &&
+                    Regex.Replace(x.FullName!, @", (Version|Culture|PublicKeyToken)=[^,\]]+", "") == typeName)
                 ?? throw new JsonSerializationException($"The type {typeName}, {assemblyName} is not a known type.");
 
             public void BindToName(Type serializedType, out string? assemblyName, out string? typeName)

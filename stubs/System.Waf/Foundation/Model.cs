@@ -52,12 +52,8 @@ public abstract class ValidatableModel : Model, INotifyDataErrorInfo
     public bool Validate()
     {
         var results = new List<ValidationResult>();
+        // The attributes are checked first; IValidatableObject.Validate runs when they all pass.
         Validator.TryValidateObject(this, new ValidationContext(this), results, validateAllProperties: true);
-        // Validator skips IValidatableObject when an attribute failed; both kinds of errors are wanted.
-        if (this is IValidatableObject validatable && results.Count > 0)
-        {
-            results.AddRange(validatable.Validate(new ValidationContext(this)) ?? []);
-        }
         SetErrors(results);
         return !HasErrors;
     }
