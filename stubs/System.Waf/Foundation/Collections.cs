@@ -138,7 +138,7 @@ public static class CollectionHelper
     /// Makes target equal to source with few changes: items of target that the comparer finds in source stay (the
     /// target's instances), the others are removed, missing ones inserted, and the order becomes that of source.
     /// </summary>
-    public static void Merge<T>(IList<T> target, IReadOnlyList<T> source, IEqualityComparer<T>? comparer = null)
+    public static void Merge<T>(this IList<T> target, IReadOnlyList<T> source, IEqualityComparer<T>? comparer = null)
     {
         comparer ??= EqualityComparer<T>.Default;
         for (int i = target.Count - 1; i >= 0; i--)
