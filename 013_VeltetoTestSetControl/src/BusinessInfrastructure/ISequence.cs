@@ -1,4 +1,5 @@
 using System;
+using Velteto.TestSetControl.Utils;
 using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;

@@ -44,4 +44,11 @@ namespace Velteto.TestSetControl.BusinessInfrastructure
         /// </summary>
         event EventHandler<TestSetAddedEventArgs<T>> TestSetAdded;
     }
+
+    /// <summary>
+    /// Controls all test sets of the CMEP kind; the form that the factory hands out.
+    /// </summary>
+    public interface ITestSetController : ITestSetController<ITestSet>
+    {
+    }
 }

@@ -1,4 +1,5 @@
 using System;
+using Velteto.TestSetControl.Utils;
 
 namespace Velteto.TestSetControl.BusinessInfrastructure
 {

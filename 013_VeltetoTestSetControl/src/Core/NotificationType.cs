@@ -5,7 +5,7 @@ using System;
 namespace Velteto.TestSetControl.Core
 {
     /// <summary>
-    /// The values are implicit, 0..7 in order, so inserting a member shifts every later value.
+    /// The values are implicit, 0..8 in order, so inserting a member shifts every later value.
     /// CTStatus subscribes to Sampled Values delta notifications.
     /// </summary>
     public enum NotificationType : int
@@ -41,6 +41,10 @@ namespace Velteto.TestSetControl.Core
         /// <summary>
         /// Safety status notification
         /// </summary>
-        Safety
+        Safety,
+        /// <summary>
+        /// PTP status notification, which NET1 boards do not send.
+        /// </summary>
+        PtpStatus
     }
 }

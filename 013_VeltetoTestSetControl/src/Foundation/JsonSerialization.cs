@@ -23,12 +23,12 @@ namespace Velteto.TestSetControl.Foundation
                 NullValueHandling = NullValueHandling.Ignore
             };
 
-        public static string ToJson(object toSerialize)
+        public static string ToJson(this object toSerialize)
         {
             return JsonConvert.SerializeObject(toSerialize, serializerSettings);
         }
 
-        public static T FromJson<T>(string json)
+        public static T FromJson<T>(this string json)
         {
             return JsonConvert.DeserializeObject<T>(json, serializerSettings);
         }
@@ -38,7 +38,7 @@ namespace Velteto.TestSetControl.Foundation
         /// member name exactly and case-sensitively. A member with an attribute is never matched by
         /// its own name.
         /// </summary>
-        public static T ToEnum<T>(string value) where T : struct
+        public static T ToEnum<T>(this string value) where T : struct
         {
             if (string.IsNullOrEmpty(value))
             {

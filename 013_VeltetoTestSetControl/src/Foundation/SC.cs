@@ -76,4 +76,19 @@ namespace Velteto.TestSetControl.Foundation
 			return $"\"{parameter}\"";
 		}
 	}
+
+    /// <summary>
+    /// The same helpers in extension form, for calls written on the command or reply text. They stay apart
+    /// from SC because files that import SC with "using static" call its members by their plain names.
+    /// </summary>
+    internal static class SCExtensions
+    {
+        public static string Format(this string command, params object[] args) => SC.Format(command, args);
+
+        public static string[] ParseResult(this string result) => SC.ParseResult(result);
+
+        public static int ParseInt(this string value) => SC.ParseInt(value);
+
+        public static uint ParseUInt(this string value) => SC.ParseUInt(value);
+    }
 }

@@ -19,7 +19,7 @@ namespace Velteto.TestSetControl.Foundation
         /// <summary>
         /// Ensures that called from specified thread, throws exception otherwise
         /// </summary>
-        public static void VerifyAccess(Thread expectedThread)
+        public static void VerifyAccess(this Thread expectedThread)
         {
             if (!CheckAccess(expectedThread))
             {

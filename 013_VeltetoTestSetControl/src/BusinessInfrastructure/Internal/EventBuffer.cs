@@ -354,7 +354,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
 				{
 					// An overrun means events were lost. It is fatal, stops observing, and skips
 					// the rest of the batch.
-					SetError(new TestSetException("Event buffer overrun.", errorCode: EngineErrorCode.EventBufferOverrun), true);
+					SetError(new TestSetException("Event buffer overrun.", engineErrorCode: EngineErrorCode.EventBufferOverrun), true);
 					return;
 				}
 				else if (values[0] == "switchoff")
@@ -363,25 +363,25 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
 					if (analogOutputsInfoProvider.Value.SafetySwitchOffBecauseOfEmergencyOff)
 					{
 						SetError(new TestSetException("Amplifiers switched off because emergency off was pressed.",
-							errorCode: EngineErrorCode.AmplifiersSwitchedOffBecauseOfEmergencyOff));
+							engineErrorCode: EngineErrorCode.AmplifiersSwitchedOffBecauseOfEmergencyOff));
 						return;
 					}
 
 					if (analogOutputsInfoProvider.Value.SafetySwitchOffBecauseOfDisarm)
 					{
 						SetError(new TestSetException("Amplifiers switched off because device was disarmed.",
-							errorCode: EngineErrorCode.AmplifiersSwitchedOffBecauseOfDisarm));
+							engineErrorCode: EngineErrorCode.AmplifiersSwitchedOffBecauseOfDisarm));
 						return;
 					}
 
 					if (analogOutputsInfoProvider.Value.OverTemperatureError)
 					{
 						SetError(new TestSetException("Amplifiers switched off because an over temperature error occurred.",
-							errorCode: EngineErrorCode.AmplifiersSwitchedOffBecauseOfOverTemperature));
+							engineErrorCode: EngineErrorCode.AmplifiersSwitchedOffBecauseOfOverTemperature));
 						return;
 					}
 
-					SetError(new TestSetException("Amplifiers switched off unexpectedly.", errorCode: EngineErrorCode.AmplifiersSwitchedOff));
+					SetError(new TestSetException("Amplifiers switched off unexpectedly.", engineErrorCode: EngineErrorCode.AmplifiersSwitchedOff));
 					return;
 				}
 				else if (values[0].StartsWith("bin"))
@@ -492,7 +492,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
 
 				if (edsiState.HasFlag(EdsiGenericState.HardwareError))
 				{
-					SetError(new TestSetException("Hardware error on eDSI device.", errorCode: EngineErrorCode.EdsiHardware));
+					SetError(new TestSetException("Hardware error on eDSI device.", engineErrorCode: EngineErrorCode.EdsiHardware));
 					return;
 				}
 
@@ -500,20 +500,20 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
 				// started is not reported as a new error.
 				if (!firstRead && edsiState.HasFlag(EdsiGenericState.Overtemperature))
 				{
-					SetError(new TestSetException("Over-temperature on eDSI device.", errorCode: EngineErrorCode.AmplifiersSwitchedOffBecauseOfOverTemperature));
+					SetError(new TestSetException("Over-temperature on eDSI device.", engineErrorCode: EngineErrorCode.AmplifiersSwitchedOffBecauseOfOverTemperature));
 					return;
 				}
 
 				if (edsiState.HasFlag(EdsiGenericState.FrequencyLimitExceeded))
 				{
-					SetError(new TestSetException("Frequency limit exceeded on eDSI device.", errorCode: EngineErrorCode.FrequencyLimitExceeded));
+					SetError(new TestSetException("Frequency limit exceeded on eDSI device.", engineErrorCode: EngineErrorCode.FrequencyLimitExceeded));
 					return;
 				}
 
 				if (llxState.HasFlag(LlxEdsiState.OverloadShutdown) || llxState.HasFlag(LlxEdsiState.OverloadOnExternalSupply)
 					|| llxState.HasFlag(LlxEdsiState.ShutdownDueToOverloadOnExternalSupply))
 				{
-					SetError(new TestSetException("Overload shutdown on LLX device.", errorCode: EngineErrorCode.LlxExtensionShutdown));
+					SetError(new TestSetException("Overload shutdown on LLX device.", engineErrorCode: EngineErrorCode.LlxExtensionShutdown));
 					return;
 				}
 			}

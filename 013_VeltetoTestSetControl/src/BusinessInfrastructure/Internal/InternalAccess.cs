@@ -27,7 +27,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
 		{
 			// The whole list is sent as one queued task, so no other task can slip in between
 			// these commands.
-			return engine.EnqueueTask(c => c.Exec(commands));
+			return engine.EnqueueTask<IReadOnlyList<string>>(c => c.Exec(commands));
 		}
 
 		public Task UploadAsync(DataType dataType, byte[] data)

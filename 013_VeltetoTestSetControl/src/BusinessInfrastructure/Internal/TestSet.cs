@@ -26,7 +26,7 @@ using Velteto.TestSetControl.BusinessInfrastructure.Internal.SampledValuesSniffi
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.SequenceFunction;
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.SynchronizeFunction;
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.TravelingWaveFunction;
-using Velteto.TestSetControl.Common.TaskExtensions;
+using NotNullAttribute = JetBrains.Annotations.NotNullAttribute;
 using Velteto.TestSetControl.Core;
 using Velteto.TestSetControl.Foundation;
 using Velteto.TestSetControl.Interfaces.ITsil;
@@ -740,7 +740,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
                 Log.Connection.Info(TestSetId, "TestSet:GoOnline");
                 try
                 {
-                    await Engine.GoOnlineAsync().ConfigureAwait(false);
+                    await Engine.GoOnlineAsync(CancellationToken.None).ConfigureAwait(false);
                     ReadHardwareCheck();
                 }
                 catch (Exception ex)
@@ -769,11 +769,11 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
             if (DeviceInfo.SoftwareVersion != FirmwareVersion)
             {
                 FirmwareVersion = DeviceInfo.SoftwareVersion;
-                TestSetControl.Log.Default.Info(TestSetId, @"Firmware version: {0}.", FirmwareVersion);
+                Log.Default.Info(TestSetId, @"Firmware version: {0}.", FirmwareVersion);
 
                 IsFirmwareCompatible = SoftwareVersionHelper.IsVersionCompatible(
                     DeviceInfo.Model, FirmwareVersion, DeviceInfo.MinClientVersion);
-                TestSetControl.Log.Default.Info(TestSetId, @"Is firmware compatible: {0}.", IsFirmwareCompatible);
+                Log.Default.Info(TestSetId, @"Is firmware compatible: {0}.", IsFirmwareCompatible);
             }
             UpdateIPConfig();
         }
@@ -960,7 +960,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
             }
             catch (Exception ex)
             {
-                TestSetControl.Log.Default.Error(ex, Engine.TestSetId, "ReadHardwareCheck");
+                Log.Default.Error(ex, Engine.TestSetId, "ReadHardwareCheck");
             }
         }
 

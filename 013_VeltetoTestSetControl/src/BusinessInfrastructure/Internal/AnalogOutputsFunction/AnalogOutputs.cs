@@ -13,16 +13,16 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
 
     using global::Velteto.TestSetControl.BusinessInfrastructure;
 
-    using IEngine = Core.IEngine;
+    using IEngine = Internal.IEngine;
     using IEngineClient = Core.IEngineClient;
-    using Resource = Core.Resource;
+    using Resource = Internal.Resource;
     using ResourceGroup = Core.ResourceGroup;
     using SignalType = Core.SignalType;
     using TestSetType = Core.TestSetType;
 
     using Commands;
 
-    internal class AnalogOutputs : TestSetFunctionality, IAnalogOutputs
+    internal class AnalogOutputs : TestSetFunctionality, IAnalogOutputs, IAnalogOutputsInfoProvider
     {
         private readonly ITestSet testSet;
         private readonly EventBuffer eventBuffer;

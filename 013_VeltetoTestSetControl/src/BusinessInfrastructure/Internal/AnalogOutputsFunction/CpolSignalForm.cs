@@ -1,6 +1,5 @@
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFunction.Commands;
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.SequenceFunction;
-using Velteto.TestSetControl.Calculation;
 using Velteto.TestSetControl.Core;
 using Velteto.TestSetControl.Foundation;
 using System;

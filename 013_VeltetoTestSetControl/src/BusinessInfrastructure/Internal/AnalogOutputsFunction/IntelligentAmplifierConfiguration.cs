@@ -1,5 +1,4 @@
 using Velteto.TestSetControl.Core;
-using Velteto.TestSetControl.Diagnostics;
 using Velteto.TestSetControl.Foundation;
 using System.Collections.Generic;
 using System.Diagnostics;

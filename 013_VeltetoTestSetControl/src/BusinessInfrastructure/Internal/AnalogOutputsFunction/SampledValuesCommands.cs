@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Velteto.TestSetControl.Core;
-using Velteto.TestSetControl.Core.Native;
 using Velteto.TestSetControl.Foundation;
 using static Velteto.TestSetControl.Foundation.SC;
 

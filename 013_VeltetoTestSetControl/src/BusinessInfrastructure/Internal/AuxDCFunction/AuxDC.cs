@@ -76,7 +76,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AuxDCFunction
                 // The reply holds the state text first and the voltage second.
                 string[] result = SC.ParseResult(client.Exec("out:aux(1):a?"));
                 // Only "on" and "restrained" are recognised; any other state text reads as Off.
-                return (IAuxDCData)new AuxDCData(SC.ParseDouble(result[1]), result[0] == "on" ? AuxDCOutputState.On:result[0] == "restrained" ? AuxDCOutputState.Restrained: AuxDCOutputState.Off);
+                return (IAuxDCData)new AuxDCData(SC.ParseDouble(result[1]), result[0] == "on" ? AuxDCOutputState.On:result[0] == "restrained" ? AuxDCOutputState.OnButNotArmed: AuxDCOutputState.Off);
             });
         }
     }

@@ -41,8 +41,8 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.BinaryInputsFun
             // bricks.
             string[] results = client.Exec(new[]
                                            {
-                                               $"inp:bin:cfg?{(virtualInputs ? "(ext)" : "")}", SC.Format("sys:res:get?({0}, {1})", 1, (int)(ResourceGroup.BininpBrick)), SC.Format("sys:res:get?({0}, {1})", 2, (int)(ResourceGroup.BininpBrick)),
-                                               SC.Format("sys:res:get?({0}, {1})", 1, (int)(ResourceGroup.BinoutBrick)), SC.Format("sys:res:get?({0}, {1})", 2, (int)(ResourceGroup.BinoutBrick))
+                                               $"inp:bin:cfg?{(virtualInputs ? "(ext)" : "")}", SC.Format("sys:res:get?({0}, {1})", 1, (int)(ResourceGroup.BinaryInputs)), SC.Format("sys:res:get?({0}, {1})", 2, (int)(ResourceGroup.BinaryInputs)),
+                                               SC.Format("sys:res:get?({0}, {1})", 1, (int)(ResourceGroup.BinaryOutputs)), SC.Format("sys:res:get?({0}, {1})", 2, (int)(ResourceGroup.BinaryOutputs))
                                            });
             int modulesCount = SC.ParseInt(SC.ParseResult(results[0])[0]);
             // Bricks from query 1 of both groups are merged, and bricks from query 2 likewise; the
@@ -88,7 +88,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.BinaryInputsFun
                     int binaryInputs = SC.ParseInt(groupConfig[0]);
                     // Field 8 names the brick type and field 9 its number; anything other than
                     // "bininp" counts as an output brick.
-                    ResourceGroup resourceGroup = groupConfig[8] == "bininp" ? ResourceGroup.BininpBrick : ResourceGroup.BinoutBrick;
+                    ResourceGroup resourceGroup = groupConfig[8] == "bininp" ? ResourceGroup.BinaryInputs : ResourceGroup.BinaryOutputs;
                     int brickIndex = SC.ParseInt(groupConfig[9]);
                     // An input counts as locked if its brick shows up in either resource list.
                     bool locked = lockedBricks.Contains(brickIndex) || ownedBricks.Contains(brickIndex);
@@ -151,9 +151,9 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.BinaryInputsFun
                                                {
                                                    IBinaryInput input = configuration.BinaryInput;
 
-                                                   // None leaves the group's settings, including
+                                                   // Undefined leaves the group's settings, including
                                                    // debounce and deglitch, untouched.
-                                                   if (configuration.BinaryContactType != BinaryContactType.None)
+                                                   if (configuration.BinaryContactType != BinaryContactType.Undefined)
                                                    {
                                                        if (configuration.BinaryContactType == BinaryContactType.Dry)
                                                        {

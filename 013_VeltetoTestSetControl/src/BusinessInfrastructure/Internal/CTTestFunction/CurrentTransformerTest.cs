@@ -232,7 +232,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.CTTestFunction
                     {
                         // If starting the command throws, testSource may still fault later from a
                         // handler; this keeps that fault from being reported as unobserved.
-                        TaskHelper.NoWait(testSource.Task, suppressUnobservedException: true);
+                        TaskHelper.NoWait(testSource.Task, ignoreExceptions: true);
 
                         throw;
                     }
@@ -247,7 +247,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.CTTestFunction
                         ref this.statusChanged,
                         status =>
                         {
-                            if (status.Error != CTError.OK)
+                            if (status.Error != CTError.Ok)
                             {
                                 finishedSource.TrySetException(
                                     new CTTestException(
@@ -329,7 +329,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.CTTestFunction
 
             void ObserveStatusDuringTest(CTStatus status)
             {
-                if (status.Error != CTError.OK)
+                if (status.Error != CTError.Ok)
                 {
                     testSource.TrySetException(
                         new CTTestException(
@@ -363,7 +363,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.CTTestFunction
                     return;
                 }
 
-                if (status.Error != CTError.OK)
+                if (status.Error != CTError.Ok)
                 {
                     testSource.TrySetException(new CTTestException(status.Error.ToPublic()));
                     return;
@@ -425,11 +425,11 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.CTTestFunction
                 return;
             }
 
-            if (status.Error == CTError.OK && status.State == CTState.Ready)
+            if (status.Error == CTError.Ok && status.State == CTState.Ready)
             {
                 this.on = true;
             }
-            else if (status.State == CTState.NotConnected)
+            else if (status.State == CTState.Stopped)
             {
                 this.on = false;
             }

@@ -39,11 +39,11 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.GooseFunction
         }
 
         /// <summary>
-        /// Boards up to NET512 always report false, because they cannot be compared.
+        /// Boards up to NET1 always report false, because they cannot be compared.
         /// </summary>
         public async Task<bool> IsConfigActiveAsync(GooseConfig configuration, bool ignoreTestSetMappings = false)
         {
-            if (this.engine.NetBoardVersion <= NetBoardVersion.NET512)
+            if (this.engine.NetBoardVersion <= NetBoardVersion.NET1)
             {
                 return false;
             }
@@ -66,10 +66,10 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.GooseFunction
             }
 
             var xmlDocument = GetGooseConfig(configuration,
-                this.engine.NetBoardVersion > NetBoardVersion.NET512 ? GooseVersion.Specification2Edition2 : GooseVersion.Specification2Edition1);
+                this.engine.NetBoardVersion > NetBoardVersion.NET1 ? GooseVersion.V2_1 : GooseVersion.V1_0);
 
             // The stored configuration is not compared on older boards, so they always upload.
-            if (this.engine.NetBoardVersion <= NetBoardVersion.NET512)
+            if (this.engine.NetBoardVersion <= NetBoardVersion.NET1)
             {
                 return xmlDocument;
             }

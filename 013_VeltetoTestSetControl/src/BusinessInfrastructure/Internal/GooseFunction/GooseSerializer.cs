@@ -41,7 +41,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.GooseFunction
 				// Version 1 has a single document-wide EthernetAdapter element, so every
 				// subscription and simulation must share one adapter; later versions write it per
 				// message instead.
-				if (Version == GooseVersion.V1)
+				if (Version == GooseVersion.V1_0)
 				{
 					int[] ethernetAdapters =
 						(from x in config.Subscriptions.Concat<GooseData>(config.Simulations) select x.Info.EthernetAdapter).Distinct()
@@ -122,7 +122,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.GooseFunction
 						new XAttribute("Enable", gooseData.IsEnabled),
 						new XElement("SimulateFlag", (int)gooseData.SimulateFlag),
 						new XElement("Address", gooseData.Info.DestinationAddress.MacAddress != null ? new XElement("MACAddress", gooseData.Info.DestinationAddress.MacAddress.Format()) : new XElement("IPAddress", new XElement("Address", gooseData.Info.DestinationAddress.IPAddress.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork ? new XElement("IPv4Address", gooseData.Info.DestinationAddress.IPAddress.Format()) : new XElement("IPv6Address", gooseData.Info.DestinationAddress.IPAddress.Format())))),
-						Version > GooseVersion.V1 ? new XElement("EthernetAdapter", gooseData.Info.EthernetAdapter) : null,
+						Version > GooseVersion.V1_0 ? new XElement("EthernetAdapter", gooseData.Info.EthernetAdapter) : null,
 						new XElement("ApplicationID", gooseData.Info.DestinationAddress.ApplicationId),
 						new XElement("GOOSEID", gooseData.Info.GooseId),
 						new XElement("GOOSEControlBlockReference", gooseData.Info.GooseControlBlockReference),
@@ -220,7 +220,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.GooseFunction
 				}
 
 				// Default values are left out for V1 even when set.
-				if (Version != GooseVersion.V1 && item.DefaultValue != null)
+				if (Version != GooseVersion.V1_0 && item.DefaultValue != null)
 				{
 					dataSetItemElement.Add(new XElement("Default", FormatDefaultValue(item.DefaultValue)));
 				}

@@ -1,6 +1,7 @@
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.EngineCommands;
 using Velteto.TestSetControl.Core;
 using Velteto.TestSetControl.Foundation;
+using Velteto.TestSetControl.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +25,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SequenceFunctio
         private readonly PollingTask pollingTask;
         private readonly CommandExecution commandExecution;
         private readonly EventBuffer eventBuffer;
-        private readonly ISynchronize synchronize;
+        private readonly IExtendedSynchronize synchronize;
         private readonly SequenceEngineCommands sequenceEngineCommands;
         private readonly ResourceEngineCommands resourceEngineCommands;
         private readonly ISequenceLabel internalFirstLabel;

@@ -5,6 +5,7 @@ using Velteto.TestSetControl.BusinessInfrastructure.Internal.BinaryOutputsFuncti
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.CircuitBreakerSimulationFunction;
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.TravelingWaveFunction;
 using Velteto.TestSetControl.Foundation;
+using Velteto.TestSetControl.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

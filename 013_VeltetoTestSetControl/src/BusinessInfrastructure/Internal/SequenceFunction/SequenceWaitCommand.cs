@@ -1,6 +1,7 @@
 namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SequenceFunction
 {
     using System;
+    using Velteto.TestSetControl.Utils;
 
     /// <summary>
     /// Waits for Trigger, then goes to TriggerTarget. If Timeout is set and runs out first, it goes

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using Velteto.NTsil.Core.Diagnostics;
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.EngineCommands;
 using Velteto.TestSetControl.Core;
 using Velteto.TestSetControl.Foundation;
-using Velteto.TestSetControl.TestSetMonitoring;
-using Velteto.TestSetControl.Utility;
 
 namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SynchronizeFunction
 {
@@ -86,9 +83,9 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SynchronizeFunc
 		{
 			Log.Default.Trace("ReadonlySynchronize.OnSynchronizationModeChanged: Mode: {0}", SynchronizationMode);
 			// Any mode change restarts the state machine: all status polling stops and the status
-			// becomes Idle, or Disabled for mode None.
+			// becomes Listening, or Disabled for mode None.
 			DisablePollingTasks();
-			ApplyInternalSyncStatus(SynchronizationMode == SynchronizationMode.None ? InternalSyncStatus.Disabled : InternalSyncStatus.Idle);
+			ApplyInternalSyncStatus(SynchronizationMode == SynchronizationMode.None ? InternalSyncStatus.Disabled : InternalSyncStatus.Listening);
 		}
 
 		protected override void ApplyStatus()

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using Velteto.NTsil.Core.Diagnostics;
 using Velteto.TestSetControl.BusinessInfrastructure.Internal.EngineCommands;
 using Velteto.TestSetControl.Core;
 using Velteto.TestSetControl.Foundation;
-using Velteto.TestSetControl.TestSetMonitoring;
-using Velteto.TestSetControl.Utility;
 
 namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SynchronizeFunction
 {
@@ -180,7 +177,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SynchronizeFunc
 
 			// NET board version 1 or lower cannot take custom PTP parameters; the default path
 			// passes a null config instead.
-			if (Engine.NetBoardVersion <= 1)
+			if (Engine.NetBoardVersion <= NetBoardVersion.NET1)
 			{
 				throw new InvalidOperationException("A custom PtpConfig requires NET-2");
 			}

@@ -21,7 +21,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SynchronizeFunc
             {
                 // Old net boards without an explicit config use the built-in profile command
                 // instead of a JSON upload.
-                if (ptpConfig is null && this.engine.NetBoardVersion <= NetBoardVersion.Version_1)
+                if (ptpConfig is null && this.engine.NetBoardVersion <= NetBoardVersion.NET1)
                 {
                     client.Exec(new[]
                     {
@@ -39,7 +39,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SynchronizeFunc
                 };
 
                 // Net board version 3 and later have a third PTP port.
-                if (this.engine.NetBoardVersion >= NetBoardVersion.Version_3)
+                if (this.engine.NetBoardVersion >= NetBoardVersion.NET3)
                 {
                     ports.Add(new(3));
                 }

@@ -1,6 +1,5 @@
 using Velteto.TestSetControl.Core;
 using Velteto.TestSetControl.Foundation;
-using Velteto.TestSetControl.TestSession;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,8 +15,8 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
         }
 
         public Task<(IReadOnlyList<IntelligentAmplifierConfiguration> IntelligentAmplifierConfigurations, IReadOnlyList<LlxAmplifierConfiguration> LlxAmplifierConfigurations)> GetConfigurationListAsync() {
-            // Version2 boards and later support the JSON query; older ones take the legacy path.
-            return engine.NetBoardVersion >= NetBoardVersion.Version2
+            // NET2 boards and later support the JSON query; older ones take the legacy path.
+            return engine.NetBoardVersion >= NetBoardVersion.NET2
                 ? engine.EnqueueTask(GetConfigurationList)
                 : engine.EnqueueTask(GetConfigurationListLegacy);
         }
@@ -25,8 +24,8 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
         private (IReadOnlyList<IntelligentAmplifierConfiguration> IntelligentAmplifierConfigurations, IReadOnlyList<LlxAmplifierConfiguration> LlxAmplifierConfigurations) GetConfigurationList(IEngineClient client) {
             var cmds = new List<string>();
 
-            // The scan command is sent only on Version3 boards or a Cmc430 device.
-            if (engine.NetBoardVersion >= NetBoardVersion.Version3 || engine.TestSetId.TestSetType == TestSetType.Cmc430) {
+            // The scan command is sent only on NET3 boards or a Cmc430 device.
+            if (engine.NetBoardVersion >= NetBoardVersion.NET3 || engine.TestSetId.TestSetType == TestSetType.Cmc430) {
                 cmds.Add("amp:scan?");
             }
 
@@ -151,8 +150,8 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
         private IReadOnlyList<int> RouteAmplifiers(IEngineClient client, double minimumOverloadDetectionTime, double? nominalFrequency, bool useCalibrationNominalFrequency,
             IReadOnlyList<IntelligentAmplifierConfiguration> configurations, IReadOnlyList<LlxAmplifierConfiguration> llxConfigurations, IReadOnlyList<CustomAmplifierConfiguration> customConfigurations, int voltageTripleNo, int currentTripleNo) {
 
-            // Version2 boards and later expect the configuration id quoted.
-            string GetConfigIdArg(string configId) => engine.NetBoardVersion >= NetBoardVersion.Version2 ? '"' + configId + '"' : configId;
+            // NET2 boards and later expect the configuration id quoted.
+            string GetConfigIdArg(string configId) => engine.NetBoardVersion >= NetBoardVersion.NET2 ? '"' + configId + '"' : configId;
 
             // Routes and definitions are cleared first so that only the configurations sent below
             // remain assigned.
@@ -184,7 +183,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
                 // Amplification and the three phase factors are divided by the largest phase
                 // factor, so the largest sent factor is always 1, e.g. factors 2, 4, 8 become
                 // 0.25, 0.5, 1 and amplification 16 becomes 2.
-                cmds.Add(cfg.CustomAmplifierConfigurationMode != CustomAmplifierConfigurationMode.LinearAmplifierConfiguration
+                cmds.Add(cfg.CustomAmplifierConfigurationMode != CustomAmplifierConfigurationMode.Linear
                     ? Format("amp:route({0}({1}), {2}, rog, {3}, {4}, 0, 1000, {5}, {6}, {7}, {8}, {9}, {10}, {11})", cfg.SignalType.ToCmd(), cfg.SignalType == SignalType.Voltage ? voltageTripleNo++ : currentTripleNo++, GetConfigIdArg(cfg.ConfigId), cfg.Amplification / correctionFactorMax, cfg.MaximumOutputValue, cfg.PropagationDelayPhase1, cfg.PropagationDelayPhase2, cfg.PropagationDelayPhase3, cfg.CorrectionFactorPhase1 / correctionFactorMax, cfg.CorrectionFactorPhase2 / correctionFactorMax, cfg.CorrectionFactorPhase3 / correctionFactorMax, cfg.DynamicRangeFactor)
                     : Format("amp:route({0}({1}), {2}, lin, {3}, {4}, 0, 1000, {5}, {6}, {7}, {8}, {9}, {10})", cfg.SignalType.ToCmd(), cfg.SignalType == SignalType.Voltage ? voltageTripleNo++ : currentTripleNo++, GetConfigIdArg(cfg.ConfigId), cfg.Amplification / correctionFactorMax, cfg.MaximumOutputValue, cfg.PropagationDelayPhase1, cfg.PropagationDelayPhase2, cfg.PropagationDelayPhase3, cfg.CorrectionFactorPhase1 / correctionFactorMax, cfg.CorrectionFactorPhase2 / correctionFactorMax, cfg.CorrectionFactorPhase3 / correctionFactorMax));
                 // Reuses the triple number just taken by the route command above, hence the minus
@@ -199,7 +198,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
             foreach (var cfg in customConfigurations) {
                 var correctionFactorMax = Math.Max(Math.Max(cfg.CorrectionFactorPhase1, cfg.CorrectionFactorPhase2), cfg.CorrectionFactorPhase3);
 
-                cmds.Add(cfg.CustomAmplifierConfigurationMode == CustomAmplifierConfigurationMode.LinearAmplifierConfiguration
+                cmds.Add(cfg.CustomAmplifierConfigurationMode == CustomAmplifierConfigurationMode.Linear
                     ? Format("amp:def({0}, sim, {1}, lin, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9})", cfg.AmplifierNumber, cfg.SignalType.ToCmd(), cfg.Amplification / correctionFactorMax, cfg.MaximumOutputValue, cfg.PropagationDelayPhase1, cfg.PropagationDelayPhase2, cfg.PropagationDelayPhase3, cfg.CorrectionFactorPhase1 / correctionFactorMax, cfg.CorrectionFactorPhase2 / correctionFactorMax, cfg.CorrectionFactorPhase3 / correctionFactorMax)
                     : Format("amp:def({0}, sim, {1}, rog, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}, {10})", cfg.AmplifierNumber, cfg.SignalType.ToCmd(), cfg.Amplification / correctionFactorMax, cfg.MaximumOutputValue, cfg.PropagationDelayPhase1, cfg.PropagationDelayPhase2, cfg.PropagationDelayPhase3, cfg.CorrectionFactorPhase1 / correctionFactorMax, cfg.CorrectionFactorPhase2 / correctionFactorMax, cfg.CorrectionFactorPhase3 / correctionFactorMax, cfg.DynamicRangeFactor));
                 // Each simulated amplifier is defined before it is routed, and its route takes the
