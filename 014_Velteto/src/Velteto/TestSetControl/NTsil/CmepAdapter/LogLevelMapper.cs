@@ -22,17 +22,17 @@ namespace Velteto.TestSetControl.NTsil.CmepAdapter
             // their members differently.
             switch (logLevel)
             {
-                case AdapterLogLevel.ALL:
-                    return NTsilLogLevel.All;
-                case AdapterLogLevel.Debug:
+                case AdapterLogLevel.CRIT:
+                    return NTsilLogLevel.Critical;
+                case AdapterLogLevel.DEBUG:
                     return NTsilLogLevel.Debug;
-                case AdapterLogLevel.Info:
+                case AdapterLogLevel.INFO:
                     return NTsilLogLevel.Info;
-                case AdapterLogLevel.Warn:
-                    return NTsilLogLevel.Warn;
-                case AdapterLogLevel.Error:
+                case AdapterLogLevel.WARN:
+                    return NTsilLogLevel.Warning;
+                case AdapterLogLevel.ERR:
                     return NTsilLogLevel.Error;
-                case AdapterLogLevel.Off:
+                case AdapterLogLevel.OFF:
                     return NTsilLogLevel.Off;
                 default:
                     // An unlisted or cast-in value throws instead of quietly falling back to some
@@ -52,18 +52,18 @@ namespace Velteto.TestSetControl.NTsil.CmepAdapter
             // the same level.
             switch (logLevel)
             {
-                case NTsilLogLevel.All:
-                    return AdapterLogLevel.ALL;
+                case NTsilLogLevel.Critical:
+                    return AdapterLogLevel.CRIT;
                 case NTsilLogLevel.Debug:
-                    return AdapterLogLevel.Debug;
+                    return AdapterLogLevel.DEBUG;
                 case NTsilLogLevel.Info:
-                    return AdapterLogLevel.Info;
-                case NTsilLogLevel.Warn:
-                    return AdapterLogLevel.Warn;
+                    return AdapterLogLevel.INFO;
+                case NTsilLogLevel.Warning:
+                    return AdapterLogLevel.WARN;
                 case NTsilLogLevel.Error:
-                    return AdapterLogLevel.Error;
+                    return AdapterLogLevel.ERR;
                 case NTsilLogLevel.Off:
-                    return AdapterLogLevel.Off;
+                    return AdapterLogLevel.OFF;
                 default:
                     // A level added to the NTsil library throws here until a case is written for
                     // it.
