@@ -4,7 +4,9 @@ namespace Velteto.Maui.Controls;
 
 using Microsoft.Maui.Hosting;
 
+#if ANDROID
 using Velteto.Maui.Controls.Handlers;
+#endif
 
 #endregion
 
@@ -26,6 +28,7 @@ public static class AppBuilderExtensions
     {
         // Each control is mapped to its handler here; a control that is not registered has no
         // handler of its own when it is rendered.
+#if ANDROID
         builder.ConfigureMauiHandlers(x =>
         {
             x.AddHandler<OQuantityInnerEntry, OQuantityInnerEntryHandler>();
@@ -34,6 +37,7 @@ public static class AppBuilderExtensions
             x.AddHandler<OSwitch, OSwitchHandler>();
             x.AddHandler<OUnlockSlider, OUnlockSliderHandler>();
         });
+#endif
 
         // Returning the builder lets the call be chained with other configuration steps at
         // startup.

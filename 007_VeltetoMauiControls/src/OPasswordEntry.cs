@@ -1,5 +1,7 @@
 using System.Runtime.CompilerServices;
+#if ANDROID
 using Android.Text.Method;
+#endif
 using Microsoft.Maui.Handlers;
 
 namespace Velteto.Maui.Controls;
@@ -18,7 +20,7 @@ public class OPasswordEntry : OTextEntry
     {
         // The toggle is only executable while the control is enabled; the IsEnabled change below
         // refreshes that.
-        toggleShowPasswordCommand = new Command(onExecute: () => ShowPassword = !ShowPassword, canExecute: () => IsEnabled);
+        toggleShowPasswordCommand = new Command(execute: () => ShowPassword = !ShowPassword, canExecute: () => IsEnabled);
     }
 
     public bool ShowPassword
@@ -52,6 +54,8 @@ public class OPasswordEntry : OTextEntry
     /// </summary>
     private void OnShowPasswordPropertyChanged()
     {
+#if ANDROID
         ((EntryHandler)Entry.Handler!).PlatformView.TransformationMethod = ShowPassword ? null : PasswordTransformationMethod.Instance;
+#endif
     }
 }

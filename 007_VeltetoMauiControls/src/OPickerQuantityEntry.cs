@@ -1,5 +1,4 @@
 using System.Waf.Foundation;
-using Velteto.Maui.Controls.Utilities;
 using Velteto.Quantities;
 
 namespace Velteto.Maui.Controls;

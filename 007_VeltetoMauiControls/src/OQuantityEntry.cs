@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Runtime.CompilerServices;
 using System.Waf.Foundation;
 using Microsoft.Maui.Handlers;
-using Velteto.Maui.Controls.Utilities;
 using Velteto.Quantities;
 
 namespace Velteto.Maui.Controls;

@@ -1,7 +1,9 @@
 using System.ComponentModel;
+#if ANDROID
 using Android.Graphics.Drawables;
 using Android.Text.Method;
 using Android.Runtime;
+#endif
 using Microsoft.Maui.Platform;
 using System.Runtime.CompilerServices;
 

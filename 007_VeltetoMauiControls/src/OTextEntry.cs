@@ -1,8 +1,10 @@
 using System;
 using System.Threading;
 using System.Windows.Input;
+#if ANDROID
 using Android.Content;
 using Android.Views.InputMethods;
+#endif
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Handlers;
@@ -64,12 +66,14 @@ public class OTextEntry : OContentView
 
     internal static void InitNativeStyling(Entry entry)
     {
+#if ANDROID
         var handler = (EntryHandler)entry.Handler;
         var androidEditText = handler.PlatformView;
         // A transparent background removes the underline the native EditText draws as part of its
         // background. Zero padding removes its built-in inset.
         androidEditText.SetBackgroundColor(Android.Graphics.Color.Transparent);
         androidEditText.SetPadding(0, 0, 0, 0);
+#endif
     }
 
     /// <summary>

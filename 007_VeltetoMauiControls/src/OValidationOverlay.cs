@@ -45,6 +45,7 @@ public class OValidationOverlay : OContentView
     {
         base.OnHandlerChanged();
 
+#if ANDROID
         var v = ((Microsoft.Maui.Handlers.ContentViewHandler)Handler!).PlatformView;
 
         // A clickable Android view consumes touches, so they do not reach the controls beneath the
@@ -52,5 +53,6 @@ public class OValidationOverlay : OContentView
         v.Clickable = true;
         v.Focusable = true;
         v.FocusableInTouchMode = true;
+#endif
     }
 }

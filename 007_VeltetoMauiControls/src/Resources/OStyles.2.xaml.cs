@@ -7,6 +7,6 @@ namespace Velteto.Maui.Controls.Resources;
 /// Ties this dictionary to its XAML file, where the styles are declared.
 /// </summary>
 [XamlFilePath("Resources\\OStyles.xaml")]
-public class OStyles : ResourceDictionary
+public partial class OStyles : ResourceDictionary
 {
 }

@@ -2,7 +2,6 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 
 namespace Velteto.Maui.Controls.Resources {
-    [XamlFilePath("Resources\\OStyles.xaml")]
     public partial class OStyles : ResourceDictionary {
         
         private sealed partial class am {

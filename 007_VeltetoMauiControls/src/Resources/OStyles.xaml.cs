@@ -3,7 +3,6 @@ using Microsoft.Maui.Controls.Xaml;
 
 namespace Velteto.Maui.Controls.Resources;
 
-[XamlFilePath("Resources\\OStyles.xaml")]
 public partial class OStyles : ResourceDictionary
 {
     /// <summary>
