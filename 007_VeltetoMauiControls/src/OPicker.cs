@@ -28,7 +28,7 @@ public class OPicker : OButton
         typeof(IValueConverter),
         typeof(OPicker));
 
-    private static readonly BindablePropertyKey SelectedDisplayItemPropertyKey = BindableProperty.CreateReadOnly(nameof(SelectedDisplayItem), typeof(string), typeof(OPicker),
+    private static readonly BindablePropertyKey SelectedDisplayItemPropertyKey = BindableProperty.CreateReadOnly(nameof(SelectedDisplayItem), typeof(string), typeof(OPicker), null,
         defaultBindingMode: BindingMode.OneWayToSource);
 
     public static readonly BindableProperty SelectedDisplayItemProperty = SelectedDisplayItemPropertyKey.BindableProperty;
