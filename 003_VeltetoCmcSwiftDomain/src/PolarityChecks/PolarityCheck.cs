@@ -102,7 +102,7 @@ namespace Velteto.CmcSwift.Domain.PolarityChecks
 
 		private void UpdateAvailableSignals(bool reset = false)
 		{
-			this.availableSignals.Merge(this.SignalPool.VOutputSignals.Concat(this.SignalPool.IOutputSignals).ToArray());
+			this.availableSignals.Merge(this.SignalPool.VOutputSignals.Concat<IAnalogOutputSignal>(this.SignalPool.IOutputSignals).ToArray());
 
 			if (reset || this.SelectedSignal == null || !this.availableSignals.Contains(this.SelectedSignal))
 			{

@@ -69,6 +69,11 @@ public partial class EventItem : Composite
         get { return canHide; }
     }
 
+    /// <summary>
+    /// Effect events are relative to a cause event; cause events have no relative time.
+    /// </summary>
+    public bool IsRelativeEvent => relativeTime.HasValue;
+
     public bool Hide
     {
         get { return hide; }

@@ -31,13 +31,14 @@ public class TestResult : Composite
         private set { SetProperty(ref date, value); }
     }
 
-    public EventItem AddCauseEvent(TimeSpan timestamp, EventItemType eventItemType, string name, string value = "", bool canHide = false)
+    public EventItem AddCauseEvent(TimeSpan timestamp, EventItemType eventItemType, string name, string value = "", bool serviceMenuEvent = false)
     {
         // The date is taken from the first cause event after creation or Clear and stays fixed
         // afterwards.
         Date ??= DateTime.Now;
 
-        var eventItem = new EventItem(false, timestamp, null, eventItemType, name, value, canHide);
+        // Service menu events are the ones that may be hidden.
+        var eventItem = new EventItem(false, timestamp, null, eventItemType, name, value, serviceMenuEvent);
         InsertSorted(eventItem);
         return eventItem;
     }

@@ -27,7 +27,7 @@ namespace Velteto.CmcSwift.Domain.TestSequence
                 if (!SetProperty(ref faultType, value))
                     return;
                 AnalogOutputChangedService?.RaiseChanged(this, Properties.Resources.Fault,
-                    Testing.Results.FaultHelper.ToDisplay(FaultType));
+                    FaultHelper.ToDisplay(FaultType));
                 UpdateFaultValues(oldValue);
             }
         }

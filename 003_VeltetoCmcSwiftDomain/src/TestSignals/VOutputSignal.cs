@@ -11,6 +11,16 @@ namespace Velteto.CmcSwift.Domain.TestSignals
     public class VOutputSignal : AnalogOutputSignal<MultiVolt, Volt, VoltSqr3, Volt3>
     {
         /// <summary>
+        /// Ratio values left null take the defaults; the residual (N) ratio starts at 110000 / sqrt 3
+        /// to 100 / 3, and a signal without three channels takes its secondary from there too.
+        /// </summary>
+        public VOutputSignal(bool isDeserializing, int channelsCount, AnalogOutputConfig config, int configChannelIndex, bool hasNAuto, bool isRatioEnabled, double? prim, double? sec, double? nPrim, double? nSec)
+            : base(isDeserializing, channelsCount, config, configChannelIndex, hasNAuto, isRatioEnabled,
+                prim ?? defaults.ratioPrim, sec ?? defaults.ratioSec, nPrim ?? defaults.ratioPrim, nSec ?? defaults.nRatioPrim, false)
+        {
+        }
+
+        /// <summary>
         /// Parameterless constructor used for deserialization.
         /// </summary>
         private VOutputSignal() : this(true, 0, null!, 0, false, true, null, null, null, null) { }

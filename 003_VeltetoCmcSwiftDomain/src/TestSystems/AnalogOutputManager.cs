@@ -179,7 +179,7 @@ public class AnalogOutputManager : Composite
 
         IReadOnlyList<AnalogOutputSystem> CreateSystemList(SignalPool signalPool)
         {
-            var list = signalPool.VOutputSignals.Concat(signalPool.IOutputSignals)
+            var list = signalPool.VOutputSignals.Concat<IAnalogOutputSignal>(signalPool.IOutputSignals)
                 .Select(x => NewContained(new AnalogOutputSystem(false, [x])))
                 .ToList();
 

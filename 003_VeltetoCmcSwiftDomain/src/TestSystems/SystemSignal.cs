@@ -148,7 +148,7 @@ public abstract class SystemSignal : Composite
 
     private void SecondaryPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(Level.Value))
+        if (e.PropertyName == nameof(QuantityBase.Value))
         {
             UpdateNominalValues();
         }
@@ -156,7 +156,7 @@ public abstract class SystemSignal : Composite
 
     private void RatioPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
-        if (e.PropertyName == nameof(AnalogOutputRatioGroup.SettingMode))
+        if (e.PropertyName == nameof(IAnalogOutputRatio.SettingMode))
         {
             UpdateNominalSetting();
         }
