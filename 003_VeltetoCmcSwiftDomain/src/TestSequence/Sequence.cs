@@ -3,7 +3,6 @@ using System.Waf.Foundation;
 using Velteto.CmcSwift.Domain.TestSignals;
 using Velteto.CmcSwift.Domain.TestSystems;
 using Velteto.DomainComposition;
-using Velteto.DomainComposition.Extensions;
 
 namespace Velteto.CmcSwift.Domain.TestSequence;
 

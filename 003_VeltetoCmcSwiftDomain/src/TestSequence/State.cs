@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 using Velteto.CmcSwift.Domain.Properties;
+using Velteto.CmcSwift.Domain.TestSystems;
 using Velteto.CmcSwift.Domain.Units;
 using Velteto.DomainComposition;
 using Velteto.Quantities;

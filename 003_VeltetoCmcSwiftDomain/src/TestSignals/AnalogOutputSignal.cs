@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
+using System.Waf.Foundation;
 using Velteto.CmcSwift.Domain.Core;
 using Velteto.CmcSwift.Domain.TestSetConfigs;
 using Velteto.CmcSwift.Domain.Units;
