@@ -59,12 +59,12 @@ internal sealed class DeviceControlAdapter : IDeviceControl
 
 			await deviceDiscoveryService.Start(serviceTypes).ConfigureAwait(false);
 			Log.Default.Trace("Discovery started.");
-			return new DiscoveryStatus();
+			return new DiscoveryStatus(null, null, null);
 		}
 		catch (Exception ex)
 		{
 			Log.Default.Error($"{nameof(StartDiscoveryAsync)}: {{0}}", ex);
-			return new DiscoveryStatus(discoveryStartup: ex);
+			return new DiscoveryStatus(generalError: ex, ethError: null, usbError: null);
 		}
 	}
 

@@ -30,13 +30,13 @@ internal static class DeviceDiscoveryHelper
 		}
 
 		return new DeviceInfoDto(deviceId,
-			model: TryGet(keyModel),
-			serial: TryGet(keySerial),
-			type: "ETH",
-			ipAddress: ipAddress,
-			minClientVersion: TryGet(keyMinClientVersion),
-			version: TryGet(keyVersion),
-			fname: TryGet(keyName),
-			options: TryGet(options));
+			Model: TryGet(keyModel),
+			SerialNumber: TryGet(keySerial),
+			NicName: "ETH",
+			IPAddress: ipAddress,
+			MinClientVersion: TryGet(keyMinClientVersion),
+			SoftwareVersion: TryGet(keyVersion),
+			Name: TryGet(keyName),
+			DeviceOptions: TryGet(options));
 	}
 }
