@@ -1,6 +1,9 @@
 // Stand-in for the CMC relay test set (a device this machine lacks): the CMEP side of its network engine.
 // Listens on 127.0.0.1 only. Reads requests (magic, length, opcode, parameter count, parameters), answers
 // HelloInit with an engine handle and Exec with the results of DeviceCommands; Data frames are skipped.
+// Pushes JSON notifications to subscribers, drops a connection whose watchdog runs out, and advertises
+// itself while it runs (Advertisement). Its operator's side (accept an association, change an input, the
+// safety state) is the public methods below.
 using System.Buffers.Binary;
 using System.Net;
 using System.Net.Sockets;
@@ -15,6 +18,7 @@ namespace CmcDevice
         const int replyHeaderSize = 20;
         const int execOpCode = 14;
         const int helloInitOpCode = 34;
+        const int pushJsonOpCode = 44;
         /// <summary>
         /// A refused command answers with this plus its error number; the client subtracts it again.
         /// </summary>
@@ -23,6 +27,8 @@ namespace CmcDevice
 
         readonly TcpListener listener;
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
+        readonly List<Session> sessions = new List<Session>();
+        string servicesFile;
         int lastHandle;
 
         /// <param name="port">0 takes any free port; <see cref="Port"/> tells which.</param>
@@ -38,16 +44,65 @@ namespace CmcDevice
 
         public int Port => ((IPEndPoint)listener.LocalEndpoint).Port;
 
+        /// <summary>
+        /// Listens, and advertises the device in the services file that the setting names, if any.
+        /// </summary>
         public void Start()
         {
             listener.Start();
             _ = AcceptLoop();
+            servicesFile = Advertisement.ServicesFile;
+            if (servicesFile != null)
+            {
+                Advertisement.Write(servicesFile, Advertisement.Name(State), Advertisement.Entry(State, Port));
+            }
         }
 
         public void Dispose()
         {
+            if (servicesFile != null && !cancel.IsCancellationRequested)
+            {
+                Advertisement.Write(servicesFile, Advertisement.Name(State), null);
+            }
             cancel.Cancel();
             listener.Stop();
+        }
+
+        /// <summary>
+        /// Accepts the client that asked to be associated, as its operator would on the device. False when none asked.
+        /// </summary>
+        public bool AcceptAssociation()
+        {
+            lock (State)
+            {
+                return DeviceCommands.Accept(State);
+            }
+        }
+
+        /// <summary>
+        /// A binary input (1 to 10) closes or opens, as a wired contact would.
+        /// </summary>
+        public void SetInput(int input, bool closed)
+        {
+            lock (State)
+            {
+                DeviceCommands.SetInput(State, input, closed);
+            }
+        }
+
+        /// <summary>
+        /// The safety state changes (e.g. 64 ready, 5 fail-safe); safety subscribers hear of it.
+        /// </summary>
+        public void SetSafetyState(int consolidatedState)
+        {
+            lock (State)
+            {
+                State.SafetyState = consolidatedState;
+                foreach (var session in sessions)
+                {
+                    session.Notify("safety", DeviceCommands.SafetyJson(State));
+                }
+            }
         }
 
         async Task AcceptLoop()
@@ -66,42 +121,80 @@ namespace CmcDevice
 
         async Task Serve(TcpClient client)
         {
+            Session session = null;
+            var writing = new SemaphoreSlim(1);
             using (client)
             using (cancel.Token.Register(client.Dispose))
             {
                 var stream = client.GetStream();
+                async Task Send(byte[] frame)
+                {
+                    await writing.WaitAsync(cancel.Token).ConfigureAwait(false);
+                    try
+                    {
+                        await stream.WriteAsync(frame, cancel.Token).ConfigureAwait(false);
+                    }
+                    finally
+                    {
+                        writing.Release();
+                    }
+                }
                 var header = new byte[requestHeaderSize];
                 try
                 {
                     while (true)
                     {
-                        await stream.ReadExactlyAsync(header, cancel.Token).ConfigureAwait(false);
+                        // The watchdog: a client that sends nothing for its time is dropped.
+                        using var watchdog = CancellationTokenSource.CreateLinkedTokenSource(cancel.Token);
+                        if (session?.Watchdog > 0)
+                        {
+                            watchdog.CancelAfter(session.Watchdog);
+                        }
+                        await stream.ReadExactlyAsync(header, watchdog.Token).ConfigureAwait(false);
                         if (BinaryPrimitives.ReadUInt32BigEndian(header) != magicNumber)
                         {
                             return;
                         }
                         var body = new byte[BinaryPrimitives.ReadInt32BigEndian(header.AsSpan(4)) - requestHeaderSize];
-                        await stream.ReadExactlyAsync(body, cancel.Token).ConfigureAwait(false);
+                        await stream.ReadExactlyAsync(body, watchdog.Token).ConfigureAwait(false);
                         var opCode = BinaryPrimitives.ReadInt32BigEndian(header.AsSpan(8));
                         byte[] reply;
-                        if (opCode == helloInitOpCode)
+                        if (opCode == helloInitOpCode && session == null)
                         {
+                            // Parameters: MAC addresses, user, host.
+                            var hello = ReadParameters(body);
+                            session = new Session(hello[0], hello[1], hello[2], json => _ = Send(Reply(pushJsonOpCode, 0, json)));
+                            lock (State)
+                            {
+                                sessions.Add(session);
+                            }
                             reply = Reply(helloInitOpCode, 0, Interlocked.Increment(ref lastHandle));
                         }
-                        else if (opCode == execOpCode)
+                        else if (opCode == execOpCode && session != null)
                         {
                             // Parameters: handle, 0, 1, command, null.
-                            reply = Exec(ReadParameters(body)[3]);
+                            reply = Exec(session, ReadParameters(body)[3]);
                         }
                         else
                         {
                             continue;
                         }
-                        await stream.WriteAsync(reply, cancel.Token).ConfigureAwait(false);
+                        await Send(reply).ConfigureAwait(false);
                     }
                 }
                 catch (Exception ex) when (ex is IOException or OperationCanceledException or ObjectDisposedException)
                 {
+                }
+                finally
+                {
+                    if (session != null)
+                    {
+                        lock (State)
+                        {
+                            sessions.Remove(session);
+                            DeviceCommands.Release(State, session);
+                        }
+                    }
                 }
             }
         }
@@ -110,7 +203,7 @@ namespace CmcDevice
         /// Runs the '§'-joined commands in order and joins their results the same way; the first
         /// refused command answers for the whole request.
         /// </summary>
-        byte[] Exec(string commands)
+        byte[] Exec(Session session, string commands)
         {
             var results = new List<string>();
             foreach (var command in commands.Split(commandSeparator))
@@ -119,7 +212,7 @@ namespace CmcDevice
                 {
                     lock (State)
                     {
-                        results.Add(DeviceCommands.Run(State, command));
+                        results.Add(DeviceCommands.Run(State, session, command));
                     }
                 }
                 catch (DeviceError error)

@@ -1,8 +1,58 @@
-// Stand-in for the CMC relay test set: listens for CMEP on 127.0.0.1, port 2200 or the first argument.
+// Stand-in for the CMC relay test set: listens for CMEP on 127.0.0.1 and advertises itself while it runs.
+// Options: [--port 2200] [--model CMC356-NET2] [--serial AB123] [--firmware 2.68.0007] [--min-client 2.40.0000]
+//          [--options UX-2BXS] [--name CMC] (a bare number is the port).
+// Its operator types: accept (associate the waiting client), input <1-10> on|off, safety <state>, quit.
 using CmcDevice;
 
-var port = args.Length > 0 ? int.Parse(args[0]) : DeviceServer.DefaultPort;
-using var device = new DeviceServer(port);
+var options = new Dictionary<string, string>();
+for (var i = 0; i < args.Length; i++)
+{
+    if (args[i].StartsWith("--") && i + 1 < args.Length)
+    {
+        options[args[i][2..]] = args[++i];
+    }
+    else
+    {
+        options["port"] = args[i];
+    }
+}
+using var device = new DeviceServer(options.TryGetValue("port", out var port) ? int.Parse(port) : DeviceServer.DefaultPort);
+var state = device.State;
+state.Model = options.GetValueOrDefault("model", state.Model);
+state.SerialNumber = options.GetValueOrDefault("serial", state.SerialNumber);
+state.Firmware = options.GetValueOrDefault("firmware", state.Firmware);
+state.MinClientVersion = options.GetValueOrDefault("min-client", state.MinClientVersion);
+state.Options = options.GetValueOrDefault("options", state.Options);
+state.Name = options.GetValueOrDefault("name", state.Name);
 device.Start();
-Console.WriteLine($"CMC stand-in device: CMEP on 127.0.0.1:{device.Port}. Press Enter to stop.");
-Console.ReadLine();
+// Killed rather than told to quit, it still takes its entry out of the services file.
+AppDomain.CurrentDomain.ProcessExit += (_, _) => device.Dispose();
+Console.WriteLine($"CMC stand-in device {state.Model} {state.SerialNumber} {state.Firmware}: CMEP on 127.0.0.1:{device.Port}"
+    + (Advertisement.ServicesFile is { } file ? $", advertised in {file}" : $" ({Advertisement.ServicesVariable} names no services file)"));
+Console.WriteLine("Commands: accept | input <1-10> on|off | safety <state> | quit");
+string line;
+while ((line = Console.ReadLine()) != null)
+{
+    var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+    switch (words.FirstOrDefault())
+    {
+        case "quit":
+            return;
+        case "accept":
+            Console.WriteLine(device.AcceptAssociation() ? "associated" : "no client asked to be associated");
+            break;
+        case "input" when words.Length == 3 && int.TryParse(words[1], out var input) && input >= 1 && input <= 10:
+            device.SetInput(input, words[2] == "on");
+            break;
+        case "safety" when words.Length == 2 && int.TryParse(words[1], out var safety):
+            device.SetSafetyState(safety);
+            break;
+        case null:
+            break;
+        default:
+            Console.WriteLine("?");
+            break;
+    }
+}
+// No console (started in the background): run until stopped.
+Thread.Sleep(Timeout.Infinite);

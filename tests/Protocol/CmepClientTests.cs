@@ -26,6 +26,10 @@ namespace Velteto.CmcSwift.Tests.Protocol
         public async Task Exec_sets_and_reads_device_state()
         {
             await client.Connect(IPAddress.Loopback, device.Port, cancellation: timeout);
+            // Setting the aux DC needs its lock, which needs the device to accept this client.
+            await client.Execute("sys:a:set(request)", timeout);
+            device.AcceptAssociation();
+            await client.Execute("sys:set(\"AQ==\")§sys:res:lock(2, 1)", timeout);
 
             var set = await client.Execute("out:aux(1):a(24.5)§out:aux(1):on", timeout);
             var read = await client.Execute("out:aux(1):a?", timeout);
