@@ -213,6 +213,9 @@ namespace Velteto.WelvaVio.OMBlue
                 try
                 {
                     int receivedLength = await this.inputStream.ReadAsync(buffer, cancellation).ConfigureAwait(false);
+                    // Nothing read is the end of the stream: the peer has closed the link.
+                    if (receivedLength is 0)
+                        throw new EndOfStreamException("The link was closed by the peer.");
 
                     if (Log.Default.IsTraceEnabled())
                         Log.Default.Trace("BL InputStream read:   {0}", BitConverter.ToString(buffer.Slice(0, receivedLength).ToArray()));

@@ -119,14 +119,19 @@ namespace CmcDevice
             }
         }
 
-        async Task Serve(TcpClient client)
+        Task Serve(TcpClient client) => Serve(client.GetStream(), client);
+
+        /// <summary>
+        /// Serves one CMEP connection over any stream, as over TCP (the Bluetooth side's channels come here);
+        /// disposing the connection ends it, which happens at its end and when the device stops.
+        /// </summary>
+        public async Task Serve(Stream stream, IDisposable connection)
         {
             Session session = null;
             var writing = new SemaphoreSlim(1);
-            using (client)
-            using (cancel.Token.Register(client.Dispose))
+            using (connection)
+            using (cancel.Token.Register(connection.Dispose))
             {
-                var stream = client.GetStream();
                 async Task Send(byte[] frame)
                 {
                     await writing.WaitAsync(cancel.Token).ConfigureAwait(false);

@@ -1,6 +1,6 @@
 // Stand-in for the CMC relay test set: listens for CMEP on 127.0.0.1 and advertises itself while it runs.
 // Options: [--port 2200] [--model CMC356-NET2] [--serial AB123] [--firmware 2.68.0007] [--min-client 2.40.0000]
-//          [--options UX-2BXS] [--name CMC] (a bare number is the port).
+//          [--options UX-2BXS] [--name CMC] (a bare number is the port) [--bluetooth-port 2300] (its Bluetooth side).
 // Its operator types: accept (associate the waiting client), input <1-10> on|off, safety <state>, quit.
 using CmcDevice;
 
@@ -29,6 +29,11 @@ device.Start();
 AppDomain.CurrentDomain.ProcessExit += (_, _) => device.Dispose();
 Console.WriteLine($"CMC stand-in device {state.Model} {state.SerialNumber} {state.Firmware}: CMEP on 127.0.0.1:{device.Port}"
     + (Advertisement.ServicesFile is { } file ? $", advertised in {file}" : $" ({Advertisement.ServicesVariable} names no services file)"));
+using var bluetooth = new BluetoothServer(device, int.Parse(options.GetValueOrDefault("bluetooth-port", BluetoothServer.DefaultPort.ToString())));
+bluetooth.Start();
+AppDomain.CurrentDomain.ProcessExit += (_, _) => bluetooth.Dispose();
+Console.WriteLine($"Bluetooth side {bluetooth.Address}: OMBlue on 127.0.0.1:{bluetooth.Port}"
+    + (BluetoothServer.DevicesFile is { } devices ? $", advertised in {devices}" : $" ({BluetoothServer.DevicesVariable} names no devices file)"));
 Console.WriteLine("Commands: accept | input <1-10> on|off | safety <state> | quit");
 string line;
 while ((line = Console.ReadLine()) != null)
