@@ -1,6 +1,8 @@
 // Stand-in for the CMC relay test set: listens for CMEP on 127.0.0.1 and advertises itself while it runs.
 // Options: [--port 2200] [--model CMC356-NET2] [--serial AB123] [--firmware 2.68.0007] [--min-client 2.40.0000]
 //          [--options UX-2BXS] [--name CMC] (a bare number is the port) [--bluetooth-port 2300] (its Bluetooth side).
+//          A NET3 board's security side: --security-level 1|2 [--password x] [--sam-port 4201] [--scmep-port 4200]
+//          [--certificate-file device.pem] (SecurityServer).
 // Its operator types: accept (associate the waiting client), input <1-10> on|off, safety <state>, quit.
 using CmcDevice;
 
@@ -34,6 +36,7 @@ bluetooth.Start();
 AppDomain.CurrentDomain.ProcessExit += (_, _) => bluetooth.Dispose();
 Console.WriteLine($"Bluetooth side {bluetooth.Address}: OMBlue on 127.0.0.1:{bluetooth.Port}"
     + (BluetoothServer.DevicesFile is { } devices ? $", advertised in {devices}" : $" ({BluetoothServer.DevicesVariable} names no devices file)"));
+using var security = SecurityServer.Start(device, options);
 Console.WriteLine("Commands: accept | input <1-10> on|off | safety <state> | quit");
 string line;
 while ((line = Console.ReadLine()) != null)
