@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using System.Waf.Applications;
 using System.Windows.Input;
-using Velteto.CmcSwift.Applications.Resources.Strings;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;

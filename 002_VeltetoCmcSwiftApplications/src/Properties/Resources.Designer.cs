@@ -811,7 +811,7 @@ namespace Velteto.CmcSwift.Applications.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Used as&#xA;</ voltage output.
+        ///   Looks up a localized string similar to Used as voltage output.
         /// </summary>
         internal static string UsedAsVoltageOutput {
             get {

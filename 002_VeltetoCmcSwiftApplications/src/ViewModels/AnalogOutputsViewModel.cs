@@ -31,7 +31,7 @@ public class AnalogOutputsViewModel : ViewModelCore<IAnalogOutputsView>
     /// Standard constructor
     /// </summary>
     /// <param name="view">The analog outputs view.</param>
-    public AnalogOutputsViewModel(IAnalogOutputsView view) : base(view, isSynchronized: false)
+    public AnalogOutputsViewModel(IAnalogOutputsView view) : base(view, false)
     {
         IndicateOutputCommand = new DelegateCommand(IndicateOutput);
         SelectRatioCommand = new DelegateCommand(SelectRatio);

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using Velteto.CmcSwift.Applications.Views;
 using System.Waf.Applications;
 using System.Waf.Foundation;
-using System.Waf.Foundation.WeakEvent;
 using System.Windows;
 using Velteto.CmcSwift.Domain.TestSignals;
 

@@ -206,12 +206,12 @@ public class TestViewModel : ViewModelCore<ITestView>, IBinaryInputsMonitorServi
             new(systemValue);
         
         BinaryInputConfigModel CreateBinaryInputModel(BinaryInputSignal signal) =>
-            new(signal.Config.Index, isCompact: true, signal);
+            new(signal.Config.Index, isEnabled: true, signal);
             
         BinaryInputModels = new SynchronizingList<BinaryInputConfigModel, BinaryInputSignal>(Root.SignalPool.BinaryInputSignals, CreateBinaryInputModel);
         BinaryOutputModels = new SynchronizingList<BinaryOutputConfigModel, BinaryOutputSignal>(Root.SignalPool.BinaryOutputSignals, 
             signal =>
-            new BinaryOutputConfigModel(signal.Config.Index, isCompact: true, Root.Sequence, signal));
+            new BinaryOutputConfigModel(signal.Config.Index, isEnabled: true, Root.Sequence, signal));
         
         // A regular strong subscription, so the sequence keeps this view model reachable for as
         // long as the sequence lives.

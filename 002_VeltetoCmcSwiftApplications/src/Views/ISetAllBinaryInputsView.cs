@@ -1,0 +1,10 @@
+using System.Waf.Applications;
+
+namespace Velteto.CmcSwift.Applications.Views;
+
+/// <summary>
+/// Applies one contact type and nominal voltage to all binary inputs.
+/// </summary>
+public interface ISetAllBinaryInputsView : IView
+{
+}
