@@ -48,7 +48,7 @@ public class AnalogOutputConfigModel : Model
         // still false here, so nothing is added to target yet.
         if (this.selectedConfig == null && configs.Any<AnalogOutputInfo>())
             this.SelectedConfig = configs[0];
-        this.IsNotAvailableMessage = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} {1}", (object)this.GroupsName, signalType == SignalType.Voltage ? (object)Resources.UsedAsCurrentOutput : (object)Resources.UsedAsVoltageOutput);
+        this.IsNotAvailableMessage = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} {1}", (object)this.GroupsName, signalType == SignalType.V ? (object)Resources.UsedAsCurrentOutput : (object)Resources.UsedAsVoltageOutput);
     }
 
     public bool IsAvailable { get; }

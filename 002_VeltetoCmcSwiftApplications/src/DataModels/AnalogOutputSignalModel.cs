@@ -22,7 +22,7 @@ public class AnalogOutputSignalModel : Model
     public AnalogOutputSignalModel(IAnalogOutputSignal signal, IReadOnlyCollection<AnalogOutputConfig> neutralConfigs = null)
     {
         Signal = signal;
-        IsVoltage = signal.SignalType == SignalType.Voltage;
+        IsVoltage = signal.SignalType == SignalType.V;
         // Neutral choices are offered only for three-channel signals that were given candidate
         // neutral configs.
         if (Signal.ChannelsCount == 3 && neutralConfigs != null)
@@ -168,7 +168,7 @@ public class AnalogOutputSignalModel : Model
             // run again while names are being built.
             this.isNeutralEnabled = true;
             string str = testSetCapability.GetGroupsName(this.Signal.SignalType, this.Signal.Config.ZeroConfig.WiringImageIndex, (int)this.Signal.Config.ZeroChannelNumber - 1);
-            string resiOutVoltage = this.Signal.SignalType == SignalType.Voltage ? Resources.VNauto : Resources.INauto;
+            string resiOutVoltage = this.Signal.SignalType == SignalType.V ? Resources.VNauto : Resources.INauto;
             this.SignalName = this.SignalName + " " + resiOutVoltage;
             this.GroupsName = this.GroupsName + " + " + str;
             if (this.AvailableNeutralConfigs.Any<AnalogOutputNeutralConfigModel>())

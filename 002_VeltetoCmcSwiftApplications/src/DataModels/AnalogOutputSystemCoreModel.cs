@@ -57,7 +57,7 @@ public abstract class AnalogOutputSystemCoreModel : Model
         string str = DisplayHelper.ToSignalDisplay(ServiceLocator.Get<ITestSetCapabilityProvider>(signal.Config).Capability.GetConfig(signal.SignalType, signal.Config.WiringImageIndex));
         if (signal.Config.ZeroConfig != null)
         {
-            string resiOutVoltage = signal.SignalType == SignalType.Voltage ? Resources.VNauto : Resources.INauto;
+            string resiOutVoltage = signal.SignalType == SignalType.V ? Resources.VNauto : Resources.INauto;
             str = str + " " + resiOutVoltage;
         }
         return str;
@@ -77,7 +77,7 @@ public abstract class AnalogOutputSystemCoreModel : Model
         {
             if (obj == null || ((IReadOnlyCollection<SystemSignal>)obj.System.Signals).Count >= 2)
                 return 0;
-            return ((IReadOnlyCollection<SystemSignal>)obj.System.Signals).First<SystemSignal>().Signal.SignalType != SignalType.Voltage ? 2 : 1;
+            return ((IReadOnlyCollection<SystemSignal>)obj.System.Signals).First<SystemSignal>().Signal.SignalType != SignalType.V ? 2 : 1;
         }
     }
 }

@@ -19,21 +19,21 @@ public static class DisplayHelper
     public static string ToDisplay(this TestSetType testSetType) => 
         testSetType switch
         {
-            TestSetType.CMC256Type => "CMC 256plus",
-            TestSetType.CMC353Type => "CMC 353",
-            TestSetType.CMC356Type => "CMC 356",
-            TestSetType.CMC430Type => "CMC 430",
-            TestSetType.CMC850Type => "CMC 850",
-            TestSetType.CMC500Type => "CMC 500",
+            TestSetType.Cmc256Plus => "CMC 256plus",
+            TestSetType.Cmc353 => "CMC 353",
+            TestSetType.Cmc356 => "CMC 356",
+            TestSetType.Cmc430 => "CMC 430",
+            TestSetType.Cmc850 => "CMC 850",
+            TestSetType.Cmc500 => "CMC 500",
             _ => throw new NotSupportedException(testSetType.ToString())
         };
     
     /// <summary>
     /// Any signal type other than Voltage is shown as a current symbol.
     /// </summary>
-    public static string ToDisplay(this SignalType signalType) => (signalType == SignalType.Voltage ? "V" : "I");
+    public static string ToDisplay(this SignalType signalType) => (signalType == SignalType.V ? "V" : "I");
     
-    public static string ToUnitDisplay(this SignalType signalType) => (signalType == SignalType.Voltage ? "V" : "A");
+    public static string ToUnitDisplay(this SignalType signalType) => (signalType == SignalType.V ? "V" : "A");
     
     /// <summary>
     /// A single channel is labelled by its signal symbol; with several channels, the zero-based
@@ -73,9 +73,9 @@ public static class DisplayHelper
     {
         return contactType switch
         {
-            BinaryContactType.DryContact => Resources.BinaryContactDry,
-            BinaryContactType.VoltageFreeDC => Resources.BinaryContactDC,
-            BinaryContactType.VoltageFreeAC => Resources.BinaryContactAC,
+            BinaryContactType.Dry => Resources.BinaryContactDry,
+            BinaryContactType.Wet => Resources.BinaryContactDC,
+            BinaryContactType.AC => Resources.BinaryContactAC,
             _ => throw new NotSupportedException(contactType.ToString())
         };
     }

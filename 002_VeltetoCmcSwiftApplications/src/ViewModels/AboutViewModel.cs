@@ -22,7 +22,7 @@ public class AboutViewModel : ViewModelCore<Views.IAboutView>
     private readonly Queue<DateTime> versionTabbedQueue;
 
     public AboutViewModel(Views.IAboutView view, IAppInfoService appInfoService, ISystemService systemService)
-        : base(view, false)
+        : base(view, isSynchronized: false)
     {
         this.systemService = systemService;
         AppInfoService = appInfoService;

@@ -31,7 +31,7 @@ public class AnalogOutputsViewModel : ViewModelCore<IAnalogOutputsView>
     /// Standard constructor
     /// </summary>
     /// <param name="view">The analog outputs view.</param>
-    public AnalogOutputsViewModel(IAnalogOutputsView view) : base(view, false)
+    public AnalogOutputsViewModel(IAnalogOutputsView view) : base(view, isSynchronized: false)
     {
         IndicateOutputCommand = new DelegateCommand(IndicateOutput);
         SelectRatioCommand = new DelegateCommand(SelectRatio);
@@ -158,10 +158,10 @@ public class AnalogOutputsViewModel : ViewModelCore<IAnalogOutputsView>
         var settingModeUnit = signalModel is VOutputSignal ? UnitDefinition<Volt>.Instance.Active.Text : UnitDefinition<Ampere>.Instance.Active.Text;
         switch (mode)
         {
-            case AnalogOutputRatioSettingMode.NotSpecified:
+            case AnalogOutputRatioSettingMode.XToX:
                 // The analog signal type uses the kX-to-X ratio wording; other signal types use
                 // X-to-X.
-                return string.Format(CultureInfo.CurrentCulture, signalsType == SignalType.Analog ? Resources.RatiokXToX : Resources.RatioXToX, settingModeUnit);
+                return string.Format(CultureInfo.CurrentCulture, signalsType == SignalType.V ? Resources.RatiokXToX : Resources.RatioXToX, settingModeUnit);
 
             case AnalogOutputRatioSettingMode.XSqrt3ToX3:
                 return string.Format(CultureInfo.CurrentCulture, Resources.RatioXSqrt3ToX3, settingModeUnit);
@@ -169,7 +169,7 @@ public class AnalogOutputsViewModel : ViewModelCore<IAnalogOutputsView>
             case AnalogOutputRatioSettingMode.XSqrt3ToXSqrt3:
                 return string.Format(CultureInfo.CurrentCulture, Resources.RatioXSqrt3ToXSqrt3, settingModeUnit);
 
-            case AnalogOutputRatioSettingMode.Fixed:
+            case AnalogOutputRatioSettingMode.RatioAtSecNominal:
                 return Resources.RatioAtSecNominal;
 
             // Any new setting mode must get a case here or opening the ratio dialog throws.

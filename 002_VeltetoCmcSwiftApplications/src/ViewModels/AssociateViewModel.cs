@@ -21,7 +21,7 @@ public class AssociateViewModel : ViewModelCore<IAssociateView>
 
     /// <param name="view">Associate view</param>
     /// <param name="navigationService">The navigation service.</param>
-    public AssociateViewModel(IAssociateView view, INavigationService navigationService) : base(view, false)
+    public AssociateViewModel(IAssociateView view, INavigationService navigationService) : base(view, isSynchronized: false)
     {
         this.navigationService = navigationService;
     }

@@ -251,8 +251,8 @@ public class BinaryInputsViewModel : ViewModelCore<IBinaryInputsView>, IBinaryIn
     {
         var items = new List<BinaryContactType>()
         {
-            BinaryContactType.WetDC,
-            BinaryContactType.DryDC,
+            BinaryContactType.Wet,
+            BinaryContactType.Dry,
         };
 
         // AC contacts are offered only when the test set supports AC binary inputs.

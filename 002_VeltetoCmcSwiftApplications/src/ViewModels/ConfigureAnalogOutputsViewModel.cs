@@ -133,7 +133,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
             foreach (var mapping in vMappings)
             {
                 vOutputModels.Add(new AnalogOutputConfigModel(
-                    SignalType.Voltage,
+                    SignalType.V,
                     Capability.TestSetType,
                     mapping.Groups,
                     mapping.Configs,
@@ -147,7 +147,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
             foreach (var mapping in iMappings)
             {
                 iOutputModels.Add(new AnalogOutputConfigModel(
-                    SignalType.Current,
+                    SignalType.I,
                     Capability.TestSetType,
                     mapping.Groups,
                     mapping.Configs,
@@ -170,7 +170,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
                 var isUnchainable = !iMappedGroups.Contains(group);
 
                 vOutputModels.Add(new AnalogOutputConfigModel(
-                    SignalType.Voltage,
+                    SignalType.V,
                     Capability.TestSetType,
                     new[] { group },
                     vOutputConfigs,
@@ -186,7 +186,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
                 var iOutputConfigs = capability.GetIOutputConfigs(new[] { group });
                 var isUnchainable = !vMappedGroups.Contains(group);
                 iOutputModels.Add(new AnalogOutputConfigModel(
-                    SignalType.Current,
+                    SignalType.I,
                     Capability.TestSetType,
                     new[] { group },
                     iOutputConfigs,
@@ -286,22 +286,22 @@ namespace Velteto.CmcSwift.Applications.ViewModels
 
         private bool CanChainOrUnchainVoltageOutputs()
         {
-            return ChainOrUnchainOutputsCore(SignalType.Voltage, false);
+            return ChainOrUnchainOutputsCore(SignalType.V, false);
         }
 
         private bool CanChainOrUnchainCurrentOutputs()
         {
-            return ChainOrUnchainOutputsCore(SignalType.Current, false);
+            return ChainOrUnchainOutputsCore(SignalType.I, false);
         }
 
         private void ChainOrUnchainVoltageOutputs()
         {
-            ChainOrUnchainOutputsCore(SignalType.Voltage, true);
+            ChainOrUnchainOutputsCore(SignalType.V, true);
         }
 
         private void ChainOrUnchainCurrentOutputs()
         {
-            ChainOrUnchainOutputsCore(SignalType.Current, true);
+            ChainOrUnchainOutputsCore(SignalType.I, true);
         }
 
         /// <summary>
@@ -311,7 +311,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
         /// </summary>
         private bool ChainOrUnchainOutputsCore(SignalType signalChainMode, bool doExecute)
         {
-            var unchainedOutputModels = signalChainMode == SignalType.Voltage
+            var unchainedOutputModels = signalChainMode == SignalType.V
                 ? VOutputConfigModels.Where(x => x.IsSelected && !x.IsChained).ToArray()
                 : IOutputConfigModels.Where(x => x.IsSelected && !x.IsChained).ToArray();
 
@@ -326,7 +326,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
                 // falls through to the unchain branch below.
                 var newConfigs = capability.GetOutputConfigs(signalChainMode, selectedGroups);
 
-                var outputConfigs = signalChainMode == SignalType.Voltage
+                var outputConfigs = signalChainMode == SignalType.V
                     ? TestSetConfig.VOutputConfigs
                     : TestSetConfig.IOutputConfigs;
 
@@ -350,7 +350,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
 
             // Reached when nothing can be chained, or after a chain attempt with no matching
             // config. Every selected chained model is then split back into its single groups.
-            var chainedOutputModels = signalChainMode == SignalType.Voltage
+            var chainedOutputModels = signalChainMode == SignalType.V
                 ? VOutputConfigModels.Where(x => x.IsSelected && x.IsChained).ToArray()
                 : IOutputConfigModels.Where(x => x.IsSelected && x.IsChained).ToArray();
 
@@ -366,7 +366,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
                     model.RemoveOutputConfig();
                 }
 
-                if (signalChainMode == SignalType.Voltage)
+                if (signalChainMode == SignalType.V)
                 {
                     foreach (var group in chainedOutputModels.SelectMany(x => x.Groups))
                     {
@@ -375,7 +375,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
                         var wiringImageIndex = capability.GetVOutputConfigs(new[] { group })[0].WiringImageIndex;
                         TestSetConfig.AddVOutputConfigSorted(new AnalogOutputConfig(
                             false,
-                            SignalType.Voltage,
+                            SignalType.V,
                             wiringImageIndex));
                     }
                 }
@@ -386,7 +386,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
                         var wiringImageIndex = capability.GetIOutputConfigs(new[] { group })[0].WiringImageIndex;
                         TestSetConfig.AddIOutputConfigSorted(new AnalogOutputConfig(
                             false,
-                            SignalType.Current,
+                            SignalType.I,
                             wiringImageIndex));
                     }
                 }
@@ -396,7 +396,7 @@ namespace Velteto.CmcSwift.Applications.ViewModels
                 // OutputGroupModelPropertyChanged.
                 UpdateOutputConfigs();
 
-                if (signalChainMode == SignalType.Voltage)
+                if (signalChainMode == SignalType.V)
                 {
                     // Single-group models are matched by their only group. Chained models whose
                     // first group is in the set are selected as well.

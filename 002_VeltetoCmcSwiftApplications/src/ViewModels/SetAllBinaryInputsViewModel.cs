@@ -53,13 +53,13 @@ public class SetAllBinaryInputsViewModel : ViewModelCore<ISetAllBinaryInputsView
     {
         var firstEnabledModel = BinaryInputsService.BinaryInputModels.FirstOrDefault(x => x.IsEnabled);
         // The contact type comes from the first enabled input, even when that input's type is
-        // None.
+        // dry.
         BinaryContactType = firstEnabledModel is not null
             ? firstEnabledModel.Signal.Config.BinaryContactType
             : BinaryInputConfig.DefaultBinaryContactType;
-        // The voltage comes from the first enabled input whose type is not None, since inputs of
-        // type None have no meaningful voltage; otherwise the default applies.
-        firstEnabledModel = BinaryInputsService.BinaryInputModels.FirstOrDefault(x => x.IsEnabled && x.Signal.Config.BinaryContactType != BinaryContactType.None);
+        // The voltage comes from the first enabled input whose type is not dry, since inputs of
+        // type dry have no meaningful voltage; otherwise the default applies.
+        firstEnabledModel = BinaryInputsService.BinaryInputModels.FirstOrDefault(x => x.IsEnabled && x.Signal.Config.BinaryContactType != BinaryContactType.Dry);
         NominalVoltage.Value = firstEnabledModel is not null
             ? firstEnabledModel.Signal.Config.NominalVoltage.Value
             : BinaryInputConfig.DefaultNominalVoltage;
@@ -77,9 +77,9 @@ public class SetAllBinaryInputsViewModel : ViewModelCore<ISetAllBinaryInputsView
             // Models without a signal are skipped.
             if (model.Signal is null) { continue; }
             model.Signal.Config.BinaryContactType = BinaryContactType;
-            // With type None only the contact type is changed and each input keeps its own
+            // With type dry only the contact type is changed and each input keeps its own
             // voltage.
-            if (BinaryContactType != BinaryContactType.None) { model.Signal.Config.NominalVoltage.Value = NominalVoltage.Value; }
+            if (BinaryContactType != BinaryContactType.Dry) { model.Signal.Config.NominalVoltage.Value = NominalVoltage.Value; }
         }
 
         return navigationService.NavigateBack();
