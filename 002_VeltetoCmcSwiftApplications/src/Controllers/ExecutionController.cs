@@ -12,6 +12,7 @@ using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Domain.Foundation;
+using Velteto.CmcSwift.Domain.PolarityChecks;
 using Velteto.CmcSwift.Domain.Roots;
 using Velteto.CmcSwift.Domain.TestResults;
 using Velteto.DomainComposition;
