@@ -26,17 +26,6 @@ namespace Velteto.CmcSwift.Presentation.Services
 {
     internal partial class TestSetService : Model, ITestSetService
     {
-        private readonly IAppInfoService appInfoService;
-        private readonly ITestSetController testSetController;
-        private readonly ObservableCollection<TestSet> availableTestSets;
-        private ITestSet? execTestSet;
-
-        public IReadOnlyObservableList<TestSet> AvailableTestSets { get; }
-
-        public TestSet? SelectedTestSet { get; set; }
-
-        public DomainRoot? Root { get; set; }
-
         private IAnalogOutputTuple GetTestSetTuple(AnalogOutputConfig config)
         {
             // Every signal type other than voltage is routed to the current tuple.

@@ -2,15 +2,24 @@ using System.Waf.Applications;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.Views;
-using Velteto.CmcSwift.Presentation.Extensions;
 using Velteto.Maui.Controls;
 namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class ShellView : ONavigationPage, IShellView
 {
+    /// <summary>
+    /// The empty root page only stands until the first navigation replaces it.
+    /// </summary>
+    public ShellView() : base(new ContentPage())
+    {
+        InitializeComponent();
+        Pushed += OnPushed;
+        Popped += OnPopped;
+    }
+
     public event EventHandler<NavigationCompletedEventArgs>? NavigationCompleted;
 
-    object IView.BindingContext { get => BindingContext; set => BindingContext = value; }
+    object System.Waf.Applications.IView.BindingContext { get => BindingContext; set => BindingContext = value; }
 
     #region Functions
 

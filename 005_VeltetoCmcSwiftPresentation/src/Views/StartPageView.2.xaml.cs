@@ -7,13 +7,11 @@ namespace Velteto.CmcSwift.Presentation.Views
 {
     public partial class StartPageView : Maui.Controls.OContentPage, IStartPageView
     {
-        public StartPageView() => InitializeComponent();
-
         /// <summary>
         /// Explicit IView.BindingContext forwards to the MAUI page's BindingContext, so setting it
         /// from the view model side drives XAML bindings.
         /// </summary>
-        object IView.BindingContext
+        object System.Waf.Applications.IView.BindingContext
         {
             get => base.BindingContext;
             set => base.BindingContext = value;

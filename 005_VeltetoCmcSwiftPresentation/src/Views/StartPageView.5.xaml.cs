@@ -1,6 +1,3 @@
-using Autofac;
-using CommunityToolkit.Maui.Behaviors;
-using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
@@ -8,32 +5,19 @@ using Velteto.CmcSwift.Applications.DataModels;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
-using Velteto.CmcSwift.Domain.ChartModel.Models;
-using Velteto.CmcSwift.Domain.ChartModel.Models.EventsModel;
-using Velteto.CmcSwift.Domain.ChartModel.Models.SignalEvents;
-using Velteto.CmcSwift.Domain.Models;
-using Velteto.CmcSwift.Domain.PersistModels;
 using Velteto.CmcSwift.Domain.TestSignals;
 using Velteto.CmcSwift.Presentation.Controls;
 using Velteto.CmcSwift.Presentation.Converters;
 using Velteto.CmcSwift.Presentation.Properties;
 using Velteto.CmcSwift.Presentation.Services;
-using Velteto.DomainComposition.Json.Models;
 using Velteto.Maui.Controls;
 using Velteto.Maui.Controls.Converters;
-using Velteto.Maui.Controls.Models;
 using Velteto.Quantities;
-using System.Text.Json;
 
 namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class StartPageView : OContentPage, IStartPageView
 {
-    public StartPageView()
-    {
-        InitializeComponent();
-    }
-
     private DataTemplate CreateAnalogOutputTemplate()
     {
         return new DataTemplate(() =>
@@ -217,21 +201,5 @@ public partial class StartPageView : OContentPage, IStartPageView
             button.SetValue(ContentView.ContentProperty, layout);
             return button;
         });
-    }
-
-    /// <summary>
-    /// This returns null when the key is in neither the page's nor the application's resources,
-    /// which leaves the label with its default style. Page resources win over application ones when
-    /// both define the key.
-    /// </summary>
-    private Style FindStyle(string key)
-    {
-        if (Resources.TryGetValue(key, out var value)
-            || (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value)))
-        {
-            return value as Style;
-        }
-
-        return null;
     }
 }

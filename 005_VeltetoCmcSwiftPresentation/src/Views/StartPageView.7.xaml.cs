@@ -13,15 +13,6 @@ namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class StartPageView : OContentPage, IStartPageView
 {
-public StartPageView()
-{
-InitializeComponent();
-}
-
-private void OOntoCollectionItemAdded(object? sender, CollectionItemAddedEventArgs<OContentView> e)
-{
-}
-
 private DataTemplate CreateBinaryInputTemplate()
 {
     // The factory runs once per displayed item, so every item gets its own grid and labels.

@@ -19,6 +19,11 @@ public partial class StartPageView : IStartPageView
     public StartPageView()
     {
         this.InitializeComponent();
+
+        BindableLayout.SetItemTemplate(this.vSignalsLayout, this.CreateAnalogOutputTemplate());
+        BindableLayout.SetItemTemplate(this.iSignalsLayout, this.CreateAnalogOutputTemplate());
+        BindableLayout.SetItemTemplate(this.binaryInputsLayout, this.CreateBinaryInputTemplate());
+        BindableLayout.SetItemTemplate(this.binaryOutputsLayout, new DataTemplate(() => new ct().LoadDataTemplate()));
     }
 
     public Task ToggleMenu()

@@ -1,0 +1,28 @@
+using Autofac;
+using Velteto.CmcSwift.Applications.Services;
+using Velteto.CmcSwift.Applications.Views;
+using Velteto.CmcSwift.Presentation.Services;
+using Velteto.CmcSwift.Presentation.Views;
+
+namespace Velteto.CmcSwift.Presentation;
+
+/// <summary>
+/// Registers the views of the Presentation layer for their view interfaces, and its services.
+/// </summary>
+public class PresentationModule : Module
+{
+    protected override void Load(ContainerBuilder builder)
+    {
+        // The view models are singletons, so each view is created once for its view model.
+        builder.RegisterType<ShellView>().As<IShellView>().SingleInstance();
+        builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
+
+        builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();
+        builder.RegisterType<DataService>().As<IDataService>().SingleInstance();
+        builder.RegisterType<MessageService>().As<IMessageService>().SingleInstance();
+        builder.RegisterType<AppInfoService>().As<IAppInfoService>().SingleInstance();
+        builder.RegisterType<SettingsService>().AsSelf().As<System.Waf.Applications.Services.ISettingsService>().SingleInstance();
+        builder.RegisterType<SystemService>().As<ISystemService>().SingleInstance();
+        builder.RegisterType<FeedbackService>().As<IFeedbackService>().SingleInstance();
+    }
+}
