@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Waf.Foundation;
 using Velteto.NTsil.Core;
-using Velteto.NTsil.OMBlue;
+using Velteto.WelvaVio.OMBlue;
 
 namespace Velteto.CmcSwift.Droid.Services
 {
