@@ -12,7 +12,7 @@ internal sealed class LogSettings : Velteto.CmcSwift.Presentation.Services.ILogS
     public IReadOnlyList<(Logger Logger, LogLevel Level)> Levels { get; } =
     [
         (Domain.Log.Default, LogLevel.Info),
-        (Applications.Log.Default, LogLevel.Info),
+        (CmcSwift.Log.Default, LogLevel.Info),
         (Presentation.Log.Default, LogLevel.Info),
         (Presentation.Log.PerfSource, LogLevel.Warn),
 

@@ -47,7 +47,7 @@ public class TestSetConfig : Composite, ITestSetCapabilityProvider
         binaryInputConfigs = new ContainedList<BinaryInputConfig>(this);
         binaryOutputConfigs = new ContainedList<BinaryOutputConfig>(this);
 
-        testSet = NewContained(new TestSet(isDeserializing, TestSetType.Cmc356, null, null, null, AnalogInputsOption.AnalogInputs));
+        testSet = NewContained(new TestSet(isDeserializing, TestSetType.Cmc256Plus, null, null, null, AnalogInputsOption.AnalogInputs));
 
         // Both times range from 0 to 25.6 ms; debounce defaults to 3 ms and deglitch to 0.
         debounceTime = new(0.003) { MinValue = 0, MaxValue = 25.6e-3 };

@@ -123,7 +123,7 @@ public partial class TestSetImageControl
     {
         HideAllOutputImages();
 
-        if (outputConfig.SignalType == SignalType.Voltage)
+        if (outputConfig.SignalType == SignalType.V)
             ShowVoltageOutputs(outputConfig);
         else
             ShowCurrentOutputs(outputConfig);
@@ -165,34 +165,34 @@ public partial class TestSetImageControl
         {
             ZoomType.AnalogOutputs => TestSetConfig.TestSet.TestSetType switch
             {
-                TestSetType.CMC430 => "zoomSettingsCMC430",
-                TestSetType.CMC353 => "zoomSettingsCMC353",
-                TestSetType.CMC356 or TestSetType.CMC256plus => "zoomSettingsCMC356",
-                TestSetType.CMC500 => "zoomSettingsCMC500",
+                TestSetType.Cmc430 => "zoomSettingsCMC430",
+                TestSetType.Cmc353 => "zoomSettingsCMC353",
+                TestSetType.Cmc356 or TestSetType.Cmc256Plus => "zoomSettingsCMC356",
+                TestSetType.Cmc500 => "zoomSettingsCMC500",
                 _ => null
             },
             ZoomType.BinaryInputs => TestSetConfig.TestSet.TestSetType switch
             {
-                TestSetType.CMC430 => "zoomSettingsCMC430BinIn",
-                TestSetType.CMC353 => "zoomSettingsCMC353BinIn",
-                TestSetType.CMC356 or TestSetType.CMC256plus => "zoomSettingsCMC356BinIn",
-                TestSetType.CMC500 => "zoomSettingsCMC500BinIn",
+                TestSetType.Cmc430 => "zoomSettingsCMC430BinIn",
+                TestSetType.Cmc353 => "zoomSettingsCMC353BinIn",
+                TestSetType.Cmc356 or TestSetType.Cmc256Plus => "zoomSettingsCMC356BinIn",
+                TestSetType.Cmc500 => "zoomSettingsCMC500BinIn",
                 _ => null
             },
             ZoomType.BinaryOutputs => TestSetConfig.TestSet.TestSetType switch
             {
-                TestSetType.CMC430 => "zoomSettingsCMC430BinOut",
-                TestSetType.CMC353 => "zoomSettingsCMC353BinOut",
-                TestSetType.CMC356 or TestSetType.CMC256plus => "zoomSettingsCMC356BinOut",
-                TestSetType.CMC500 => "zoomSettingsCMC500BinOut",
+                TestSetType.Cmc430 => "zoomSettingsCMC430BinOut",
+                TestSetType.Cmc353 => "zoomSettingsCMC353BinOut",
+                TestSetType.Cmc356 or TestSetType.Cmc256Plus => "zoomSettingsCMC356BinOut",
+                TestSetType.Cmc500 => "zoomSettingsCMC500BinOut",
                 _ => null
             },
             ZoomType.AuxDC => TestSetConfig.TestSet.TestSetType switch
             {
-                TestSetType.CMC430 => "zoomSettingsCMC430AuxDC",
-                TestSetType.CMC353 => "zoomSettingsCMC353AuxDC",
-                TestSetType.CMC356 or TestSetType.CMC256plus => "zoomSettingsCMC356AuxDC",
-                TestSetType.CMC500 => "zoomSettingsCMC500AuxDC",
+                TestSetType.Cmc430 => "zoomSettingsCMC430AuxDC",
+                TestSetType.Cmc353 => "zoomSettingsCMC353AuxDC",
+                TestSetType.Cmc356 or TestSetType.Cmc256Plus => "zoomSettingsCMC356AuxDC",
+                TestSetType.Cmc500 => "zoomSettingsCMC500AuxDC",
                 _ => null
             },
             _ => null
@@ -291,7 +291,7 @@ public partial class TestSetImageControl
 
         // CMC850 configurations highlight no connector at all, so every overlay stays hidden after
         // the reset above.
-        if (TestSetConfig.TestSet.TestSetType == TestSetType.CMC850)
+        if (TestSetConfig.TestSet.TestSetType == TestSetType.Cmc850)
             return;
 
         foreach (var vOutputConfig in TestSetConfig.VOutputConfigs)
@@ -592,11 +592,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_Background.svg",
-            TestSetType.CMC353 => "CMC353_Background.svg",
-            TestSetType.CMC356 => "CMC356_Background.svg",
-            TestSetType.CMC430 => "CMC430_Background.svg",
-            TestSetType.CMC500 => GetCmc500Background(),
+            TestSetType.Cmc256Plus => "CMC256plus_Background.svg",
+            TestSetType.Cmc353 => "CMC353_Background.svg",
+            TestSetType.Cmc356 => "CMC356_Background.svg",
+            TestSetType.Cmc430 => "CMC430_Background.svg",
+            TestSetType.Cmc500 => GetCmc500Background(),
             _ => "Placeholder.svg"
         };
     }
@@ -628,11 +628,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_Voltage_Header.svg",
-            TestSetType.CMC353 => "CMC353_Voltage_Header.svg",
-            TestSetType.CMC356 => "CMC356_Voltage_Header.svg",
-            TestSetType.CMC430 => "CMC430_Voltage_Header.svg",
-            TestSetType.CMC500 => "CMC500_A_Header.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_Voltage_Header.svg",
+            TestSetType.Cmc353 => "CMC353_Voltage_Header.svg",
+            TestSetType.Cmc356 => "CMC356_Voltage_Header.svg",
+            TestSetType.Cmc430 => "CMC430_Voltage_Header.svg",
+            TestSetType.Cmc500 => "CMC500_A_Header.svg",
             _ => ""
         };
     }
@@ -641,8 +641,8 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC430 => "CMC430_Voltage_Header.svg",
-            TestSetType.CMC500 => "CMC500_B_Header.svg",
+            TestSetType.Cmc430 => "CMC430_Voltage_Header.svg",
+            TestSetType.Cmc500 => "CMC500_B_Header.svg",
             _ => ""
         };
     }
@@ -651,7 +651,7 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_C_Header.svg",
+            TestSetType.Cmc500 => "CMC500_C_Header.svg",
             _ => ""
         };
     }
@@ -660,11 +660,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_CurrentOutputA_Header.svg",
-            TestSetType.CMC353 => "CMC353_Current_Header.svg",
-            TestSetType.CMC356 => "CMC356_CurrentOutputA_Header.svg",
-            TestSetType.CMC430 => "CMC430_Current_Header.svg",
-            TestSetType.CMC500 => "CMC500_A_Header.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_CurrentOutputA_Header.svg",
+            TestSetType.Cmc353 => "CMC353_Current_Header.svg",
+            TestSetType.Cmc356 => "CMC356_CurrentOutputA_Header.svg",
+            TestSetType.Cmc430 => "CMC430_Current_Header.svg",
+            TestSetType.Cmc500 => "CMC500_A_Header.svg",
             _ => ""
         };
     }
@@ -677,7 +677,7 @@ public partial class TestSetImageControl
         // CMC256+, CMC353, CMC356 do not have an "A" Header
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_A_Header.svg",
+            TestSetType.Cmc500 => "CMC500_A_Header.svg",
             _ => ""
         };
     }
@@ -689,11 +689,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_CurrentOutputB_Header.svg",
-            TestSetType.CMC353 => "",
-            TestSetType.CMC356 => "CMC356_CurrentOutputB_Header.svg",
-            TestSetType.CMC430 => "",
-            TestSetType.CMC500 => "CMC500_B_Header.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_CurrentOutputB_Header.svg",
+            TestSetType.Cmc353 => "",
+            TestSetType.Cmc356 => "CMC356_CurrentOutputB_Header.svg",
+            TestSetType.Cmc430 => "",
+            TestSetType.Cmc500 => "CMC500_B_Header.svg",
             _ => ""
         };
     }
@@ -702,7 +702,7 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_C_Header.svg",
+            TestSetType.Cmc500 => "CMC500_C_Header.svg",
             _ => ""
         };
     }
@@ -713,11 +713,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_Voltage1-3_Background.svg",
-            TestSetType.CMC353 => "CMC353_Voltage1-3_Background.svg",
-            TestSetType.CMC356 => "CMC356_Voltage1-3_Background.svg",
-            TestSetType.CMC430 => "CMC430_Voltage1-3_Background.svg",
-            TestSetType.CMC500 => "CMC500_A_1-3_Voltage_Background.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_Voltage1-3_Background.svg",
+            TestSetType.Cmc353 => "CMC353_Voltage1-3_Background.svg",
+            TestSetType.Cmc356 => "CMC356_Voltage1-3_Background.svg",
+            TestSetType.Cmc430 => "CMC430_Voltage1-3_Background.svg",
+            TestSetType.Cmc500 => "CMC500_A_1-3_Voltage_Background.svg",
             _ => ""
         };
     }
@@ -727,8 +727,8 @@ public partial class TestSetImageControl
         // CMC256+, CMC353, CMC356 do not have 2nd Bg
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC430 => "CMC430_Voltage4-6_Background.svg",
-            TestSetType.CMC500 => "CMC500_B_Voltage_Background.svg",
+            TestSetType.Cmc430 => "CMC430_Voltage4-6_Background.svg",
+            TestSetType.Cmc500 => "CMC500_B_Voltage_Background.svg",
             _ => ""
         };
     }
@@ -738,7 +738,7 @@ public partial class TestSetImageControl
         // CMC256+, CMC353, CMC356 do not have 3rd Bg
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_C_Voltage_Background.svg",
+            TestSetType.Cmc500 => "CMC500_C_Voltage_Background.svg",
             _ => ""
         };
     }
@@ -747,11 +747,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_CurrentOutputA_Background.svg",
-            TestSetType.CMC353 => "CMC353_Current1-3_Background.svg",
-            TestSetType.CMC356 => "CMC356_CurrentOutputA_Background.svg",
-            TestSetType.CMC430 => "CMC430_Current_Background.svg",
-            TestSetType.CMC500 => "CMC500_A_1-3_Current_Background.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_CurrentOutputA_Background.svg",
+            TestSetType.Cmc353 => "CMC353_Current1-3_Background.svg",
+            TestSetType.Cmc356 => "CMC356_CurrentOutputA_Background.svg",
+            TestSetType.Cmc430 => "CMC430_Current_Background.svg",
+            TestSetType.Cmc500 => "CMC500_A_1-3_Current_Background.svg",
             _ => ""
         };
     }
@@ -763,10 +763,10 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_Voltage4_Background.svg",
-            TestSetType.CMC353 => "CMC353_Voltage4_Background.svg",
-            TestSetType.CMC356 => "CMC356_Voltage4_Background.svg",
-            TestSetType.CMC500 => "CMC500_A_4_Voltage_Background.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_Voltage4_Background.svg",
+            TestSetType.Cmc353 => "CMC353_Voltage4_Background.svg",
+            TestSetType.Cmc356 => "CMC356_Voltage4_Background.svg",
+            TestSetType.Cmc500 => "CMC500_A_4_Voltage_Background.svg",
             _ => ""
         };
     }
@@ -776,7 +776,7 @@ public partial class TestSetImageControl
         // CMC256+, CMC353, CMC356 do not have a N Bg
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_A_4_Current_Background.svg",
+            TestSetType.Cmc500 => "CMC500_A_4_Current_Background.svg",
             _ => ""
         };
     }
@@ -786,11 +786,11 @@ public partial class TestSetImageControl
         // CMC353, CMC430 do not have 2nd Bg
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_CurrentOutputB_Background.svg",
-            TestSetType.CMC353 => "",
-            TestSetType.CMC356 => "CMC356_CurrentOutputB_Background.svg",
-            TestSetType.CMC430 => "",
-            TestSetType.CMC500 => "CMC500_B_Current_Background.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_CurrentOutputB_Background.svg",
+            TestSetType.Cmc353 => "",
+            TestSetType.Cmc356 => "CMC356_CurrentOutputB_Background.svg",
+            TestSetType.Cmc430 => "",
+            TestSetType.Cmc500 => "CMC500_B_Current_Background.svg",
             _ => ""
         };
     }
@@ -800,7 +800,7 @@ public partial class TestSetImageControl
         // CMC256+, CMC353, CMC356, CMC430 do not have 3rd Bg
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_C_Current_Background.svg",
+            TestSetType.Cmc500 => "CMC500_C_Current_Background.svg",
             _ => ""
         };
     }
@@ -811,11 +811,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_Voltage1-3.svg",
-            TestSetType.CMC353 => "CMC353_Voltage1-3.svg",
-            TestSetType.CMC356 => "CMC356_Voltage1-3.svg",
-            TestSetType.CMC430 => "CMC430_Voltage1-3.svg",
-            TestSetType.CMC500 => "CMC500_A_1-3.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_Voltage1-3.svg",
+            TestSetType.Cmc353 => "CMC353_Voltage1-3.svg",
+            TestSetType.Cmc356 => "CMC356_Voltage1-3.svg",
+            TestSetType.Cmc430 => "CMC430_Voltage1-3.svg",
+            TestSetType.Cmc500 => "CMC500_A_1-3.svg",
             _ => ""
         };
     }
@@ -824,8 +824,8 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC430 => "CMC430_Voltage4-6.svg",
-            TestSetType.CMC500 => "CMC500_B_1-3.svg",
+            TestSetType.Cmc430 => "CMC430_Voltage4-6.svg",
+            TestSetType.Cmc500 => "CMC500_B_1-3.svg",
             _ => ""
         };
     }
@@ -834,7 +834,7 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_C_1-3.svg",
+            TestSetType.Cmc500 => "CMC500_C_1-3.svg",
             _ => ""
         };
     }
@@ -843,11 +843,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_CurrentOutputA.svg",
-            TestSetType.CMC353 => "CMC353_Current1-3.svg",
-            TestSetType.CMC356 => "CMC356_CurrentOutputA.svg",
-            TestSetType.CMC430 => "CMC430_Current1-3.svg",
-            TestSetType.CMC500 => "CMC500_A_1-3.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_CurrentOutputA.svg",
+            TestSetType.Cmc353 => "CMC353_Current1-3.svg",
+            TestSetType.Cmc356 => "CMC356_CurrentOutputA.svg",
+            TestSetType.Cmc430 => "CMC430_Current1-3.svg",
+            TestSetType.Cmc500 => "CMC500_A_1-3.svg",
             _ => ""
         };
     }
@@ -856,10 +856,10 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_Voltage4.svg",
-            TestSetType.CMC353 => "CMC353_Voltage4.svg",
-            TestSetType.CMC356 => "CMC356_Voltage4.svg",
-            TestSetType.CMC500 => "CMC500_A_4.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_Voltage4.svg",
+            TestSetType.Cmc353 => "CMC353_Voltage4.svg",
+            TestSetType.Cmc356 => "CMC356_Voltage4.svg",
+            TestSetType.Cmc500 => "CMC500_A_4.svg",
             _ => ""
         };
     }
@@ -869,7 +869,7 @@ public partial class TestSetImageControl
         // CMC256+, CMC353, CMC356 do not have a N output
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_A_4.svg",
+            TestSetType.Cmc500 => "CMC500_A_4.svg",
             _ => ""
         };
     }
@@ -878,11 +878,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_CurrentOutputB.svg",
-            TestSetType.CMC353 => "",
-            TestSetType.CMC356 => "CMC356_CurrentOutputB.svg",
-            TestSetType.CMC430 => "",
-            TestSetType.CMC500 => "CMC500_B_1-3.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_CurrentOutputB.svg",
+            TestSetType.Cmc353 => "",
+            TestSetType.Cmc356 => "CMC356_CurrentOutputB.svg",
+            TestSetType.Cmc430 => "",
+            TestSetType.Cmc500 => "CMC500_B_1-3.svg",
             _ => ""
         };
     }
@@ -891,7 +891,7 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC500 => "CMC500_C_1-3.svg",
+            TestSetType.Cmc500 => "CMC500_C_1-3.svg",
             _ => ""
         };
     }
@@ -900,11 +900,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryOutputs_Header.svg",
-            TestSetType.CMC353 => "CMC353_BinaryOutputs_Header.svg",
-            TestSetType.CMC356 => "CMC356_BinaryOutputs_Header.svg",
-            TestSetType.CMC430 => "CMC430_BinaryOutputs_Header.svg",
-            TestSetType.CMC500 => "CMC500_BinaryOutputs_Header.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryOutputs_Header.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryOutputs_Header.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryOutputs_Header.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryOutputs_Header.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryOutputs_Header.svg",
             _ => ""
         };
     }
@@ -913,11 +913,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryOutputs_Output1.svg",
-            TestSetType.CMC353 => "CMC353_BinaryOutputs_Output1.svg",
-            TestSetType.CMC356 => "CMC356_BinaryOutputs_Output1.svg",
-            TestSetType.CMC430 => "CMC430_BinaryOutputs_Output1.svg",
-            TestSetType.CMC500 => "CMC500_BinaryOutputs_Output1.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryOutputs_Output1.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryOutputs_Output1.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryOutputs_Output1.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryOutputs_Output1.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryOutputs_Output1.svg",
             _ => ""
         };
     }
@@ -926,11 +926,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryOutputs_Output2.svg",
-            TestSetType.CMC353 => "CMC353_BinaryOutputs_Output2.svg",
-            TestSetType.CMC356 => "CMC356_BinaryOutputs_Output2.svg",
-            TestSetType.CMC430 => "CMC430_BinaryOutputs_Output2.svg",
-            TestSetType.CMC500 => "CMC500_BinaryOutputs_Output2.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryOutputs_Output2.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryOutputs_Output2.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryOutputs_Output2.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryOutputs_Output2.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryOutputs_Output2.svg",
             _ => ""
         };
     }
@@ -939,11 +939,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryOutputs_Output3.svg",
-            TestSetType.CMC353 => "CMC353_BinaryOutputs_Output3.svg",
-            TestSetType.CMC356 => "CMC356_BinaryOutputs_Output3.svg",
-            TestSetType.CMC430 => "CMC430_BinaryOutputs_Output3.svg",
-            TestSetType.CMC500 => "CMC500_BinaryOutputs_Output3.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryOutputs_Output3.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryOutputs_Output3.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryOutputs_Output3.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryOutputs_Output3.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryOutputs_Output3.svg",
             _ => ""
         };
     }
@@ -952,11 +952,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryOutputs_Output4.svg",
-            TestSetType.CMC353 => "CMC353_BinaryOutputs_Output4.svg",
-            TestSetType.CMC356 => "CMC356_BinaryOutputs_Output4.svg",
-            TestSetType.CMC430 => "CMC430_BinaryOutputs_Output4.svg",
-            TestSetType.CMC500 => "CMC500_BinaryOutputs_Output4.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryOutputs_Output4.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryOutputs_Output4.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryOutputs_Output4.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryOutputs_Output4.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryOutputs_Output4.svg",
             _ => ""
         };
     }
@@ -965,11 +965,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Header.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Header.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Header.svg",
-            TestSetType.CMC430 => "CMC430_BinaryInputs_Header.svg",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Header.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Header.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Header.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Header.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryInputs_Header.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Header.svg",
             _ => ""
         };
     }
@@ -978,11 +978,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input1.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input1.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input1.svg",
-            TestSetType.CMC430 => "CMC430_BinaryInputs_Input1.svg",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input1.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input1.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input1.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input1.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryInputs_Input1.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input1.svg",
             _ => ""
         };
     }
@@ -991,11 +991,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input2.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input2.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input2.svg",
-            TestSetType.CMC430 => "CMC430_BinaryInputs_Input2.svg",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input2.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input2.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input2.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input2.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryInputs_Input2.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input2.svg",
             _ => ""
         };
     }
@@ -1004,11 +1004,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input3.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input3.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input3.svg",
-            TestSetType.CMC430 => "CMC430_BinaryInputs_Input3.svg",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input3.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input3.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input3.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input3.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryInputs_Input3.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input3.svg",
             _ => ""
         };
     }
@@ -1017,11 +1017,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input4.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input4.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input4.svg",
-            TestSetType.CMC430 => "CMC430_BinaryInputs_Input4.svg",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input4.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input4.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input4.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input4.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryInputs_Input4.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input4.svg",
             _ => ""
         };
     }
@@ -1030,11 +1030,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input5.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input5.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input5.svg",
-            TestSetType.CMC430 => "CMC430_BinaryInputs_Input5.svg",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input5.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input5.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input5.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input5.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryInputs_Input5.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input5.svg",
             _ => ""
         };
     }
@@ -1043,11 +1043,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input6.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input6.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input6.svg",
-            TestSetType.CMC430 => "CMC430_BinaryInputs_Input6.svg",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input6.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input6.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input6.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input6.svg",
+            TestSetType.Cmc430 => "CMC430_BinaryInputs_Input6.svg",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input6.svg",
             _ => ""
         };
     }
@@ -1059,11 +1059,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input7.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input7.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input7.svg",
-            TestSetType.CMC430 => "",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input7.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input7.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input7.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input7.svg",
+            TestSetType.Cmc430 => "",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input7.svg",
             _ => ""
         };
     }
@@ -1072,11 +1072,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input8.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input8.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input8.svg",
-            TestSetType.CMC430 => "",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input8.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input8.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input8.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input8.svg",
+            TestSetType.Cmc430 => "",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input8.svg",
             _ => ""
         };
     }
@@ -1085,11 +1085,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input9.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input9.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input9.svg",
-            TestSetType.CMC430 => "",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input9.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input9.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input9.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input9.svg",
+            TestSetType.Cmc430 => "",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input9.svg",
             _ => ""
         };
     }
@@ -1098,11 +1098,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_BinaryInputs_Input10.svg",
-            TestSetType.CMC353 => "CMC353_BinaryInputs_Input10.svg",
-            TestSetType.CMC356 => "CMC356_BinaryInputs_Input10.svg",
-            TestSetType.CMC430 => "",
-            TestSetType.CMC500 => "CMC500_BinaryInputs_Input10.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_BinaryInputs_Input10.svg",
+            TestSetType.Cmc353 => "CMC353_BinaryInputs_Input10.svg",
+            TestSetType.Cmc356 => "CMC356_BinaryInputs_Input10.svg",
+            TestSetType.Cmc430 => "",
+            TestSetType.Cmc500 => "CMC500_BinaryInputs_Input10.svg",
             _ => ""
         };
     }
@@ -1111,11 +1111,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_AuxDC_Selected.svg",
-            TestSetType.CMC353 => "CMC353_AuxDC_Selected.svg",
-            TestSetType.CMC356 => "CMC356_AuxDC_Selected.svg",
-            TestSetType.CMC430 => "CMC430_AuxDC_Selected.svg",
-            TestSetType.CMC500 => "CMC500_AuxDC_Selected.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_AuxDC_Selected.svg",
+            TestSetType.Cmc353 => "CMC353_AuxDC_Selected.svg",
+            TestSetType.Cmc356 => "CMC356_AuxDC_Selected.svg",
+            TestSetType.Cmc430 => "CMC430_AuxDC_Selected.svg",
+            TestSetType.Cmc500 => "CMC500_AuxDC_Selected.svg",
             _ => ""
         };
     }
@@ -1124,11 +1124,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_AuxDC_Activated.svg",
-            TestSetType.CMC353 => "CMC353_AuxDC_Activated.svg",
-            TestSetType.CMC356 => "CMC356_AuxDC_Activated.svg",
-            TestSetType.CMC430 => "CMC430_AuxDC_Activated.svg",
-            TestSetType.CMC500 => "CMC500_AuxDC_Activated.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_AuxDC_Activated.svg",
+            TestSetType.Cmc353 => "CMC353_AuxDC_Activated.svg",
+            TestSetType.Cmc356 => "CMC356_AuxDC_Activated.svg",
+            TestSetType.Cmc430 => "CMC430_AuxDC_Activated.svg",
+            TestSetType.Cmc500 => "CMC500_AuxDC_Activated.svg",
             _ => ""
         };
     }
@@ -1141,11 +1141,11 @@ public partial class TestSetImageControl
     {
         return TestSetConfig!.TestSet.TestSetType switch
         {
-            TestSetType.CMC256plus => "CMC256plus_AuxDC_Activated.svg",
-            TestSetType.CMC353 => "CMC353_AuxDC_Activated.svg",
-            TestSetType.CMC356 => "CMC356_AuxDC_Activated.svg",
-            TestSetType.CMC430 => "CMC430_AuxDC_Activated.svg",
-            TestSetType.CMC500 => "CMC500_AuxDC_Activated_Safe.svg",
+            TestSetType.Cmc256Plus => "CMC256plus_AuxDC_Activated.svg",
+            TestSetType.Cmc353 => "CMC353_AuxDC_Activated.svg",
+            TestSetType.Cmc356 => "CMC356_AuxDC_Activated.svg",
+            TestSetType.Cmc430 => "CMC430_AuxDC_Activated.svg",
+            TestSetType.Cmc500 => "CMC500_AuxDC_Activated_Safe.svg",
             _ => ""
         };
     }

@@ -93,13 +93,13 @@ public partial class WiringImageControl : ContentView
     /// </summary>
     private static string? TryGetWiringImageFileName((int Index, TestSetType TestSetType, SignalType SignalType, int ChannelIndex) context) => context switch
     {
-        (0, TestSetType.CMC_430_4, _, _) => "Wiring_430_0.svg",
-        (0, TestSetType.PhaseLab, SignalType.Voltage, _) => "Wiring_353_0_Voltage.svg",
-        (0, TestSetType.PhaseLab, SignalType.Current, _) => "Wiring_353_0_Current.svg",
-        (0, _, SignalType.Voltage, _) => "Wiring_00_Voltage.svg",
+        (0, TestSetType.Cmc430, _, _) => "Wiring_430_0.svg",
+        (0, TestSetType.Cmc353, SignalType.V, _) => "Wiring_353_0_Voltage.svg",
+        (0, TestSetType.Cmc353, SignalType.I, _) => "Wiring_353_0_Current.svg",
+        (0, _, SignalType.V, _) => "Wiring_00_Voltage.svg",
         (1, _, _, _) => "Wiring_430_1.svg",
 
-        (4, TestSetType.PhaseLab, _, _) => "Wiring_04_353.svg",
+        (4, TestSetType.Cmc353, _, _) => "Wiring_04_353.svg",
         (4, _, _, _) => "Wiring_04.svg",
 
         (5, _, _, _) => "Wiring_05.svg",
@@ -108,18 +108,18 @@ public partial class WiringImageControl : ContentView
         (11, _, _, _) => "Wiring_11.svg",
         (12, _, _, _) => "Wiring_430_12.svg",
 
-        (13, TestSetType.PhaseLab, _, _) => "Wiring_13_353.svg",
-        (13, TestSetType.CMC_430_4, _, _) => "Wiring_430_13.svg",
+        (13, TestSetType.Cmc353, _, _) => "Wiring_13_353.svg",
+        (13, TestSetType.Cmc430, _, _) => "Wiring_430_13.svg",
         (13, _, _, _) => "Wiring_13.svg",
-        (14, TestSetType.PhaseLab, _, _) => "Wiring_14_353.svg",
+        (14, TestSetType.Cmc353, _, _) => "Wiring_14_353.svg",
         (14, _, _, _) => "Wiring_14.svg",
-        (17, TestSetType.PhaseLab, _, 0) => "Wiring_17_1_353.svg",
-        (17, TestSetType.PhaseLab, _, 1) => "Wiring_17_2_353.svg",
+        (17, TestSetType.Cmc353, _, 0) => "Wiring_17_1_353.svg",
+        (17, TestSetType.Cmc353, _, 1) => "Wiring_17_2_353.svg",
         (17, _, _, 0) => "Wiring_17_1.svg",
         (17, _, _, 1) => "Wiring_17_2.svg",
-        (18, TestSetType.CMC_430_4, _, _) => "Wiring_430_18.svg",
+        (18, TestSetType.Cmc430, _, _) => "Wiring_430_18.svg",
         (18, _, _, _) => "Wiring_18.svg",
-        (19, TestSetType.CMC_430_4, _, _) => "Wiring_430_19.svg",
+        (19, TestSetType.Cmc430, _, _) => "Wiring_430_19.svg",
         (19, _, _, _) => "Wiring_19.svg",
         (20, _, _, _) => "Wiring_20.svg",
         (21, _, _, _) => "Wiring_21.svg",
@@ -137,7 +137,7 @@ public partial class WiringImageControl : ContentView
         (52, _, _, _) => "Wiring_52.svg",
         (54, _, _, _) => "Wiring_430_54.svg",
         (55, _, _, _) => "Wiring_430_55.svg",
-        (56, TestSetType.CMC_430_4, _, _) => "Wiring_430_56.svg",
+        (56, TestSetType.Cmc430, _, _) => "Wiring_430_56.svg",
         (56, _, _, _) => "Wiring_56.svg",
 
         (1002, _, _, _) => "Wiring_500_1002.svg",
@@ -229,7 +229,7 @@ public partial class WiringImageControl : ContentView
         switch (selectedConfig.WiringImageIndex)
         {
             case 0:
-                if (testSetType == TestSetType.CMC_430_4)
+                if (testSetType == TestSetType.Cmc430)
                 {
                     // On CMC_430_4 the phases start one slot higher than on other sets, matching
                     // the separate diagram file used for that set.
@@ -262,11 +262,11 @@ public partial class WiringImageControl : ContentView
                 SetNames("", PhaseConfig.PhaseNameL, PhaseConfig.PhaseNameN);
                 break;
             case 13:
-                if (testSetType == TestSetType.CMC_430_4)
+                if (testSetType == TestSetType.Cmc430)
                 {
                     SetNames("", PhaseConfig.PhaseName1, PhaseConfig.PhaseName2, PhaseConfig.PhaseName3, PhaseConfig.PhaseNameN, "", PhaseConfig.PhaseNameVN);
                 }
-                else if (testSetType == TestSetType.PhaseLab)
+                else if (testSetType == TestSetType.Cmc353)
                 {
                     SetNames("", PhaseConfig.PhaseName1, PhaseConfig.PhaseName2, PhaseConfig.PhaseName3, PhaseConfig.PhaseNameVN, PhaseConfig.PhaseNameN);
                 }
@@ -276,7 +276,7 @@ public partial class WiringImageControl : ContentView
                 }
                 break;
             case 14:
-                if (testSetType == TestSetType.PhaseLab)
+                if (testSetType == TestSetType.Cmc353)
                 {
                     // On PhaseLab the terminals appear in the opposite order, N above L.
                     SetNames("", "", "", PhaseConfig.PhaseNameN, PhaseConfig.PhaseNameL);
@@ -290,7 +290,7 @@ public partial class WiringImageControl : ContentView
                 SetNames("", "", "", PhaseConfig.PhaseNameL, PhaseConfig.PhaseNameN);
                 break;
             case 18:
-                if (testSetType == TestSetType.CMC_430_4)
+                if (testSetType == TestSetType.Cmc430)
                 {
                     SetNames("", PhaseConfig.PhaseName1, PhaseConfig.PhaseName2, PhaseConfig.PhaseName3, PhaseConfig.PhaseNameN);
                 }
@@ -300,7 +300,7 @@ public partial class WiringImageControl : ContentView
                 }
                 break;
             case 19:
-                if (testSetType == TestSetType.CMC_430_4)
+                if (testSetType == TestSetType.Cmc430)
                 {
                     SetNames("", PhaseConfig.PhaseName1, PhaseConfig.PhaseName2, PhaseConfig.PhaseName3, PhaseConfig.PhaseNameN);
                 }
@@ -354,12 +354,12 @@ public partial class WiringImageControl : ContentView
                 SetNames("", PhaseConfig.PhaseNameL, "", PhaseConfig.PhaseNameN);
                 break;
             case 56:
-                if (testSetType == TestSetType.CMC_430_4)
+                if (testSetType == TestSetType.Cmc430)
                 {
                     // The neutrals N1 to N3 go into the right column, level with L1 to L3.
                     SetNames("", PhaseConfig.PhaseName1, PhaseConfig.PhaseName2, PhaseConfig.PhaseName3, "", "", PhaseConfig.PhaseNameN1, PhaseConfig.PhaseNameN2, PhaseConfig.PhaseNameN3);
                 }
-                if (testSetType == TestSetType.PhaseLab)
+                if (testSetType == TestSetType.Cmc353)
                 {
                     SetNames("", "", "", PhaseConfig.PhaseNameL, PhaseConfig.PhaseNameN);
                 }

@@ -23,9 +23,9 @@ public class DisplayRatioMultiConverter : IMultiValueConverter
         string primaryValue = (string)values[1];
         string secondaryValue = (string)values[2];
         string UnitString = (string)values[3];
-        if(mode == AnalogOutputRatioSettingMode.Impedance)
+        if(mode == AnalogOutputRatioSettingMode.RatioAtSecNominal)
         {
-            // Impedance mode shows the unit and the secondary value, e.g. prefix "Z " with unit
+            // Ratio-at-secondary-nominal mode shows the unit and the secondary value, e.g. prefix "Z " with unit
             // "Ω" and secondary "10 A" gives "Z Ω@ 10 A"; a null parameter adds no prefix.
             return (parameter as string) + UnitString + "@ " + secondaryValue;
         }

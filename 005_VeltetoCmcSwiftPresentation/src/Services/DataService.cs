@@ -4,7 +4,7 @@ using Velteto.CmcSwift.Domain.Roots;
 namespace Velteto.CmcSwift.Presentation.Services;
 
 /// <summary>
-/// Stores the domain root as JSON in the app's data folder; the serializer writes the app's
+/// Stores the domain root (the one object the app keeps) as JSON in the app's data folder; the serializer writes the app's
 /// version into the file and refuses files older than the last compatible version.
 /// </summary>
 internal sealed class DataService : IDataService
@@ -21,16 +21,18 @@ internal sealed class DataService : IDataService
     /// <summary>
     /// A missing file throws FileNotFoundException: the caller then starts fresh.
     /// </summary>
-    public async Task<T?> Load<T>() where T : class
+    public Task<T?> Load<T>() where T : class
     {
-        var json = await File.ReadAllTextAsync(FileName);
-        return CreateSerializer().Deserialize<T>(json);
+        Directory.CreateDirectory(AppInfoService.DataDirectory);
+        using var stream = File.OpenRead(FileName);
+        return Task.FromResult((T?)(object)CreateSerializer().Deserialize<DomainRoot>(stream));
     }
 
     public void Save<T>(T data) where T : class
     {
         Directory.CreateDirectory(AppInfoService.DataDirectory);
-        File.WriteAllText(FileName, CreateSerializer().Serialize(data));
+        using var stream = File.Create(FileName);
+        CreateSerializer().Serialize(stream, (DomainRoot)(object)data);
     }
 
     private Velteto.DomainComposition.Json.DomainSerializer CreateSerializer()

@@ -12,7 +12,7 @@ public sealed class SettingsService : ISettingsService, IDisposable
 {
     private readonly Dictionary<Type, object> settings = [];
 
-    public T Get<T>() where T : class, new()
+    public T Get<T>() where T : UserSettingsBase, new()
     {
         if (!settings.TryGetValue(typeof(T), out var value))
         {
@@ -38,7 +38,7 @@ public sealed class SettingsService : ISettingsService, IDisposable
     /// <summary>
     /// A missing or unreadable file gives the defaults.
     /// </summary>
-    private static T Load<T>() where T : class, new()
+    private static T Load<T>() where T : UserSettingsBase, new()
     {
         try
         {

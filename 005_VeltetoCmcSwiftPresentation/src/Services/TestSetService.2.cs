@@ -7,8 +7,6 @@ using System.Numerics;
 using System.Threading;
 using System.Waf.Foundation;
 using Velteto.CmcSwift.Applications.Services;
-using Velteto.CmcSwift.Domain.Analyzers;
-using Velteto.CmcSwift.Domain.CapabilityChecks;
 using Velteto.CmcSwift.Domain.Core;
 using Velteto.CmcSwift.Domain.PolarityChecks;
 using Velteto.CmcSwift.Domain.Roots;
@@ -16,11 +14,11 @@ using Velteto.CmcSwift.Domain.TestSequence;
 using Velteto.CmcSwift.Domain.TestSetConfigs;
 using Velteto.CmcSwift.Domain.TestSignals;
 using Velteto.TestSetControl.BusinessInfrastructure;
-using Device = Velteto.CmcSwift.Domain.TestSetConfigs.Device;
 using TestSet = Velteto.CmcSwift.Domain.TestSetConfigs.TestSet;
 using TestSetType = Velteto.CmcSwift.Domain.Core.TestSetType;
 using DomainContactType = Velteto.CmcSwift.Domain.TestSetConfigs.BinaryContactType;
 using TscContactType = Velteto.TestSetControl.BusinessInfrastructure.BinaryContactType;
+using TestSetException = Velteto.CmcSwift.Applications.Services.TestSetException;
 
 namespace Velteto.CmcSwift.Presentation.Services
 {
@@ -29,7 +27,7 @@ namespace Velteto.CmcSwift.Presentation.Services
         private IAnalogOutputTuple GetTestSetTuple(AnalogOutputConfig config)
         {
             // Every signal type other than voltage is routed to the current tuple.
-            return config.SignalType != SignalType.Voltage
+            return config.SignalType != SignalType.V
                 ? execTestSet!.AnalogOutputs.GetCurrentTuple(config.WiringImageIndex)
                 : execTestSet!.AnalogOutputs.GetVoltageTuple(config.WiringImageIndex);
         }
@@ -41,11 +39,8 @@ namespace Velteto.CmcSwift.Presentation.Services
                 if (availableTestSets.Any(IsDemoTestSet) == false)
                 {
                     // Add demo placeholder with similar configuration as CMC 65
-                    TestSet testSet = new(false, TestSetType.CMC256, serialNumber: "999999001",
-                        name: "Demo CMC")
-                    {
-                        IsAvailable = true
-                    };
+                    TestSet testSet = TestSetFactory.CreateCmc256Plus(serialNumber: "999999001", name: "Demo CMC");
+                    testSet.IsAvailable = true;
                     availableTestSets.Add(testSet);
                 }
             }
@@ -72,32 +67,32 @@ namespace Velteto.CmcSwift.Presentation.Services
             {
                 // Placeholders are added only when none of this type exist, so toggling the mode
                 // repeatedly adds no duplicates.
-                if (availableTestSets.Any(x => x.TestSetType == TestSetType.CMC500 && x.IsPlaceholder) == false)
+                if (availableTestSets.Any(x => x.TestSetType == TestSetType.Cmc500 && x.IsPlaceholder) == false)
                 {
                     // Add CMC 500 placeholders with all signal kind as CMC 256
-                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(currents: "VHX"));
-                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(currents: "UHX"));
-                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(currents: "USX"));
-                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(currents: "UHH"));
-                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(currents: "USH"));
+                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(null, "VHX"));
+                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(null, "UHX"));
+                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(null, "USX"));
+                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(null, "UHH"));
+                    availableTestSets.Insert(0, TestSetFactory.CreateCmc500(null, "USH"));
                 }
 
-                if (availableTestSets.Any(x => x.TestSetType == TestSetType.CMC356 && x.IsPlaceholder) == false)
+                if (availableTestSets.Any(x => x.TestSetType == TestSetType.Cmc356 && x.IsPlaceholder) == false)
                 {
                     // Add CMC 356 placeholder with same configuration as CMC 256
-                    availableTestSets.Add(new TestSet(false, TestSetType.CMC356));
+                    availableTestSets.Add(TestSetFactory.CreateCmc356());
                 }
             }
             else
             {
                 // ToArray copies the matches first, because removing from the collection while
                 // enumerating it would throw.
-                foreach (TestSet cmc500 in availableTestSets.Where(x => x.TestSetType == TestSetType.CMC500 && x.IsPlaceholder).ToArray())
+                foreach (TestSet cmc500 in availableTestSets.Where(x => x.TestSetType == TestSetType.Cmc500 && x.IsPlaceholder).ToArray())
                 {
                     availableTestSets.Remove(cmc500);
                 }
 
-                TestSet? cmc356 = availableTestSets.SingleOrDefault(x => x.TestSetType == TestSetType.CMC356 && x.IsPlaceholder);
+                TestSet? cmc356 = availableTestSets.SingleOrDefault(x => x.TestSetType == TestSetType.Cmc356 && x.IsPlaceholder);
                 if (cmc356 is not null)
                 {
                     availableTestSets.Remove(cmc356);
@@ -106,7 +101,7 @@ namespace Velteto.CmcSwift.Presentation.Services
                 // Any CMC500 or CMC356 selection, including a real device, falls back to the
                 // default placeholder.
                 if (SelectedTestSet is not null
-                    && (SelectedTestSet.TestSetType == TestSetType.CMC500 || SelectedTestSet.TestSetType == TestSetType.CMC356))
+                    && (SelectedTestSet.TestSetType == TestSetType.Cmc500 || SelectedTestSet.TestSetType == TestSetType.Cmc356))
                 {
                     UseDefaultSelectedTestSet();
                 }
@@ -117,7 +112,7 @@ namespace Velteto.CmcSwift.Presentation.Services
         {
             // Throws if no CMC256 placeholder is in the list; callers rely on one always being
             // present.
-            SelectedTestSet = AvailableTestSets.First(x => x.IsPlaceholder && x.TestSetType == TestSetType.CMC256);
+            SelectedTestSet = AvailableTestSets.First(x => x.IsPlaceholder && x.TestSetType == TestSetType.Cmc256Plus);
         }
 
         private void TestSetControllerTestSetAdded(object? sender, TestSetAddedEventArgs<ITestSet> e)
@@ -150,8 +145,8 @@ namespace Velteto.CmcSwift.Presentation.Services
                 testSet = new TestSet(false, type, e.TestSet.SerialNumber, e.TestSet.DeviceOptions,
                     deviceOptions is not null ? DeviceOptionsMapper.FromTsc(deviceOptions.AnalogOutputs) : null,
                     deviceOptions is not null ? DeviceOptionsMapper.FromTsc(deviceOptions.AnalogInputs)
-                        : type == Velteto.CmcSwift.Domain.Core.TestSetType.CMC256 ? Velteto.CmcSwift.Domain.TestSetCapabilities.AnalogInputsOption.Option1
-                        : Velteto.CmcSwift.Domain.TestSetCapabilities.AnalogInputsOption.NoInputs);
+                        : type == Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256Plus ? Velteto.CmcSwift.Domain.Core.AnalogInputsOption.AnalogInputs
+                        : Velteto.CmcSwift.Domain.Core.AnalogInputsOption.BinaryInputs);
                 availableTestSets.Add(testSet);
             }
 
@@ -302,15 +297,15 @@ namespace Velteto.CmcSwift.Presentation.Services
             {
                 DomainContactType.Dry => TscContactType.Dry,
                 DomainContactType.Wet => TscContactType.Wet,
-                DomainContactType.Fast => TscContactType.Fast,
+                DomainContactType.AC => TscContactType.AC,
                 _ => throw new NotSupportedException(config.BinaryContactType.ToString())
             };
 
-            bool isFast = config.BinaryContactType == DomainContactType.Fast;
-            // Fast contacts switch at 20% of the nominal voltage, the others at 70%; e.g. 110 V
-            // nominal gives 22 V fast and 77 V wet.
+            bool isFast = config.BinaryContactType == DomainContactType.AC;
+            // AC contacts switch at 20% of the nominal voltage, the others at 70%; e.g. 110 V
+            // nominal gives 22 V AC and 77 V wet.
             double voltageThreshold = isFast ? config.NominalVoltage.Value * 0.2 : config.NominalVoltage.Value * 0.7;
-            // Fast contacts use a fixed 3 ms deglitch and no debounce instead of the configured
+            // AC contacts use a fixed 3 ms deglitch and no debounce instead of the configured
             // times.
             double deglitchTime = isFast ? 0.003 : testSetConfig.DeglitchTime.Value;
             double debounceTime = isFast ? 0d : testSetConfig.DebounceTime.Value;

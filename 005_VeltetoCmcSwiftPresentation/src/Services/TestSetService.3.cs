@@ -11,6 +11,8 @@ using Velteto.TestSetControl.BusinessInfrastructure;
 
 using ServiceSafetyState = Velteto.CmcSwift.Applications.Services.SafetyState;
 using TestSetSafetyState = Velteto.TestSetControl.BusinessInfrastructure.SafetyState;
+using TestSetException = Velteto.CmcSwift.Applications.Services.TestSetException;
+using AuxDCOutputState = Velteto.CmcSwift.Applications.Services.AuxDCOutputState;
 
 namespace Velteto.CmcSwift.Presentation.Services;
 
@@ -74,7 +76,7 @@ internal partial class TestSetService : Model, ITestSetService
         }
         finally
         {
-            SafetyState = ServiceSafetyState.Unknown;
+            SafetyState = null;
         }
     }
 
@@ -86,28 +88,28 @@ internal partial class TestSetService : Model, ITestSetService
         {
             SafetyState = state switch
             {
-                TestSetSafetyState.Unknown => ServiceSafetyState.Unknown,
+                TestSetSafetyState.NotReady => ServiceSafetyState.NotReady,
+                TestSetSafetyState.Unconfirmed => ServiceSafetyState.Unconfirmed,
+                TestSetSafetyState.Disabled => ServiceSafetyState.Disabled,
+                TestSetSafetyState.Active => ServiceSafetyState.Active,
+                TestSetSafetyState.ActiveReady => ServiceSafetyState.ActiveReady,
+                TestSetSafetyState.SafeLocked => ServiceSafetyState.SafeLocked,
                 TestSetSafetyState.Safe => ServiceSafetyState.Safe,
-                TestSetSafetyState.PortcardFault => ServiceSafetyState.PortcardFault,
-                TestSetSafetyState.HardwareFault => ServiceSafetyState.HardwareFault,
-                TestSetSafetyState.InterlockSafe => ServiceSafetyState.InterlockSafe,
-                TestSetSafetyState.InterlockTripped => ServiceSafetyState.InterlockTripped,
-                TestSetSafetyState.Tripped => ServiceSafetyState.Tripped,
-                TestSetSafetyState.Maintenance => ServiceSafetyState.Maintenance,
+                TestSetSafetyState.FailSafe => ServiceSafetyState.FailSafe,
                 _ => throw new NotSupportedException(state.ToString()),
             };
 
             var auxDCState = AuxDCState;
             AuxDCOutputState auxDCOutputState;
             // Aux DC is reported as Failed only while it is enabled and the safety state is
-            // InterlockSafe. The previous voltage is always carried over.
+            // SafeLocked. The previous voltage is always carried over.
             if (!auxDCState.IsEnabled)
             {
                 auxDCOutputState = AuxDCOutputState.Off;
             }
-            else if (SafetyState == ServiceSafetyState.InterlockSafe)
+            else if (SafetyState == ServiceSafetyState.SafeLocked)
             {
-                auxDCOutputState = AuxDCOutputState.Failed;
+                auxDCOutputState = AuxDCOutputState.OnButNotArmed;
             }
             else
             {
@@ -157,19 +159,19 @@ internal partial class TestSetService : Model, ITestSetService
             }
 
             var (state, _) = analogOutputQueue.Dequeue();
-            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.Values, state, null));
+            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.On, state, null));
         }
         else if (e.Cookie == 4)
         {
-            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.Disabled, null, null));
+            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.Off, null, null));
         }
         else if (e.Cookie == 5)
         {
-            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.Increased, null, null));
+            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.OffOnBinaryTrigger, null, null));
         }
         else if (e.Cookie == 6)
         {
-            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.Decreased, null, null));
+            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.OffOnOverloadTrigger, null, null));
         }
         else if (e.Cookie == 3)
         {
@@ -186,7 +188,7 @@ internal partial class TestSetService : Model, ITestSetService
                 return;
             }
 
-            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.Overload, state, args));
+            analogOutputChanged(new AnalogOutputChangedEvent(e.Timestamp, AnalogOutputChangedType.Value, state, args));
         }
     }
 
@@ -317,7 +319,7 @@ internal partial class TestSetService : Model, ITestSetService
         {
             // In CPOL mode only the selected signal's config is used, placed in the voltage or
             // current list by its type. The other list is left empty.
-            vOutputs = selectedSignal!.SignalType == SignalType.Voltage
+            vOutputs = selectedSignal!.SignalType == SignalType.V
                 ? new[] { Root.PolarityCheck.SelectedSignal.Config }
                 : Array.Empty<AnalogOutputConfig>();
         }
@@ -328,7 +330,7 @@ internal partial class TestSetService : Model, ITestSetService
         }
         else
         {
-            iOutputs = selectedSignal!.SignalType == SignalType.Current
+            iOutputs = selectedSignal!.SignalType == SignalType.I
                 ? new[] { Root.PolarityCheck.SelectedSignal.Config }
                 : Array.Empty<AnalogOutputConfig>();
         }

@@ -15,6 +15,7 @@ using Velteto.TestSetControl;
 using Velteto.TestSetControl.BusinessInfrastructure;
 using Velteto.TestSetControl.Core;
 using IChannel = Velteto.TestSetControl.BusinessInfrastructure.IChannel;
+using SignalType = Velteto.CmcSwift.Domain.Core.SignalType;
 
 namespace Velteto.CmcSwift.Presentation.Services;
 
@@ -30,15 +31,18 @@ internal partial class TestSetService : Model, ITestSetService
 		AnalogOutputChangedEventArgs firstChange = null;
 		bool analogOutputsExecuting = false;
 		var analogOutputChangedService = Root.AnalogOutputChangedService;
-		ISequence sequence = execTestSet.Sequences.ExecutionSequence;
-		DeclareSequence(sequence, execTestSet.AnalogOutputs);
+		ISequence sequence = execTestSet.Sequence;
+		if (!polCheckMode)
+		{
+			DeclareSequence(sequence, execTestSet.AnalogOutputs);
+		}
 		return ExecuteSequence();
 
 		IReadOnlyList<IAnalogOutputSignal> GetSignals()
 		{
 			if (!polCheckMode)
 			{
-				return Root.SignalPool.VOutputSignals.Concat(Root.SignalPool.IOutputSignals).ToArray();
+				return Root.SignalPool.VOutputSignals.Concat<IAnalogOutputSignal>(Root.SignalPool.IOutputSignals).ToArray();
 			}
 			return new IAnalogOutputSignal[1] { Root.PolarityCheck.SelectedSignal };
 		}
@@ -51,7 +55,7 @@ internal partial class TestSetService : Model, ITestSetService
 				select GetBinaryInput(execTestSet.BinaryInputs.LockedBinaryInputs, x.Config) into x
 				select new BinaryEventTrigger(x)).ToArray();
 			OverloadTrigger[] array2 = ((!Root.SignalPool.SwitchOffOverloadTrigger) ? Array.Empty<OverloadTrigger>() : (from x in from x in channelMap
-				where x.Item1.SignalType == SignalType.Current
+				where x.Item1.SignalType == SignalType.I
 				select x
 				select x.Item3 into x
 				select new OverloadTrigger(x)).ToArray());
@@ -110,7 +114,7 @@ internal partial class TestSetService : Model, ITestSetService
 			{
 				// A ground wire break always replaces any earlier reason, since it is the more
 				// serious fault.
-				cancellationReason = new global::Velteto.CmcSwift.Applications.Services.TestSetException("Ground wire break occurred", TestSetError.GroundWireBreak, null);
+				cancellationReason = new global::Velteto.CmcSwift.Applications.Services.TestSetException("Ground wire break occurred", TestSetError.GroundWireBroken, null);
 				TryCancel(cancellationSource);
 			}
 		}
@@ -144,6 +148,22 @@ internal partial class TestSetService : Model, ITestSetService
 		}
 
 		async Task ExecuteSequence()
+		{
+			((INotifyPropertyChanged)execTestSet).PropertyChanged += OnTestSetPropertyChanged;
+			execTestSet.AnalogOutputs.OverloadStatusChanged += OnOverloadStatusChanged;
+			try
+			{
+				await ExecuteSequenceCore();
+			}
+			finally
+			{
+				((INotifyPropertyChanged)execTestSet).PropertyChanged -= OnTestSetPropertyChanged;
+				execTestSet.AnalogOutputs.OverloadStatusChanged -= OnOverloadStatusChanged;
+				analogOutputChangedService.Changed -= OnChanged;
+			}
+		}
+
+		async Task ExecuteSequenceCore()
 		{
 			await sequence.UploadAsync();
 			// In polarity-check mode the sequence runs without the cancel token; cancellation
@@ -214,11 +234,11 @@ internal partial class TestSetService : Model, ITestSetService
 			{
 				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifiersSwitchedOffBecauseOfDisarmOrEmergencyOff", TestSetError.AmplifiersSwitchedOffBecauseOfDisarmOrEmergencyOff, ex3);
 			}
-			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex4) when (ex4.EngineErrorCode == EngineErrorCode.AmplifierSwitchedOff)
+			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex4) when (ex4.EngineErrorCode == EngineErrorCode.AmplifiersSwitchedOff)
 			{
 				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifierSwitchedOff", TestSetError.AmplifierSwitchedOff, ex4);
 			}
-			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex5) when (ex5.EngineErrorCode == EngineErrorCode.AmplifierSwitchedOffBecauseOfOverTemperature || ex5.EngineErrorCode == EngineErrorCode.AmplifierSwitchedOffBecauseOfOverTemperature2)
+			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex5) when (ex5.EngineErrorCode == EngineErrorCode.AmplifiersSwitchedOffBecauseOfOverTemperature || ex5.EngineErrorCode == EngineErrorCode.OverTemperature)
 			{
 				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifierSwitchedOffOverTemperature", TestSetError.AmplifierSwitchedOffOverTemperature, ex5);
 			}
@@ -228,7 +248,7 @@ internal partial class TestSetService : Model, ITestSetService
 			}
 			catch (Exception ex7)
 			{
-				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: Unknown", TestSetError.None, ex7);
+				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: Unknown", TestSetError.Unknown, ex7);
 			}
 		}
 
@@ -263,7 +283,12 @@ internal partial class TestSetService : Model, ITestSetService
 				}
 				try
 				{
-					await WrapException(() => AnalogOutputChangedEvent.SetNewValuesAndWait(execTestSet.AnalogOutputs, first.Items));
+					await WrapException(() =>
+					{
+						// The marker of the change pairs the device's time with these values.
+						analogOutputQueue.Enqueue((ExecutingState!, first));
+						return SetAndEnableSystems(false, analogOutputChangedSignal, polCheckMode);
+					});
 				}
 				catch (Exception reason)
 				{

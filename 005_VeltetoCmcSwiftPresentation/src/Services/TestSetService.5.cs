@@ -11,6 +11,8 @@ using Velteto.TestSetControl.BusinessInfrastructure;
 using Velteto.TestSetControl.Core;
 using AuxDCOutputState = Velteto.CmcSwift.Applications.Services.AuxDCOutputState;
 using TestSetAuxDCOutputState = Velteto.TestSetControl.BusinessInfrastructure.AuxDCOutputState;
+using TestSetException = Velteto.CmcSwift.Applications.Services.TestSetException;
+using ServiceSafetyState = Velteto.CmcSwift.Applications.Services.SafetyState;
 
 namespace Velteto.CmcSwift.Presentation.Services;
 
@@ -30,15 +32,15 @@ internal partial class TestSetService : Model, ITestSetService
         var context = new ConnectionContext(this, binaryOutputChanged, analogOutputChanged, binaryInputsChanged, cancellation);
         if (SelectedTestSet == null)
         {
-            throw new TestSetException("No test set selected.", TestSetError.ConnectionFailed);
+            throw new TestSetException("No test set selected.", TestSetError.ConnectFails);
         }
         if (SelectedTestSet.IsPlaceholder)
         {
-            throw new TestSetException("Test set is a placeholder: " + SelectedTestSet?.ToString(), TestSetError.ConnectionFailed);
+            throw new TestSetException("Test set is a placeholder: " + SelectedTestSet?.ToString(), TestSetError.ConnectFails);
         }
         if (IsConnected || IsConnecting)
         {
-            throw new TestSetException("TestSet is already connected.", TestSetError.ConnectionFailed);
+            throw new TestSetException("TestSet is already connected.", TestSetError.ConnectFails);
         }
         context.CancellationReason = null;
         // The linked source lets the context cancel the session from its own handlers (setting
@@ -64,7 +66,7 @@ internal partial class TestSetService : Model, ITestSetService
                     if (IsDemoTestSet(SelectedTestSet))
                     {
                         await Task.Delay(2000, context.Cancellation);
-                        SafetyState = SafetyState.SafetyInactive;
+                        SafetyState = ServiceSafetyState.Disabled;
                         IsConnected = true;
                         IsConnecting = false;
                         demoStartTime = DateTime.UtcNow;
@@ -117,12 +119,12 @@ internal partial class TestSetService : Model, ITestSetService
                     }
                     if (context.TestSet?.IsConnected != true)
                     {
-                        throw new TestSetException("Test set not found: " + SelectedTestSet?.ToString(), TestSetError.ConnectionFailed);
+                        throw new TestSetException("Test set not found: " + SelectedTestSet?.ToString(), TestSetError.ConnectFails);
                     }
                     // Checked before connecting, so an incompatible unit is never connected to.
                     if (context.IsFirmwareIncompatible())
                     {
-                        throw new TestSetException("Incompatible firmware version: " + context.TestSet.FirmwareVersion, TestSetError.FpgaCpldIncompatible);
+                        throw new TestSetException("Incompatible firmware version: " + context.TestSet.FirmwareVersion, TestSetError.IncompatibleFirmwareVersion);
                     }
                     context.Cancellation.ThrowIfCancellationRequested();
 
@@ -132,7 +134,7 @@ internal partial class TestSetService : Model, ITestSetService
                         // Only Mk7 and newer net boards report a security level. For older boards
                         // securityLevel stays null, which makes connect failures map to
                         // ConnectionFailed below.
-                        if (context.TestSet.NetBoardVersion >= NetBoardVersion.Mk7NetBoard)
+                        if (context.TestSet.NetBoardVersion >= NetBoardVersion.NET3)
                         {
                             securityLevel = await TestSetSecurityService.GetSecurityLevel(context.TestSet.IPAddress ?? throw new InvalidOperationException("testSet.IPAddress is null"), context.Cancellation);
                         }
@@ -143,7 +145,7 @@ internal partial class TestSetService : Model, ITestSetService
                         // catch below.
                         if (securityLevel == default(SecurityLevel) && await TestSetSecurityService.ExistsClientCertificate(context.TestSet.Model, context.TestSet.SerialNumber))
                         {
-                            throw new TestSetFatalException("", new MutualAuthenticationException(), EngineErrorCode.Unknown);
+                            throw new TestSetFatalException("", new MutualAuthenticationException("Mutual authentication expected."), EngineErrorCode.Internal);
                         }
                     }
                     catch (OperationCanceledException)
@@ -156,15 +158,15 @@ internal partial class TestSetService : Model, ITestSetService
                     }
                     catch (Exception ex)
                     {
-                        if (securityLevel == SecurityLevel.CertificateBasedAuthenticationNECA)
+                        if (securityLevel == SecurityLevel.VerifyMutual)
                         {
                             throw new TestSetException("Security credentials outdated or invalid: " + SelectedTestSet?.ToString(), TestSetError.SecurityCredentialsInvalid, ex);
                         }
                         if (securityLevel.HasValue)
                         {
-                            throw new TestSetException("Unknown security error: " + SelectedTestSet?.ToString(), TestSetError.SecurityUnknown, ex);
+                            throw new TestSetException("Unknown security error: " + SelectedTestSet?.ToString(), TestSetError.SecurityUnknownError, ex);
                         }
-                        throw new TestSetException("Connect failed: " + SelectedTestSet?.ToString(), TestSetError.ConnectionFailed, ex);
+                        throw new TestSetException("Connect failed: " + SelectedTestSet?.ToString(), TestSetError.ConnectFails, ex);
                     }
                     context.Cancellation.ThrowIfCancellationRequested();
                     // Subscribed only after a successful connect. The finally block unsubscribes
@@ -181,7 +183,7 @@ internal partial class TestSetService : Model, ITestSetService
                             await Task.Delay(200, context.Cancellation);
                             if (stopwatch.Elapsed > TimeSpan.FromSeconds(3.0))
                             {
-                                throw new TestSetException("Could not read assoc info", TestSetError.GeneralError);
+                                throw new TestSetException("Could not read assoc info", TestSetError.Unknown);
                             }
                         }
                         // Published before any association attempt so the UI shows the current
@@ -234,25 +236,25 @@ internal partial class TestSetService : Model, ITestSetService
                     {
                         // Engine error codes are translated to user-facing categories. Busy means
                         // another client holds the resource.
-                        if (ex.EngineErrorCode == EngineErrorCode.LicensingFailure || ex.EngineErrorCode == EngineErrorCode.LicenseExpired)
+                        if (ex.EngineErrorCode == EngineErrorCode.LicenseViolation || ex.EngineErrorCode == EngineErrorCode.LicenseExpired)
                         {
                             throw new TestSetException("License error", TestSetError.LicenseError, ex);
                         }
-                        if (ex.EngineErrorCode == EngineErrorCode.Busy)
+                        if (ex.EngineErrorCode == EngineErrorCode.ResourcesAlreadyLocked)
                         {
                             throw new TestSetException("Event buffer resource not available", TestSetError.ResourceNotAvailable, ex);
                         }
-                        throw new TestSetException("Could not lock event buffer", TestSetError.GeneralError, ex);
+                        throw new TestSetException("Could not lock event buffer", TestSetError.Unknown, ex);
                     }
                     catch (Exception innerException)
                     {
-                        throw new TestSetException("Could not lock event buffer", TestSetError.GeneralError, innerException);
+                        throw new TestSetException("Could not lock event buffer", TestSetError.Unknown, innerException);
                     }
 
                     if (observe)
                     {
                         // Only reads the current AuxDC state. Any reported output mode other than
-                        // bipolar or unipolar is shown as Off.
+                        // on or on-but-not-armed is shown as Off.
                         if (Root.TestSetConfig.Capability.SupportsAuxDC.HasValue)
                         {
                             context.Cancellation.ThrowIfCancellationRequested();
@@ -260,7 +262,7 @@ internal partial class TestSetService : Model, ITestSetService
                             {
                                 await context.TestSet.AuxDC.RequestAsync();
                                 IAuxDCData result = await context.TestSet.AuxDC.GetDataAsync();
-                                AuxDCState = new AuxDCState((result.AuxDCOutputState == TestSetAuxDCOutputState.BipolarVoltageOutput) ? AuxDCOutputState.Bipolar : ((result.AuxDCOutputState == TestSetAuxDCOutputState.UnipolarVoltageOutput) ? AuxDCOutputState.Unipolar : AuxDCOutputState.Off), result.Voltage);
+                                AuxDCState = new AuxDCState((result.AuxDCOutputState == TestSetAuxDCOutputState.On) ? AuxDCOutputState.On : ((result.AuxDCOutputState == TestSetAuxDCOutputState.OnButNotArmed) ? AuxDCOutputState.OnButNotArmed : AuxDCOutputState.Off), result.Voltage);
                             }
                             catch (TestSetException)
                             {
@@ -268,15 +270,15 @@ internal partial class TestSetService : Model, ITestSetService
                             }
                             catch (TestSetExceptionBase ex)
                             {
-                                if (ex.EngineErrorCode == EngineErrorCode.Busy)
+                                if (ex.EngineErrorCode == EngineErrorCode.ResourcesAlreadyLocked)
                                 {
                                     throw new TestSetException("AuxDC resource not available", TestSetError.ResourceNotAvailable, ex);
                                 }
-                                throw new TestSetException("Could not configure AuxDC", TestSetError.GeneralError, ex);
+                                throw new TestSetException("Could not configure AuxDC", TestSetError.Unknown, ex);
                             }
                             catch (Exception innerException)
                             {
-                                throw new TestSetException("Could not configure AuxDC", TestSetError.GeneralError, innerException);
+                                throw new TestSetException("Could not configure AuxDC", TestSetError.Unknown, innerException);
                             }
                         }
 
@@ -286,12 +288,11 @@ internal partial class TestSetService : Model, ITestSetService
                             try
                             {
                                 var availableBinaryOutputs = await context.TestSet.BinaryOutputs.GetAvailableOutputsAsync(false);
-                                // First() throws if no available output matches a configured
-                                // contact. That failure is reported as "Could not configure binary
-                                // outputs". With the Default config type, the first available
-                                // output is taken for every config.
+                                // Each configured output takes the available output of its index;
+                                // a missing one is reported as "Could not configure binary
+                                // outputs".
                                 context.BinaryOutputs = (from x in Root.TestSetConfig.BinaryOutputConfigs
-                                                         select availableBinaryOutputs.First(y => Root.TestSetConfig.TestSetConfigType == TestSetConfigType.Default || y.Container == x.TestContact)).ToArray();
+                                                         select GetBinaryOutput(availableBinaryOutputs, x)).ToArray();
                                 await context.TestSet.BinaryOutputs.RequestAsync(context.BinaryOutputs);
                                 // Handlers are attached only after the outputs are locked. They
                                 // push later sequence and value changes to the unit, so the
@@ -313,15 +314,15 @@ internal partial class TestSetService : Model, ITestSetService
                             }
                             catch (TestSetExceptionBase ex)
                             {
-                                if (ex.EngineErrorCode == EngineErrorCode.Busy)
+                                if (ex.EngineErrorCode == EngineErrorCode.ResourcesAlreadyLocked)
                                 {
                                     throw new TestSetException("Binary output resource not available", TestSetError.ResourceNotAvailable, ex);
                                 }
-                                throw new TestSetException("Could not configure binary outputs", TestSetError.GeneralError, ex);
+                                throw new TestSetException("Could not configure binary outputs", TestSetError.Unknown, ex);
                             }
                             catch (Exception innerException)
                             {
-                                throw new TestSetException("Could not configure binary outputs", TestSetError.GeneralError, innerException);
+                                throw new TestSetException("Could not configure binary outputs", TestSetError.Unknown, innerException);
                             }
                         }
 
@@ -330,18 +331,17 @@ internal partial class TestSetService : Model, ITestSetService
                             context.Cancellation.ThrowIfCancellationRequested();
                             // Older boards without the extended 300 V option accept nominal
                             // voltages only within 0–300 V. Checked before any input is locked.
-                            if (context.TestSet.NetBoardVersion < NetBoardVersion.Mk7NetBoard && context.TestSet.TestSetOptions.HasValue && !context.TestSet.TestSetOptions.Value.HasFlag(TestSetOptions.UseExtended300V) && Root.TestSetConfig.BinaryInputConfigs.Any(x => x.NominalVoltage.Value < 0.0 || x.NominalVoltage.Value > 300.0))
+                            if (context.TestSet.NetBoardVersion < NetBoardVersion.NET3 && context.TestSet.TestSetOptions.HasValue && !context.TestSet.TestSetOptions.Value.HasFlag(TestSetOptions.EP1) && Root.TestSetConfig.BinaryInputConfigs.Any(x => x.NominalVoltage.Value < 0.0 || x.NominalVoltage.Value > 300.0))
                             {
-                                throw new TestSetException("Binary inputs nominal value is out of range.", TestSetError.InputsOutOfRange);
+                                throw new TestSetException("Binary inputs nominal value is out of range.", TestSetError.BinaryInputsNominalVoltageOutOfRange);
                             }
                             try
                             {
                                 var availableBinaryInputs = await context.TestSet.BinaryInputs.GetAvailableInputsAsync(false, false);
-                                // As with the outputs, First() fails when a configured contact has
-                                // no matching input, and the Default config type takes the first
-                                // available input for every config.
+                                // As with the outputs, each configured input takes the available
+                                // input of its index, and a missing one fails.
                                 var configs = (from x in Root.TestSetConfig.BinaryInputConfigs
-                                               select (Config: x, Input: availableBinaryInputs.First(y => Root.TestSetConfig.TestSetConfigType == TestSetConfigType.Default || y.Container == x.TestContact))).ToArray();
+                                               select (Config: x, Input: GetBinaryInput(availableBinaryInputs, x))).ToArray();
                                 await context.TestSet.BinaryInputs.RequestAsync(configs.Select(x => x.Input).ToArray(), false);
                                 await context.TestSet.BinaryInputs.ConfigureInputsAsync(configs.Select(context.ToBinaryInputConfiguration).ToArray());
                             }
@@ -351,15 +351,15 @@ internal partial class TestSetService : Model, ITestSetService
                             }
                             catch (TestSetExceptionBase ex)
                             {
-                                if (ex.EngineErrorCode == EngineErrorCode.Busy)
+                                if (ex.EngineErrorCode == EngineErrorCode.ResourcesAlreadyLocked)
                                 {
                                     throw new TestSetException("Binary input resource not available", TestSetError.ResourceNotAvailable, ex);
                                 }
-                                throw new TestSetException("Could not configure binary inputs", TestSetError.GeneralError, ex);
+                                throw new TestSetException("Could not configure binary inputs", TestSetError.Unknown, ex);
                             }
                             catch (Exception innerException)
                             {
-                                throw new TestSetException("Could not configure binary inputs", TestSetError.GeneralError, innerException);
+                                throw new TestSetException("Could not configure binary inputs", TestSetError.Unknown, innerException);
                             }
                         }
                     }
@@ -387,7 +387,7 @@ internal partial class TestSetService : Model, ITestSetService
                     }
                     catch (Exception innerException)
                     {
-                        throw new TestSetException("Could not start event buffer observing", TestSetError.GeneralError, innerException);
+                        throw new TestSetException("Could not start event buffer observing", TestSetError.Unknown, innerException);
                     }
 
                     IsConnected = true;
@@ -395,22 +395,22 @@ internal partial class TestSetService : Model, ITestSetService
                     // On Mk7 boards with safety enabled, unconfigured critical outputs are
                     // activated. After a 2 s settle, a failed or interlocked safety state aborts
                     // the session.
-                    if (context.TestSet?.NetBoardVersion >= NetBoardVersion.Mk7NetBoard && appInfoService.IsSafetyEnabled)
+                    if (context.TestSet?.NetBoardVersion >= NetBoardVersion.NET3 && appInfoService.IsSafetyEnabled)
                     {
                         context.SetCriticalOutputsActiveIfNotConfigured();
                         await Task.Delay(TimeSpan.FromSeconds(2.0), context.Cancellation);
-                        if (SafetyState == SafetyState.Failure)
+                        if (SafetyState == ServiceSafetyState.FailSafe)
                         {
-                            throw new TestSetException("Safety state does not allow to continue", TestSetError.SafetyFailure);
+                            throw new TestSetException("Safety state does not allow to continue", TestSetError.SafetyIssueFailSafe);
                         }
-                        if (SafetyState == SafetyState.Interlocked)
+                        if (SafetyState == ServiceSafetyState.Unconfirmed)
                         {
-                            throw new TestSetException("Safety state does not allow to continue", TestSetError.SafetyInterlocked);
+                            throw new TestSetException("Safety state does not allow to continue", TestSetError.SafetyIssueUnconfirmed);
                         }
                     }
                     else
                     {
-                        SafetyState = SafetyState.SafetyInactive;
+                        SafetyState = ServiceSafetyState.Disabled;
                     }
                     // Waits indefinitely. Only cancellation (by the caller or by the context) ends
                     // a normal session.

@@ -16,13 +16,16 @@ using Velteto.TestSetControl.BusinessInfrastructure;
 using Velteto.TestSetControl.Core;
 using Quantities;
 using Error = Applications.Services.TestSetError;
+using TestSetException = Applications.Services.TestSetException;
+using ServiceSafetyState = Applications.Services.SafetyState;
+using Log = Velteto.CmcSwift.Presentation.Log;
 
 internal partial class TestSetService : Model, ITestSetService
 {
-	public async Task ExecuteAsync(bool cpol, CancellationToken cancellation, Func<Task<bool>> ignoreTainted, Func<Task<bool>> ignoreRtcBatteryEmpty, Func<Task<bool>> ignoreFanCheckFailed, Func<Task<bool>> ignoreGroundWireBreak, OverloadsChanged overloadsChangedEvent)
+	public async Task ExecuteAsync(bool cpol, CancellationToken cancellation, Func<Task<bool>> ignoreTainted, Func<Task<bool>> ignoreRtcBatteryEmpty, Func<Task<bool>> ignoreFanCheckFailed, Func<Task<bool>> ignoreGroundWireBreak, Action<OverloadsChangedEvent> overloadsChangedEvent)
 	{
 		if (!IsConnected)
-			throw new TestSetException("TestSet is not connected.", Error.NotConnected);
+			throw new TestSetException("TestSet is not connected.", Error.ConnectFails);
 
 		cancellationReason = null;
 		cancellationSource = CancellationTokenSource.CreateLinkedTokenSource(cancellation);
@@ -35,7 +38,6 @@ internal partial class TestSetService : Model, ITestSetService
 		ISequence? sequence = null;
 		IAnalogOutputs? analogOutputs = null;
 		var analogOutputsExecuting = false;
-		IAnalogOutputChangedService? analogOutputChangedService = null;
 
 		try
 		{
@@ -79,7 +81,7 @@ internal partial class TestSetService : Model, ITestSetService
 							if (intCounter % 2 == 0 && aout1Signal is not null)
 							{
 								aout1startAmplitude!.Value = aout1startAmplitude.Value + intCounter;
-								Root.TestResult.AddCauseEvent(DateTime.UtcNow - this.demoStartTime, Domain.TestResults.EventItemType.AnalogOutputSet, aout1Signal.Name, aout1startAmplitude.FullDisplayText, false);
+								Root.TestResult.AddCauseEvent(DateTime.UtcNow - this.demoStartTime, Domain.TestResults.EventItemType.OperatorInput, aout1Signal.Name, aout1startAmplitude.FullDisplayText, false);
 							}
 							// Every fourth tick (every 8 s) flips the overload state of the first
 							// signal, starting with on.
@@ -110,15 +112,15 @@ internal partial class TestSetService : Model, ITestSetService
 				try
 				{
 					// Handle special warnings
-					if (SafetyState is not SafetyState.Activated)
+					if (SafetyState is not ServiceSafetyState.ActiveReady)
 					{
 						Log.Default.TrackError($"Safety.ExecuteCoreInvalidSafetyState: {SafetyState}");
 
-						if (SafetyState is SafetyState.Measure)
-							throw new TestSetException("Safety state invalid: {0}", TestSetError.AlreadyExecuting);
+						if (SafetyState is ServiceSafetyState.Active)
+							throw new TestSetException("Safety state invalid: {0}", TestSetError.ExecuteFails);
 
-						if (SafetyState is SafetyState.AmplifierTakenOver)
-							throw new TestSetException("Safety state invalid: {0}", TestSetError.AmplifierTakenOver);
+						if (SafetyState is ServiceSafetyState.SafeLocked)
+							throw new TestSetException("Safety state invalid: {0}", TestSetError.ExecuteFails);
 
 						throw new TestSetException("Safety state invalid: {0}", TestSetError.Unknown);
 					}
@@ -159,8 +161,6 @@ internal partial class TestSetService : Model, ITestSetService
 
 					// Request control
 					linkedToken.ThrowIfCancellationRequested();
-					((INotifyPropertyChanged)execTestSet).PropertyChanged += TestSetPropertyChanged;
-					analogOutputs.OverloadStatusChanged += OnOverloadStatusChanged;
 
 					await sequence.RequestAsync();
 					await analogOutputs.RequestAsync();
@@ -169,7 +169,7 @@ internal partial class TestSetService : Model, ITestSetService
 					execCompleted = true;
 
 					// Configure
-					GetAnalogOutputConfigs(out var aoConfigs, out var boosterConfigs);
+					GetAnalogOutputConfigs(cpol, out var aoConfigs, out var boosterConfigs);
 
 					var aoConfigZero = aoConfigs
 						.Select(x => x.ZeroConfig)
@@ -195,7 +195,7 @@ internal partial class TestSetService : Model, ITestSetService
 					// all requested wiring indices in the message.
 					if (vIndices.Any(x => x is null) || iIndices.Any(x => x is null) || vIndicesZero.Any(x => x is null) || iIndicesZero.Any(x => x is null))
 					{
-						throw new TestSetException($"The required amplifier config is not available: Indices V[{string.Join(", ", biggestWiringIndexV)}], I[{string.Join(", ", biggestWiringIndexI)}]", Error.UnsupportedAmplifierConfig);
+						throw new TestSetException($"The required amplifier config is not available: Indices V[{string.Join(", ", biggestWiringIndexV)}], I[{string.Join(", ", biggestWiringIndexI)}]", Error.AmplifierConfigNotAvailable);
 					}
 
 					foreach (var c in aoConfigs.Where(x => x.ZeroConfig is not null))
@@ -215,7 +215,8 @@ internal partial class TestSetService : Model, ITestSetService
 					await analogOutputs.ConfigureAsync(vIndices.Concat(iIndices).ToArray());
 
 					// Make channelMap
-					foreach (var ao in GetAnalogOutputSignals())
+					foreach (var ao in cpol ? new IAnalogOutputSignal[] { Root.PolarityCheck.SelectedSignal! }
+						: Root.SignalPool.VOutputSignals.Concat<IAnalogOutputSignal>(Root.SignalPool.IOutputSignals))
 					{
 						var config = GetTestSetTuple(ao.Config);
 
@@ -250,22 +251,14 @@ internal partial class TestSetService : Model, ITestSetService
 					throw new TestSetException("Analog outputs error: Unknown", TestSetError.Unknown, ex);
 				}
 
+				// The polarity check runs the switch-off sequence; a test declares its own in
+				// ExecuteAndWait.
 				if (cpol)
-					PerformCorrelationCheckObservation(sequence!, execTestSet!.EventBuffer, analogOutputs!, GetTestSetTuple(Root.PolarityCheck.SelectedSignal!.Config).Channels[0]);
-				else
-					PerformOliveObservationRuns(sequence!, analogOutputs!);
+					DeclareSwitchOffSequence(sequence!, execTestSet!.EventBuffer, analogOutputs!, GetTestSetTuple(Root.PolarityCheck.SelectedSignal!.Config).Channels[0]);
 
 				// Observation loop
-				await ObservationLoop(() =>
-				{
-					// The old change service is disposed before its replacement is created; both
-					// steps go through analogOutputQueue so they run in that order with other
-					// queued output work.
-					analogOutputQueue.Enqueue(() => analogOutputChangedService!.Dispose());
-					analogOutputQueue.Enqueue(() => analogOutputChangedService = CreateAnalogOutputChangedService());
-
-					return Task.CompletedTask;
-				});
+				analogOutputsExecuting = true;
+				await ExecuteAndWait(cpol, cancellation, linkedToken, overloadsChangedEvent);
 			}
 			catch (OperationCanceledException) when (cancellationReason is not null)
 			{
@@ -286,17 +279,6 @@ internal partial class TestSetService : Model, ITestSetService
 			}
 
 			Overload = false;
-
-			if (execTestSet is not null)
-			{
-				((INotifyPropertyChanged)execTestSet).PropertyChanged -= TestSetPropertyChanged;
-				execTestSet.AnalogOutputs.OverloadStatusChanged -= OnOverloadStatusChanged;
-			}
-
-			if (analogOutputChangedService is not null)
-			{
-				analogOutputChangedService.Changed -= OnAnalogOutputChanged;
-			}
 
 			analogOutputQueue.Clear();
 

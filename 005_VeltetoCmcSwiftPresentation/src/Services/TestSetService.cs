@@ -25,6 +25,8 @@ using Velteto.TestSetControl.Core;
 using Velteto.TestSetControl.Interfaces.ITsil;
 using Velteto.TestSetControl.NTsil.DnsSDAdapter;
 using AuxDCOutputState = Velteto.CmcSwift.Applications.Services.AuxDCOutputState;
+using SafetyState = Velteto.CmcSwift.Applications.Services.SafetyState;
+using TestSetException = Velteto.CmcSwift.Applications.Services.TestSetException;
 
 namespace Velteto.CmcSwift.Presentation.Services;
 #nullable enable
@@ -288,7 +290,7 @@ internal partial class TestSetService : Model, ITestSetService
     /// <inheritdoc/>
     public Task Connect(Func<CancellationToken> showAssociate, CancellationToken cancellation)
     {
-        return ConnectAndObserveCore(false, showAssociate, () => { }, _ => { }, _ => { }, _ => { }, cancellation);
+        return RunAsync(false, () => { }, showAssociate, _ => { }, _ => { }, _ => { }, cancellation);
     }
 
     /// <inheritdoc/>
@@ -296,8 +298,8 @@ internal partial class TestSetService : Model, ITestSetService
         Action<AnalogOutputChangedEvent> analogOutputChanged, Action<BinaryOutputChangedEvent> binaryOutputChanged,
         Action<BinaryInputsChangedEvent> binaryInputsChanged, CancellationToken cancellation)
     {
-        return ConnectAndObserveCore(
-            true, showAssociate, started, analogOutputChanged, binaryOutputChanged, binaryInputsChanged, cancellation);
+        return RunAsync(
+            true, started, showAssociate, binaryInputsChanged, binaryOutputChanged, analogOutputChanged, cancellation);
     }
 
     /// <inheritdoc/>
@@ -305,20 +307,20 @@ internal partial class TestSetService : Model, ITestSetService
     {
         if (SelectedTestSet is null)
         {
-            throw new TestSetException("No test set selected.");
+            throw new TestSetException("No test set selected.", TestSetError.Unknown);
         }
 
-        ITestSet testSet = GetTestSet() ?? throw new TestSetException("Test set was not found in the network.");
+        ITestSet testSet = GetTestSet() ?? throw new TestSetException("Test set was not found in the network.", TestSetError.Unknown);
         try
         {
             IsConnecting = true;
             await TestSetSecurityService.RenewClientCertificate(
-                testSet.IPAddress ?? throw new TestSetException("Test set does not have an IP address."),
+                testSet.IPAddress ?? throw new TestSetException("Test set does not have an IP address.", TestSetError.Unknown),
                 testSet.Model, testSet.SerialNumber, password, cancellation);
         }
-        catch (SamException ex) when (ex.Error == SamError.Authentication)
+        catch (SamException ex) when (ex.Error == SamError.BadPassword)
         {
-            throw new TestSetException("Bad password.", TestSetError.AssociationBadPassword, ex);
+            throw new TestSetException("Bad password.", TestSetError.SecurityCredentialsBadPassword, ex);
         }
         catch (Exception ex)
         {
@@ -335,10 +337,10 @@ internal partial class TestSetService : Model, ITestSetService
     {
         if (SelectedTestSet is null)
         {
-            throw new TestSetException("No test set selected.");
+            throw new TestSetException("No test set selected.", TestSetError.Unknown);
         }
 
-        ITestSet testSet = GetTestSet() ?? throw new TestSetException("Test set was not found in the network.");
+        ITestSet testSet = GetTestSet() ?? throw new TestSetException("Test set was not found in the network.", TestSetError.Unknown);
         TestSetSecurityService.RemoveClientCertificate(testSet.Model, testSet.SerialNumber);
     }
 
@@ -346,14 +348,14 @@ internal partial class TestSetService : Model, ITestSetService
     public Task Execute(Func<Task<bool>> ignoreGroundWireBreak, Func<Task<bool>> ignoreTainted,
         Func<Task<bool>> ignoreRtcBatteryEmpty, Func<Task<bool>> ignoreFanCheckFailed, Action<OverloadsChangedEvent> overloadsChangedEvent, CancellationToken cancellation)
     {
-        return ExecuteCore(false, ignoreGroundWireBreak, ignoreTainted, ignoreRtcBatteryEmpty, ignoreFanCheckFailed, overloadsChangedEvent, cancellation);
+        return ExecuteAsync(false, cancellation, ignoreTainted, ignoreRtcBatteryEmpty, ignoreFanCheckFailed, ignoreGroundWireBreak, overloadsChangedEvent);
     }
 
     /// <inheritdoc/>
     public Task ExecuteCpol(Func<Task<bool>> ignoreGroundWireBreak, Func<Task<bool>> ignoreTainted,
         Func<Task<bool>> ignoreRtcBatteryEmpty, Func<Task<bool>> ignoreFanCheckFailed, Action<OverloadsChangedEvent> overloadsChangedEvent, CancellationToken cancellation)
     {
-        return ExecuteCore(true, ignoreGroundWireBreak, ignoreTainted, ignoreRtcBatteryEmpty, ignoreFanCheckFailed, overloadsChangedEvent, cancellation);
+        return ExecuteAsync(true, cancellation, ignoreTainted, ignoreRtcBatteryEmpty, ignoreFanCheckFailed, ignoreGroundWireBreak, overloadsChangedEvent);
     }
 
     /// <inheritdoc/>
@@ -394,8 +396,8 @@ internal partial class TestSetService : Model, ITestSetService
             // directly.
             await Task.Delay(250);
             AuxDCState = new AuxDCState(on
-                ? AuxDCOutputState.Enabled
-                : AuxDCOutputState.Disabled, voltage);
+                ? AuxDCOutputState.On
+                : AuxDCOutputState.Off, voltage);
         }
         else
         {
@@ -404,14 +406,14 @@ internal partial class TestSetService : Model, ITestSetService
                 var testSet = GetTestSet();
                 await testSet.AuxDC.SetValueAsync(on, voltage);
 
-                // The reported state is read back from the device, so a tripped supply shows as
-                // Tripped even right after switching it on.
+                // The reported state is read back from the device, so a supply that is not armed
+                // shows as such even right after switching it on.
                 var data = await testSet.AuxDC.GetDataAsync();
                 AuxDCState = new AuxDCState(
-                    data.AuxDCOutputState == Velteto.TestSetControl.BusinessInfrastructure.AuxDCOutputState.Enabled
-                        ? AuxDCOutputState.Enabled
-                        : (data.AuxDCOutputState == Velteto.TestSetControl.BusinessInfrastructure.AuxDCOutputState.Tripped
-                        ? AuxDCOutputState.Tripped : AuxDCOutputState.Disabled), data.Voltage);
+                    data.AuxDCOutputState == Velteto.TestSetControl.BusinessInfrastructure.AuxDCOutputState.On
+                        ? AuxDCOutputState.On
+                        : (data.AuxDCOutputState == Velteto.TestSetControl.BusinessInfrastructure.AuxDCOutputState.OnButNotArmed
+                        ? AuxDCOutputState.OnButNotArmed : AuxDCOutputState.Off), data.Voltage);
             }
             catch (OperationCanceledException)
             {
@@ -423,7 +425,7 @@ internal partial class TestSetService : Model, ITestSetService
             }
             catch (TestSetDisconnectedException ex)
             {
-                throw new TestSetException("AuxDC error: Disconnected", TestSetError.ChannelNotSynced, ex);
+                throw new TestSetException("AuxDC error: Disconnected", TestSetError.Disconnected, ex);
             }
             catch (Exception ex)
             {
@@ -470,7 +472,7 @@ internal partial class TestSetService : Model, ITestSetService
         // Only CMCic353 is restricted: it needs a device option starting with one of the listed
         // prefixes, case-insensitively; a null or empty option rejects it, while every other type
         // is accepted.
-        return type != TestSetType.CMCic353
+        return type != TestSetType.Cmc500
             || (!string.IsNullOrEmpty(deviceOptions)
             && (new[] { "VHX", "UHX", "UHH", "USX", "USH" }).Any(x => deviceOptions.StartsWith(x, StringComparison.OrdinalIgnoreCase)));
     }
@@ -497,7 +499,7 @@ internal partial class TestSetService : Model, ITestSetService
                 // Phase mode is disabled while the initial amplitudes and phases are written and
                 // re-enabled after Enable, so the initial values are applied together rather than
                 // one channel at a time.
-                execTestSet.AnalogOutputs.SetPhaseMode(PhaseMode.Disabled);
+                execTestSet.AnalogOutputs.SetPhaseMode(PhaseMode.Absolute);
             }
 
             if (isCpol)
@@ -539,7 +541,7 @@ internal partial class TestSetService : Model, ITestSetService
 
             if (init)
             {
-                execTestSet.AnalogOutputs.SetPhaseMode();
+                execTestSet.AnalogOutputs.SetPhaseMode(PhaseMode.Differential);
             }
 
             // Nothing reaches the device until ExecuteAsync; all Set calls above only stage
@@ -562,7 +564,7 @@ internal partial class TestSetService : Model, ITestSetService
                 // TestSetException with BadParameter.
                 if (neutralAmplitude > outputSignal.Config.GetMaxRmsOutput())
                 {
-                    throw new TestSetException($"The neutral amplitude {neutralAmplitude} is too high.", TestSetError.BadParameter);
+                    throw new TestSetException($"The neutral amplitude {neutralAmplitude} is too high.", TestSetError.AmplitudeOfVNOrINOutOfRange);
                 }
 
                 if (init)

@@ -11,24 +11,21 @@ namespace Velteto.CmcSwift.Presentation.Services
         /// ToTsc keep their own switch arms.
         /// </summary>
         private static readonly Velteto.TestSetControl.Core.TestSetType[] supportedTestSets = {
-            Cmc256_6, Cmc353_32, Cmc356_32, Cmc256Plus_12_, Cmc356_42, Cmc356_60 };
+            Cmc353, Cmc356, Cmc256Plus };
 
         public static bool IsSupported(this Velteto.TestSetControl.Core.TestSetType testSetType) =>
             supportedTestSets.Any(x => testSetType == x);
 
         public static Velteto.CmcSwift.Domain.Core.TestSetType FromTsc(this Velteto.TestSetControl.Core.TestSetType testSetType)
         {
-            // Only the six models in supportedTestSets map; any other value throws
+            // Only the models in supportedTestSets map; any other value throws
             // NotSupportedException, so call IsSupported first. A model added to supportedTestSets
             // needs an arm here and in ToTsc.
             return testSetType switch
             {
-                Cmc256_6 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256_6,
-                Cmc256Plus_12_ => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256Plus_12,
-                Cmc353_32 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc353_32,
-                Cmc356_60 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356_60,
-                Cmc356_32 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356_32,
-                Cmc356_42 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356_42,
+                Cmc256Plus => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256Plus,
+                Cmc353 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc353,
+                Cmc356 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356,
                 _ => throw new NotSupportedException(testSetType.ToString())
             };
         }
@@ -39,12 +36,9 @@ namespace Velteto.CmcSwift.Presentation.Services
             // a round trip returns a different model.
             return testSetType switch
             {
-                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256_6 => Cmc256_6,
-                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256Plus_12 => Cmc256Plus_12_,
-                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc353_32 => Cmc353_32,
-                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356_60 => Cmc356_60,
-                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356_32 => Cmc356_32,
-                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356_42 => Cmc356_42,
+                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256Plus => Cmc256Plus,
+                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc353 => Cmc353,
+                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356 => Cmc356,
                 _ => throw new NotSupportedException(testSetType.ToString())
             };
         }

@@ -1,0 +1,48 @@
+// The host's part that Android plays for the app, and no more: a main thread with MAUI's dispatcher, the app built
+// by MauiProgram, its window created (which starts the app), then the navigation stack printed once the start page
+// is shown. The app keeps its data in the folder that CMCSWIFT_DATA names (default: CmcSwift in the user's local
+// application data).
+using MauiHost;
+using Velteto.CmcSwift.MauiSystem;
+
+if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("CMCSWIFT_DATA")))
+{
+    Environment.SetEnvironmentVariable("CMCSWIFT_DATA",
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CmcSwift"));
+}
+
+var dispatcher = HostDispatcher.Start();
+var shown = new TaskCompletionSource<NavigationPage>(TaskCreationOptions.RunContinuationsAsynchronously);
+IWindow? window = null;
+
+await dispatcher.DispatchAsync(() =>
+{
+    var app = MauiProgram.CreateMauiApp();
+    var application = app.Services.GetRequiredService<IApplication>();
+    window = application.CreateWindow(new ActivationState(new MauiContext(app.Services)));
+    var shell = (NavigationPage)((Window)window).Page!;
+    // The shell's first page stands only until the app shows its start page.
+    shell.PropertyChanged += (_, e) =>
+    {
+        if (e.PropertyName == nameof(NavigationPage.CurrentPage))
+        {
+            shown.TrySetResult(shell);
+        }
+    };
+    window.Created();
+    window.Activated();
+});
+
+var navigation = await shown.Task.WaitAsync(TimeSpan.FromSeconds(60));
+await dispatcher.DispatchAsync(() =>
+{
+    Console.WriteLine("Navigation stack:");
+    foreach (var page in navigation.Navigation.NavigationStack)
+    {
+        Console.WriteLine($"  {page.Title} ({page.GetType().Name})");
+    }
+
+    // Leaving the app stores its data, as Android does when the app goes to the background.
+    window!.Deactivated();
+    window.Stopped();
+});
