@@ -111,8 +111,9 @@ internal partial class TestSetService : Model, ITestSetService
 
 				try
 				{
-					// Handle special warnings
-					if (SafetyState is not ServiceSafetyState.ActiveReady)
+					// Handle special warnings. A test set without a safety system (before NET3, or safety
+					// switched off) is Disabled from RunAsync on and runs as well.
+					if (SafetyState is not (ServiceSafetyState.ActiveReady or ServiceSafetyState.Disabled))
 					{
 						Log.Default.TrackError($"Safety.ExecuteCoreInvalidSafetyState: {SafetyState}");
 
