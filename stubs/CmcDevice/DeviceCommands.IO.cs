@@ -109,6 +109,7 @@ namespace CmcDevice
             var mask = closed ? state.Inputs | 1u << (input - 1) : state.Inputs & ~(1u << (input - 1));
             if (mask != state.Inputs)
             {
+                state.InputsChanged |= mask ^ state.Inputs;
                 state.Inputs = mask;
                 if (state.Sampling != "off")
                 {

@@ -40,7 +40,7 @@ namespace CmcDevice
         /// Keyed by the command without its bracketed arguments: "out:aux(1):a(24)" is "out:aux:a".
         /// </summary>
         static readonly Dictionary<string, Func<DeviceState, Command, string>> handlers =
-            Connection.Concat(InputsOutputs).ToDictionary(x => x.Key, x => x.Value);
+            Connection.Concat(InputsOutputs).Concat(Analog).ToDictionary(x => x.Key, x => x.Value);
 
         static Dictionary<string, Func<DeviceState, Command, string>> Connection => new Dictionary<string, Func<DeviceState, Command, string>>
         {
@@ -50,7 +50,7 @@ namespace CmcDevice
             ["sys:watchdog:set"] = (state, command) => { command.Client.Watchdog = (int)command.Number(0, 0); return ""; },
             ["sys:watchdog:reset"] = (state, command) => "",
             ["sys:test?"] = (state, command) => string.Join(",", state.FailedChecks) + ";",
-            ["sys:status?"] = (state, command) => $"{state.Status.GetValueOrDefault((int)command.Number(0, 0))};",
+            ["sys:status?"] = (state, command) => $"{StatusValue(state, (int)command.Number(0, 0))};",
 
             // Association: a client is associated once the device has accepted it (DeviceServer.AcceptAssociation).
             ["sys:a:mode"] = (state, command) => { command.Number(0, 0); return ""; },
@@ -96,13 +96,57 @@ namespace CmcDevice
             ["out:cfg?"] = (state, command) => "1/3/v,2/3/i;",
         };
 
+        /// <summary>
+        /// Runs a command, or several under one node: "out:ana:v(1:1):a(2);f(50)" is "out:ana:v(1:1):a(2)" and
+        /// "out:ana:v(1:1):f(50)". Between seq:begin and seq:end commands are recorded instead.
+        /// </summary>
         /// <exception cref="DeviceError">The command is unknown or its arguments don't fit.</exception>
         public static string Run(DeviceState state, Session client, string text)
         {
+            var parts = Split(text.Trim(), ';');
+            var node = Split(parts[0], ':');
+            var prefix = string.Join(":", node.Take(node.Count - 1)) + ":";
+            return string.Concat(parts.Select((x, i) => RunOne(state, client, i == 0 ? x : prefix + x)));
+        }
+
+        static string RunOne(DeviceState state, Session client, string text)
+        {
             var command = Command.Parse(text) with { Client = client };
+            if (state.Recording != null && state.Step == 0 && command.Name is not ("seq:begin" or "seq:clr"))
+            {
+                Record(state, command, text);
+                return "";
+            }
+            if (channelCommand.Match(text) is { Success: true } match)
+            {
+                return RunChannelCommand(state, command, match);
+            }
             return handlers.TryGetValue(command.Name, out var handler)
                 ? handler(state, command)
                 : throw new DeviceError(UnknownCommand);
+        }
+
+        /// <summary>
+        /// Splits at each separator outside brackets and quotes.
+        /// </summary>
+        static List<string> Split(string text, char separator)
+        {
+            var parts = new List<string>();
+            var depth = 0;
+            var quoted = false;
+            var start = 0;
+            for (var i = 0; i < text.Length; i++)
+            {
+                quoted ^= text[i] == '"';
+                depth += quoted ? 0 : text[i] == '(' ? 1 : text[i] == ')' ? -1 : 0;
+                if (text[i] == separator && depth == 0 && !quoted)
+                {
+                    parts.Add(text[start..i]);
+                    start = i + 1;
+                }
+            }
+            parts.Add(text[start..]);
+            return parts;
         }
 
         public static bool IsAssociated(DeviceState state, Session client) => state.Associations.Any(x => x.Id == client.Client.Id);
@@ -198,10 +242,19 @@ namespace CmcDevice
         }
 
         /// <summary>
-        /// Ends what a closed connection held: its locks and a request it left waiting.
+        /// Ends what a closed connection held: its locks (the analog outputs switch off), its sequence and a request
+        /// it left waiting.
         /// </summary>
         public static void Release(DeviceState state, Session client)
         {
+            if (state.Locks.GetValueOrDefault((analogOutputsGroup, 1)) == client)
+            {
+                state.AnalogOn = false;
+            }
+            if (state.SequenceOwner == client)
+            {
+                state.Step = 0;
+            }
             foreach (var resource in state.Locks.Where(x => x.Value == client).Select(x => x.Key).ToList())
             {
                 state.Locks.Remove(resource);

@@ -28,6 +28,10 @@ namespace CmcDevice
         readonly TcpListener listener;
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         readonly List<Session> sessions = new List<Session>();
+        /// <summary>
+        /// The sequencer's clock.
+        /// </summary>
+        readonly Timer sequencer;
         string servicesFile;
         int lastHandle;
 
@@ -35,6 +39,13 @@ namespace CmcDevice
         public DeviceServer(int port = DefaultPort)
         {
             listener = new TcpListener(IPAddress.Loopback, port);
+            sequencer = new Timer(_ =>
+            {
+                lock (State)
+                {
+                    DeviceCommands.Tick(State);
+                }
+            });
         }
 
         /// <summary>
@@ -51,6 +62,7 @@ namespace CmcDevice
         {
             listener.Start();
             _ = AcceptLoop();
+            sequencer.Change(5, 5);
             servicesFile = Advertisement.ServicesFile;
             if (servicesFile != null)
             {
@@ -66,6 +78,7 @@ namespace CmcDevice
             }
             cancel.Cancel();
             listener.Stop();
+            sequencer.Dispose();
         }
 
         /// <summary>
@@ -87,6 +100,17 @@ namespace CmcDevice
             lock (State)
             {
                 DeviceCommands.SetInput(State, input, closed);
+            }
+        }
+
+        /// <summary>
+        /// A load overloads an analog output channel ("i1:1": current triple 1, phase 1) or stops doing so.
+        /// </summary>
+        public void SetOverload(string channel, bool overloaded)
+        {
+            lock (State)
+            {
+                _ = overloaded ? State.Overloads.Add(channel) : State.Overloads.Remove(channel);
             }
         }
 

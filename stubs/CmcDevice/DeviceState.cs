@@ -65,6 +65,51 @@ namespace CmcDevice
         public Queue<string> Events { get; } = new Queue<string>();
         public System.Diagnostics.Stopwatch Clock { get; } = System.Diagnostics.Stopwatch.StartNew();
 
+        // Analog outputs: the amplifier configurations of a CMC356 (voltage amplifier 1, current amplifiers 2 and 3),
+        // which of them is routed to each triple ("v(1)" -> uid), the signals of each channel ("v1:1", sig 2 "v1:1:2"),
+        // and whether the outputs are on.
+        public IReadOnlyList<AmplifierConfig> AmplifierConfigs { get; } = new[]
+        {
+            new AmplifierConfig("3ViA0std", 'v', 3, 300, new[] { 1 }, 0),
+            new AmplifierConfig("1ViA1std", 'v', 1, 300, new[] { 1 }, 14),
+            new AmplifierConfig("1ViA0ser12", 'v', 1, 600, new[] { 1 }, 4),
+            new AmplifierConfig("2ViA0iA1ser2", 'v', 2, 600, new[] { 1 }, 17),
+            new AmplifierConfig("3ViA0iA1std", 'v', 3, 300, new[] { 1 }, 13),
+            new AmplifierConfig("3IiA0std", 'i', 3, 32, new[] { 2 }, 18),
+            new AmplifierConfig("3IiB0std", 'i', 3, 32, new[] { 3 }, 19),
+            new AmplifierConfig("1IiA0par1", 'i', 1, 64, new[] { 2 }, 44),
+            new AmplifierConfig("1IiB0par1", 'i', 1, 64, new[] { 3 }, 45),
+            new AmplifierConfig("1IiA0ser12", 'i', 1, 32, new[] { 2 }, 47),
+            new AmplifierConfig("1IiB0ser12", 'i', 1, 32, new[] { 3 }, 48),
+            new AmplifierConfig("3IiA0iB0par3", 'i', 3, 64, new[] { 2, 3 }, 5),
+            new AmplifierConfig("1IiA0iB0par1", 'i', 1, 128, new[] { 2, 3 }, 43),
+            new AmplifierConfig("3IiA0iB0std", 'i', 3, 32, new[] { 2, 3 }, 40),
+            new AmplifierConfig("3IiA0iB0ser3", 'i', 3, 32, new[] { 2, 3 }, 37),
+            new AmplifierConfig("1IiA0iB0ser4", 'i', 1, 64, new[] { 2, 3 }, 42),
+            new AmplifierConfig("1IiA0iB0ser12", 'i', 1, 32, new[] { 2, 3 }, 10),
+        };
+        public Dictionary<string, AmplifierConfig> Routes { get; } = new Dictionary<string, AmplifierConfig>();
+        public Dictionary<string, Signal> Signals { get; } = new Dictionary<string, Signal>();
+        public bool AnalogOn { get; set; }
+        public string PhaseMode { get; set; } = "timeabs";
+        public string NominalFrequency { get; set; } = "50";
+        public double OverloadTime { get; set; }
+        /// <summary>
+        /// Channels ("i1:1") whose load overloads them (set from outside); reported while the outputs are on.
+        /// </summary>
+        public HashSet<string> Overloads { get; } = new HashSet<string>();
+
+        // Sequencer: the uploaded steps (commands, then the wait that ends them) and the commands after the last
+        // wait; while running, the step (1-based, 0 idle), its start, the inputs changed since, counters and loop.
+        public List<SequenceStep> Program { get; set; } = new List<SequenceStep>();
+        public List<string> Recording { get; set; }
+        public int Step { get; set; }
+        public Session SequenceOwner { get; set; }
+        public TimeSpan StepStart { get; set; }
+        public uint InputsChanged { get; set; }
+        public int[] Counters { get; } = new int[2];
+        public int Loop { get; set; }
+
         public const double AuxDCMaximum = 264;
         public double AuxDCVoltage { get; set; }
         public bool AuxDCOn { get; set; }
@@ -87,4 +132,24 @@ namespace CmcDevice
     }
 
     public sealed record Association(string Id, string User, string Host);
+
+    /// <summary>
+    /// A configuration of internal amplifiers: 'v' or 'i', its phases and range, the amplifiers it takes, its wiring image.
+    /// </summary>
+    public sealed record AmplifierConfig(string Uid, char Kind, int Phases, double Maximum, int[] Amplifiers, int WiringId);
+
+    public sealed class Signal
+    {
+        public string Wave { get; set; } = "sin";
+        public double Amplitude { get; set; }
+        public double Phase { get; set; }
+        public double Frequency { get; set; } = 50;
+        public bool On { get; set; } = true;
+    }
+
+    /// <summary>
+    /// Commands run on entering a step, and the wait that ends it: "seq:wait(trigger, jump[, seconds, jump])"
+    /// or "seq:wait(seconds, jump)"; a jump counts steps from this one (1 the next, 0 this one again).
+    /// </summary>
+    public sealed record SequenceStep(List<string> Commands, string Trigger, int TriggerJump, double? Timeout, int TimeoutJump);
 }

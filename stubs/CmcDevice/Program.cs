@@ -1,7 +1,8 @@
 // Stand-in for the CMC relay test set: listens for CMEP on 127.0.0.1 and advertises itself while it runs.
 // Options: [--port 2200] [--model CMC356-NET2] [--serial AB123] [--firmware 2.68.0007] [--min-client 2.40.0000]
 //          [--options UX-2BXS] [--name CMC] (a bare number is the port).
-// Its operator types: accept (associate the waiting client), input <1-10> on|off, safety <state>, quit.
+// Its operator types: accept (associate the waiting client), input <1-10> on|off, safety <state>,
+// overload <i1:1> on|off, quit.
 using CmcDevice;
 
 var options = new Dictionary<string, string>();
@@ -29,7 +30,7 @@ device.Start();
 AppDomain.CurrentDomain.ProcessExit += (_, _) => device.Dispose();
 Console.WriteLine($"CMC stand-in device {state.Model} {state.SerialNumber} {state.Firmware}: CMEP on 127.0.0.1:{device.Port}"
     + (Advertisement.ServicesFile is { } file ? $", advertised in {file}" : $" ({Advertisement.ServicesVariable} names no services file)"));
-Console.WriteLine("Commands: accept | input <1-10> on|off | safety <state> | quit");
+Console.WriteLine("Commands: accept | input <1-10> on|off | safety <state> | overload <i1:1> on|off | quit");
 string line;
 while ((line = Console.ReadLine()) != null)
 {
@@ -46,6 +47,9 @@ while ((line = Console.ReadLine()) != null)
             break;
         case "safety" when words.Length == 2 && int.TryParse(words[1], out var safety):
             device.SetSafetyState(safety);
+            break;
+        case "overload" when words.Length == 3:
+            device.SetOverload(words[1], words[2] == "on");
             break;
         case null:
             break;

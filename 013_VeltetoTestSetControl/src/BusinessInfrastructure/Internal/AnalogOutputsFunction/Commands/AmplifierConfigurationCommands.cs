@@ -211,9 +211,8 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
 
             var result = client.Exec(cmds);
 
-            // Only the first reply is parsed, so the returned numbers come from the first command
-            // sent, not from the query added last.
-            return ParseResult(result[0]).Select(ParseInt).ToArray();
+            // The amplifiers in use come from the query added last.
+            return ParseResult(result.Last()).Select(ParseInt).ToArray();
         }
     }
 }
