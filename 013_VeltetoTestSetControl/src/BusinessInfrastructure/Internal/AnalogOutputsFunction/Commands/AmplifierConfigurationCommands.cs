@@ -211,7 +211,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
 
             var result = client.Exec(cmds);
 
-            // The amplifiers in use come from the query added last.
+            // The amplifier numbers in use are the reply to the amp:def? query added last.
             return ParseResult(result.Last()).Select(ParseInt).ToArray();
         }
     }
