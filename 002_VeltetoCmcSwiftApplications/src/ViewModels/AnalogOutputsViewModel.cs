@@ -159,7 +159,7 @@ public class AnalogOutputsViewModel : ViewModelCore<IAnalogOutputsView>
         switch (mode)
         {
             case AnalogOutputRatioSettingMode.XToX:
-                // The analog signal type uses the kX-to-X ratio wording; other signal types use
+                // Voltage outputs use the kX-to-X ratio wording (kV to V); current outputs use
                 // X-to-X.
                 return string.Format(CultureInfo.CurrentCulture, signalsType == SignalType.V ? Resources.RatiokXToX : Resources.RatioXToX, settingModeUnit);
 
