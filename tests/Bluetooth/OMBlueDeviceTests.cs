@@ -11,6 +11,8 @@ namespace Velteto.CmcSwift.Tests.Bluetooth
     /// <summary>
     /// CMEP through 001's BluetoothTransportClient on 010's OMBlueSession, over the stand-in device's Bluetooth side.
     /// </summary>
+    // Every stand-in device advertises itself in the services file that the discovery tests watch.
+    [Collection("CMCSWIFT_NSD_SERVICES")]
     public sealed class OMBlueDeviceTests : IDisposable
     {
         readonly DeviceServer device = new DeviceServer(0);

@@ -28,7 +28,7 @@ public sealed class DeviceDiscoveryTests : IDisposable
     [Fact]
     public async Task AdvertisedDeviceIsFoundLostAndFoundAgain()
     {
-        File.WriteAllText(servicesFile, device);
+        Advertise(device);
         var added = new List<IDeviceInfo>();
         control.DeviceAdded += (_, e) => added.Add(e.Value);
 
@@ -38,11 +38,11 @@ public sealed class DeviceDiscoveryTests : IDisposable
         Assert.Equal(("CMC356-NET2", "AB123", "L.2.68.0007", "2.40.0000", "127.0.0.1"),
             (info.Model, info.SerialNumber, info.SoftwareVersion, info.MinClientVersion, info.IpConfig.Address));
 
-        File.WriteAllText(servicesFile, "");
+        Advertise("");
         await WaitUntil(() => !info.IsAvailable);
 
         // A device that comes back keeps its info object and is not added a second time.
-        File.WriteAllText(servicesFile, device);
+        Advertise(device);
         await WaitUntil(() => info.IsAvailable);
         Assert.Single(added);
         Assert.Empty(errors);
@@ -51,7 +51,7 @@ public sealed class DeviceDiscoveryTests : IDisposable
     [Fact]
     public async Task IncompleteOrUnresolvableServicesAreNotAdded()
     {
-        File.WriteAllText(servicesFile, device.Replace("\"serial\":\"AB123\",", "") + "\n"
+        Advertise(device.Replace("\"serial\":\"AB123\",", "") + "\n"
             + device.Replace("CMC356-AB123", "CMC356-XY9").Replace("127.0.0.1", "no-address"));
         var added = new List<IDeviceInfo>();
         control.DeviceAdded += (_, e) => added.Add(e.Value);
@@ -67,6 +67,13 @@ public sealed class DeviceDiscoveryTests : IDisposable
         control.StopDiscovery();
         control.Dispose();
         File.Delete(servicesFile);
+    }
+
+    // Replaced whole, as the stand-in expects: a resolve that reads a half-written file fails.
+    private void Advertise(string services)
+    {
+        File.WriteAllText(servicesFile + ".new", services);
+        File.Move(servicesFile + ".new", servicesFile, true);
     }
 
     private static async Task WaitUntil(Func<bool> condition)

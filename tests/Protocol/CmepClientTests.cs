@@ -8,6 +8,8 @@ namespace Velteto.CmcSwift.Tests.Protocol
     /// <summary>
     /// The real CmepClient over TcpTransportClient, against the stand-in device on loopback.
     /// </summary>
+    // Every stand-in device advertises itself in the services file that the discovery tests watch.
+    [Collection("CMCSWIFT_NSD_SERVICES")]
     public sealed class CmepClientTests : IDisposable
     {
         readonly DeviceServer device = new DeviceServer(0);
