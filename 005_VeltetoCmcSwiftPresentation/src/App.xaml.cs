@@ -87,6 +87,8 @@ public partial class App : Application
                 : level == LogLevel.Info ? SourceLevels.Information
                 : level == LogLevel.Warn ? SourceLevels.Warning
                 : SourceLevels.Error;
+            // A new start replaces the listener of the one before.
+            source.Listeners.Remove(source.Name);
             source.Listeners.Add(new LogTraceListener(source.Name));
             AddRule(source.Name, level);
         }

@@ -57,7 +57,7 @@ internal partial class TestSetService : Model, ITestSetService
 
     /// <summary>
     /// This is async void, so every exception must be caught here. The finally block resets
-    /// SafetyState to Unknown whenever observation ends, whether by cancellation, error or normal
+    /// SafetyState to unknown (null) whenever observation ends, whether by cancellation, error or normal
     /// completion.
     /// </summary>
     private async void ObserveSafetyState()
