@@ -111,7 +111,7 @@ public partial class ExecutionBar : ContentView
 
         await Task.WhenAll(
             this.tryConnectingBar.TranslateTo(0, this.TestSetService.IsConnecting ? 0 : hideOffsetY),
-            !SupportsSafety() ? Task.CompletedTask : this.safetyBar.TranslateTo(0, this.TestSetService.IsConnected && this.TestSetService.SafetyState is not null and not SafetyState.SelfResetActive ? 0 : hideOffsetY),
+            !SupportsSafety() ? Task.CompletedTask : this.safetyBar.TranslateTo(0, this.TestSetService.IsConnected && this.TestSetService.SafetyState is not null and not SafetyState.ActiveReady ? 0 : hideOffsetY),
             this.unlockSliderBar.TranslateTo(0, showUnlockSlider ? 0 : hideOffsetY),
             this.stopExecutionBar.TranslateTo(0, this.TestSetService.IsExecuting ? 0 : hideOffsetY));
     }

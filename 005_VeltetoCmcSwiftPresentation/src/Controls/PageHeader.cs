@@ -8,6 +8,9 @@ public class PageHeader : ContentView
     public static readonly BindableProperty HasBackNavigationProperty = BindableProperty.Create(
         nameof(HasBackNavigation), typeof(bool), typeof(PageHeader), true);
 
+    public static readonly BindableProperty AlwaysBackNavigationProperty = BindableProperty.Create(
+        nameof(AlwaysBackNavigation), typeof(bool), typeof(PageHeader), false);
+
     /// <summary>
     /// Whether the back button is offered; it is enabled only while the shell can navigate back.
     /// </summary>
@@ -15,5 +18,14 @@ public class PageHeader : ContentView
     {
         get => (bool)GetValue(HasBackNavigationProperty);
         set => SetValue(HasBackNavigationProperty, value);
+    }
+
+    /// <summary>
+    /// Whether the back button stays while the test set executes; an execution page hides it otherwise.
+    /// </summary>
+    public bool AlwaysBackNavigation
+    {
+        get => (bool)GetValue(AlwaysBackNavigationProperty);
+        set => SetValue(AlwaysBackNavigationProperty, value);
     }
 }

@@ -16,8 +16,8 @@ public partial class AuxDCSafetyStateToTextConverter : IValueConverter
         // Only the two safe states have text here; every other state gives null.
         string? msg = value switch
         {
-            SafetyState.InterlockKey => Resources.SafetyInterlockKey,
-            SafetyState.SafeToWire => Resources.SafetySafeToWire,
+            SafetyState.SafeLocked => Resources.SafetyInterlockKey,
+            SafetyState.Safe => Resources.SafetySafeToWire,
             _ => null
         };
 

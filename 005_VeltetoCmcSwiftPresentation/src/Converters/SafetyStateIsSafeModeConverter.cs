@@ -10,9 +10,9 @@ public sealed class SafetyStateIsSafeModeConverter : IValueConverter
     {
         if(value is SafetyState state)
         {
-            // Only the interlock-key and safe-to-wire states count as safe mode; a non-state value
-            // gives null.
-            return state is SafetyState.InterlockKey or SafetyState.SafeToWire;
+            // Only the interlock-key (locked) and safe-to-wire states count as safe mode; a non-state
+            // value gives null.
+            return state is SafetyState.SafeLocked or SafetyState.Safe;
         }
 
         return null;

@@ -14,10 +14,9 @@ public class SafetyStateToTextConverter : IValueConverter
         value is SafetyState
             ? (SafetyState)value switch
               {
-                  SafetyState.Unavailable or SafetyState.PulledOut or SafetyState.NotReady or SafetyState.InProgress =>
-                      Resources.SafetyWaitUntilReady,
-                  SafetyState.InterlockKey => Resources.SafetyInterlockKey,
-                  SafetyState.SafeToWire => Resources.SafetySafeToWire,
+                  SafetyState.NotReady or SafetyState.Unconfirmed => Resources.SafetyWaitUntilReady,
+                  SafetyState.SafeLocked => Resources.SafetyInterlockKey,
+                  SafetyState.Safe => Resources.SafetySafeToWire,
                   _ => null
               }
             : null;
