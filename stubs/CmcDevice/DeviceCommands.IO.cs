@@ -56,13 +56,13 @@ namespace CmcDevice
             // out:bin(m:g):cfg? count, -, -, -, kind, brick; on/off take bit numbers from 1.
             ["out:bin:cfg?"] = (state, command) => command.Arguments.Count == 0 || command.Text(0, 0) == "ext"
                 ? "1;"
-                : command.Arguments[0].Count == 1 ? "1,,0,0,0,0;" : $"{DeviceState.Outputs},0,0,0,binout,1;",
+                : command.Arguments[0].Count == 1 ? $"{DeviceState.Outputs},,0,0,0,0;" : "1,0,0,0,binout,1;",
             ["out:bin:on"] = (state, command) => SetOutputs(state, command, true),
             ["out:bin:off"] = (state, command) => SetOutputs(state, command, false),
             ["out:bin:name"] = (state, command) =>
             {
                 Require(state, command, binaryOutputsGroup);
-                var output = (int)command.Number(0, 2);
+                var output = (int)command.Number(0, 1);
                 state.OutputNames[output >= 1 && output <= DeviceState.Outputs ? output - 1 : throw new DeviceError(InvalidParameter)] = command.Text(1, 0);
                 return "";
             },

@@ -47,14 +47,14 @@ namespace CmcDevice
         public int SafetyState { get; set; } = 61;
 
         // Binary inputs: module 1, InputGroups groups of InputsPerGroup inputs, all on brick 1; bit n of the
-        // masks is input n + 1.
-        public const int InputGroups = 5;
-        public const int InputsPerGroup = 2;
+        // masks is input n + 1. One input a group, as the app takes group n for input n.
+        public const int InputGroups = 10;
+        public const int InputsPerGroup = 1;
         public InputGroup[] InputGroupSettings { get; } = Enumerable.Range(0, InputGroups).Select(_ => new InputGroup()).ToArray();
         public string[] InputNames { get; } = new string[InputGroups * InputsPerGroup];
         public uint Inputs { get; set; }
 
-        // Binary outputs: module 1, one group of Outputs relays on brick 1.
+        // Binary outputs: module 1, Outputs groups of one relay each (the app takes group n for output n), on brick 1.
         public const int Outputs = 4;
         public string[] OutputNames { get; } = new string[Outputs];
         public uint OutputsClosed { get; set; }
