@@ -2,7 +2,8 @@ using Velteto.CmcSwift.Applications.ViewModels;
 
 namespace Velteto.CmcSwift.Presentation.Views;
 
-public partial class AssociateView : Velteto.CmcSwift.Applications.Views.IAssociateView
+public partial class AssociateView : Velteto.CmcSwift.Applications.Views.IAssociateView,
+    Velteto.CmcSwift.Applications.Services.IExecutionAware
 {
     private AssociateViewModel? viewModel;
 
