@@ -62,7 +62,7 @@ namespace CmcDevice
             ["out:bin:name"] = (state, command) =>
             {
                 Require(state, command, binaryOutputsGroup);
-                var output = command.Number(0, 2) == 1 ? (int)command.Number(0, 1) : 0;
+                var output = (int)command.Number(0, 1);
                 state.OutputNames[output >= 1 && output <= DeviceState.Outputs ? output - 1 : throw new DeviceError(InvalidParameter)] = command.Text(1, 0);
                 return "";
             },
