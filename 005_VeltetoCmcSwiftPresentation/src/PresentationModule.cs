@@ -17,6 +17,10 @@ public class PresentationModule : Module
         builder.RegisterType<ShellView>().As<IShellView>().SingleInstance();
         builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
         builder.RegisterType<AssociateView>().As<IAssociateView>().SingleInstance();
+        builder.RegisterType<TestView>().As<ITestView>().SingleInstance();
+        builder.RegisterType<EventsView>().As<IEventsView>().SingleInstance();
+        builder.RegisterType<AuxDCView>().As<IAuxDCView>().SingleInstance();
+        builder.RegisterType<PolarityCheckView>().As<IPolarityCheckView>().SingleInstance();
 
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();
         builder.RegisterType<DataService>().As<IDataService>().SingleInstance();

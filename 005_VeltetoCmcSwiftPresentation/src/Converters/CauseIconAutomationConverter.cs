@@ -16,8 +16,8 @@ public class CauseIconAutomationConverter : IValueConverter
     public object Convert(object value, Type targetType, object? parameter, CultureInfo culture) =>
         value switch
         {
-            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryOpen => "binaryOpen",
-            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryClosed => "binaryClosed",
+            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryOutputOpen => "binaryOpen",
+            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryOutputClose => "binaryClosed",
             _ => null
         };
 

@@ -12,8 +12,8 @@ public class CauseIconConverter : IValueConverter
     public object Convert(object value, Type targetType, object? parameter, CultureInfo culture) =>
         value switch
         {
-            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryOpen => "\ue901",
-            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryClosed => "\ue901",
+            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryOutputOpen => "\ue901",
+            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryOutputClose => "\ue901",
             _ => null
         };
 

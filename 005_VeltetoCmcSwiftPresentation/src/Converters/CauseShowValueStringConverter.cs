@@ -18,7 +18,7 @@ public class CauseShowValueStringConverter : IValueConverter
         if(value is EventItem eventItem)
         {
             EventItemType type = eventItem.EventItemType;
-            if(type == EventItemType.BinaryOpen || type == EventItemType.BinaryClosed)
+            if(type == EventItemType.BinaryOutputOpen || type == EventItemType.BinaryOutputClose)
             {
                 return false;
             }

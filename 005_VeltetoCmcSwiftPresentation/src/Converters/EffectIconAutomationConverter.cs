@@ -17,8 +17,8 @@ public class EffectIconAutomationConverter : IValueConverter
     public object Convert(object value, Type targetType, object? parameter, CultureInfo culture) =>
         value switch
         {
-            EventItem eventItem when eventItem.EventItemType is EventItemType.EffectOnBinaryOutputLowHigh => "LowHigh",
-            EventItem eventItem when eventItem.EventItemType is EventItemType.EffectOnBinaryOutputHighLow => "HighLow",
+            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryInputClose => "LowHigh",
+            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryInputOpen => "HighLow",
             _ => null
         };
 

@@ -16,8 +16,8 @@ public class EffectIconConverter : IValueConverter
     public object Convert(object value, Type targetType, object? parameter, CultureInfo culture) =>
         value switch
         {
-            EventItem eventItem when eventItem.EventItemType is EventItemType.EffectOnBinaryOutputLowHigh => "\ue918",
-            EventItem eventItem when eventItem.EventItemType is EventItemType.EffectOnBinaryOutputHighLow => "\ue917",
+            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryInputClose => "\ue918",
+            EventItem eventItem when eventItem.EventItemType is EventItemType.BinaryInputOpen => "\ue917",
             _ => null
         };
 

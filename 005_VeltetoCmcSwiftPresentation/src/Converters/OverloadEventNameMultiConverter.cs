@@ -24,8 +24,8 @@ public class OverloadEventNameMultiConverter : IMultiValueConverter
         {
             return null;
         }
-        // Every type other than OverloadOn gets the "off" text.
-        string status = eventItemType == EventItemType.OverloadOn ? Resources.Overload : Resources.OverloadOff;
+        // Every type other than OverloadActive gets the "off" text.
+        string status = eventItemType == EventItemType.OverloadActive ? Resources.Overload : Resources.OverloadOff;
         // Name and status are joined with one space, e.g. "Name: Overload on" style output.
         return string.Format(CultureInfo.CurrentCulture, "{0} {1}", name, status);
     }

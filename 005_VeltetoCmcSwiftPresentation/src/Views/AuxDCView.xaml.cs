@@ -74,7 +74,7 @@ namespace Velteto.CmcSwift.Presentation.Views
       /// <summary>
       /// This routes the IView binding context to the page's own BindingContext.
       /// </summary>
-      object IView.BindingContext { get => base.BindingContext; set => base.BindingContext = value; }
+      object System.Waf.Applications.IView.BindingContext { get => base.BindingContext; set => base.BindingContext = value; }
 
       #endregion
    }

@@ -27,11 +27,11 @@ public partial class EventsContentView : ContentView
 		eventLabelStyle.Setters.Add(new Setter { Property = Label.LineBreakModeProperty, Value = LineBreakMode.NoWrap });
 		Resources.Add("EventLabel", eventLabelStyle);
 
-		var causeEventTemplate = new DataTemplate(LoadCauseEventTemplate);
+		var causeEventTemplate = LoadCauseEventTemplate();
 		Resources.Add("CauseEventTemplate", causeEventTemplate);
 		var effectEventTemplate = new DataTemplate(LoadEffectEventTemplate);
 		Resources.Add("EffectEventTemplate", effectEventTemplate);
-		var overloadEventTemplate = new DataTemplate(LoadOverloadEventTemplate);
+		var overloadEventTemplate = new DataTemplate(new cl().LoadDataTemplate);
 		Resources.Add("OverloadEventTemplate", overloadEventTemplate);
 
 		var eventItemTemplateSelector = new EventItemTemplateSelector

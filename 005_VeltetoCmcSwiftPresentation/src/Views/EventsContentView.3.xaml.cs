@@ -11,7 +11,7 @@ public partial class EventsContentView : ContentView
 	/// Builds the visual tree for one event row; all bindings are OneTime, so the row shows the
 	/// event as it was when bound and does not follow later changes.
 	/// </summary>
-	private object LoadEventItemTemplate()
+	private object LoadEffectEventTemplate()
 	{
 		// The 2-unit bottom padding on a white background leaves a white gap between rows.
 		var eventItem = new Grid

@@ -6,6 +6,7 @@ namespace Velteto.CmcSwift.Presentation.Views;
 public partial class EventsContentView
 {
 	EventsViewModel? viewModel;
+	Label elapsedTimeLabel;
 	CancellationTokenSource timerCancellation;
 
 	public EventsContentView()

@@ -16,7 +16,7 @@ namespace Velteto.CmcSwift.Presentation.Views {
 		/// Builds the row template for one recorded event: a white content grid inside an outer
 		/// grid whose bottom padding lets its coloured background show as a separator line.
 		/// </summary>
-		private global::Microsoft.Maui.Controls.DataTemplate LoadDataTemplate()
+		private global::Microsoft.Maui.Controls.DataTemplate LoadCauseEventTemplate()
 		{
 			var rootContentView = this;
 			global::Microsoft.Maui.Controls.Style FindCauseLabelStyle()

@@ -1,6 +1,7 @@
 using System.Waf.Applications;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Graphics;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.Views;

@@ -109,17 +109,4 @@ public partial class PolarityCheckView : ExecutionContentPage, IPolarityCheckVie
         }
         return view;
     }
-
-    /// <summary>
-    /// Looks in the page's own resources first, then in the application's. If the key is in
-    /// neither, the application indexer throws. If the value is not a Style, the cast throws.
-    /// </summary>
-    private Style FindStyle(string key)
-    {
-        if (Resources.TryGetValue(key, out var value))
-        {
-            return (Style)value;
-        }
-        return (Style)Application.Current!.Resources[key];
-    }
 }

@@ -10,7 +10,25 @@ public partial class TestView : ExecutionContentPage, ITestView
 {
     public TestView()
     {
+        // The commands and lists that the XAML binds to exist before it is loaded.
+        openPrimSecCommand = new System.Waf.Applications.DelegateCommand(ShowPrimarySecondaryLabels);
+        closePrimSecCommand = new System.Waf.Applications.DelegateCommand(HidePrimarySecondaryLabels);
+        openStatesCommand = new System.Waf.Applications.DelegateCommand(ShowStatesHeader);
+        closeStatesCommand = new System.Waf.Applications.DelegateCommand(HideStatesHeader);
+        AvailableFaultTypes = Enum.GetValues<FaultType>();
+        // Wider than a phone held upright: the events pane goes beside the test.
+        minLandscapeLayoutWidth = 800;
+        eventsContentView = new Lazy<EventsContentView>(() => new EventsContentView());
+
         InitializeComponent();
+
+        var settingTemplates = (TemplateSelectors.AnalogSettingTemplateSelector)Resources["AnalogSettingTemplateSelector"];
+        settingTemplates.V3BalancedTemplate = new DataTemplate(new V3BalancedSettingTemplate { parentValues = [this] }.LoadDataTemplate);
+        settingTemplates.V3I3BalancedTemplate = CreateV3I3BalancedSettingTemplate();
+        settingTemplates.V3I3FaultTemplate = new DataTemplate(CreateFaultSettingView);
+        settingTemplates.I3FaultTemplate = new DataTemplate(new dm().LoadDataTemplate);
+        BindableLayout.SetItemTemplate(binaryOutputsList, new DataTemplate(createBinaryOutputButton));
+        BindableLayout.SetItemTemplate(binaryInputsList, CreateBinaryInputTemplate());
     }
 
     private DataTemplate CreateV3I3BalancedSettingTemplate()

@@ -11,6 +11,11 @@ public partial class TestView : ExecutionContentPage, ITestView, System.Waf.Appl
 {
     private sealed partial class V3BalancedSettingTemplate
     {
+        /// <summary>
+        /// The elements whose resources come before the application's (the page).
+        /// </summary>
+        internal object[]? parentValues;
+
         internal object LoadDataTemplate()
         {
             var rootGrid = new Grid();

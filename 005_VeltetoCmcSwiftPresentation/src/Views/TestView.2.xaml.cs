@@ -5,7 +5,6 @@ using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Domain.TestSequence;
 using Velteto.CmcSwift.Presentation.Controls;
-using Velteto.CmcSwift.Presentation.Resources;
 using Velteto.Maui.Controls.Converters;
 
 namespace Velteto.CmcSwift.Presentation.Views;

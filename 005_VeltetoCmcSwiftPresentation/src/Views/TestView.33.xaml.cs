@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using CommunityToolkit.Maui.Markup;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Hosting;
@@ -9,9 +8,7 @@ using Velteto.CmcSwift.Applications.DataModels;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Domain.TestSequence;
 using Velteto.CmcSwift.Presentation.Controls;
-using static CommunityToolkit.Maui.Markup.GridRowsColumns;
 using Label = Microsoft.Maui.Controls.Label;
-using TableView = Velteto.CmcSwift.Presentation.Controls.TableView;
 namespace Velteto.CmcSwift.Presentation.Views;
 
 /// <summary>

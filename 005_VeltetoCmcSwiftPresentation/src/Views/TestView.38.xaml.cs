@@ -4,7 +4,7 @@ using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Presentation.Controls;
 
 namespace Velteto.CmcSwift.Presentation.Views;
-public partial class TestView : ExecutionContentPage, ITestView, IView, IExecutionAware
+public partial class TestView : ExecutionContentPage, ITestView, System.Waf.Applications.IView, IExecutionAware
 {
     private sealed partial class dt
     {

@@ -8,6 +8,6 @@ namespace Velteto.CmcSwift.Presentation.Views;
 /// <summary>
 /// Represents the view for TestsSuite tests.
 /// </summary>
-public partial class TestView : ExecutionContentPage, ITestView, IView, IExecutionAware
+public partial class TestView : ExecutionContentPage, ITestView, System.Waf.Applications.IView, IExecutionAware
 {
 }

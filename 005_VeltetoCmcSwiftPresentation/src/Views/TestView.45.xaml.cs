@@ -2,12 +2,9 @@ using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Controls.Shapes;
 using Velteto.CmcSwift.Applications.DataModels;
 using Velteto.CmcSwift.Applications.Services;
-using Velteto.CmcSwift.Applications.Utility;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Domain.Core;
-using Velteto.CmcSwift.Domain.ExecutionSeries;
-using Velteto.CmcSwift.Domain.SoftwareSignal;
 using Velteto.CmcSwift.Domain.TestSequence;
 using Velteto.CmcSwift.Presentation.Converters;
 using Velteto.CmcSwift.Presentation.Controls;
@@ -16,15 +13,10 @@ using Velteto.CmcSwift.Presentation.TemplateSelectors;
 using Velteto.CmcSwift.Presentation.TriggerAction;
 using Velteto.Maui.Controls;
 using Velteto.Maui.Controls.Converters;
-using PanCardView.Processors;
 using System.Waf.Applications;
 using System.Waf.Foundation;
 using Microsoft.Maui.Graphics;
-using CommunityToolkit.Maui.Behaviors;
-using CommunityToolkit.Maui.Core.Primitives;
 using System.Collections.Immutable;
-using CommunityToolkit.Maui.Animations;
-using CommunityToolkit.Maui.Core;
 
 namespace Velteto.CmcSwift.Presentation.Views;
 
@@ -99,7 +91,7 @@ public partial class TestView : ExecutionContentPage, ITestView
                             // BinaryOutputConfigModel. When IsClosed is true, the trigger swaps
                             // the open glyph for the closed one. When the trigger no longer holds,
                             // the glyph set above applies again.
-                            Binding = new Binding(nameof(Signal.Value) + "." + nameof(BinaryValue.IsClosed)),
+                            Binding = new Binding(nameof(BinaryOutputConfigModel.Value) + "." + nameof(BinaryOutputValue.IsClosed)),
                             Value = bool.TrueString,
                             Setters =
                             {
@@ -135,7 +127,7 @@ public partial class TestView : ExecutionContentPage, ITestView
         // the page as its source and walks through its BindingContext.
         view.SetBinding(OCommandView.CommandProperty,
             new Binding(
-                "BindingContext." + nameof(TestPageViewModel.ToggleBinaryOutputCommand),
+                "BindingContext." + nameof(TestViewModel.ToggleBinaryOutputCommand),
                 source: this));
 
         // The parameter is the row's own BinaryOutputConfigModel. The getter returns it with true

@@ -9,7 +9,6 @@ using Velteto.CmcSwift.Presentation.TemplateSelectors;
 using Velteto.CmcSwift.Presentation.TriggerAction;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
-using CommunityToolkit.Maui.Extensions;
 using Velteto.Maui.Controls.Converters;
 using Velteto.CmcSwift.Applications.DataModels;
 using Velteto.CmcSwift.Applications.Services;
@@ -21,18 +20,11 @@ using Velteto.CmcSwift.Presentation.Properties;
 using Velteto.CmcSwift.Presentation.TemplateSelectors;
 using Velteto.CmcSwift.Presentation.TriggerAction;
 using Microsoft.Maui.Controls.Shapes;
-using PanCardView;
-using PanCardView.Processors;
 
 namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class TestView : ExecutionContentPage, ITestView
 {
-    protected override void OnBindingContextChanged()
-    {
-        base.OnBindingContextChanged();
-    }
-
     private void GridChanged(object? sender, EventArgs e)
     {
     }

@@ -32,7 +32,7 @@ public partial class TestView : global::Velteto.CmcSwift.Presentation.Controls.E
 			var strWidths = colString.Split(new char[] {'+'}, StringSplitOptions.RemoveEmptyEntries );
 			if (strWidths.Length == 1)
 			{
-				columnDefinitionCollection.Add(new(new(GetGridLength(colString))));
+				columnDefinitionCollection.Add(new(GetGridLength(colString)));
 			}
 			else
 			{

@@ -4,7 +4,6 @@ using System.Waf.Applications;
 using System.Windows.Input;
 using Autofac;
 using Microsoft.Maui.Controls;
-using CommunityToolkit.Maui.Core.Extensions;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Presentation.Controls;
