@@ -16,6 +16,7 @@ public class PresentationModule : Module
         // The view models are singletons, so each view is created once for its view model.
         builder.RegisterType<ShellView>().As<IShellView>().SingleInstance();
         builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
+        builder.RegisterType<ChooseTestSetView>().As<IChooseTestSetView>().SingleInstance();
         builder.RegisterType<AssociateView>().As<IAssociateView>().SingleInstance();
 
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();

@@ -1,16 +1,21 @@
-using System.Windows.Input;
+using System.Reflection;
+using System.Resources;
 using Android.Net.Nsd;
 using CmcDevice;
 using MauiHost;
+using Microsoft.Maui.Controls.Internals;
 using Velteto.CmcSwift.Applications.Services;
+using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.MauiSystem;
+using Velteto.Maui.Controls;
 using Xunit;
 
 namespace Velteto.CmcSwift.Tests.Screens;
 
 /// <summary>
-/// Choosing and connecting the stand-in device from the program's start, as the user does.
+/// From the program's start with the stand-in device advertised: the user chooses it on the choose-test-set page and
+/// connects from a page that keeps the connection.
 /// </summary>
 [Collection(NsdManager.ServicesVariable)]
 public sealed class ConnectTests : IDisposable
@@ -32,46 +37,77 @@ public sealed class ConnectTests : IDisposable
     {
         if (app != null)
         {
-            OnHost(() => { app.GetRequiredService<IExecutionService>().DisconnectCommand.Execute(null); return 0; }).Wait(timeout);
+            OnHost(() => Execution.DisconnectCommand.Execute(null)).Wait(timeout);
         }
         device.Dispose();
         File.Delete(services);
-        if (Environment.GetEnvironmentVariable("KEEPDATA") == null) Directory.Delete(dataFolder, true); else Console.Error.WriteLine("DATA " + dataFolder);
+        Directory.Delete(dataFolder, true);
     }
 
+    private ITestSetService TestSetService => app.GetRequiredService<ITestSetService>();
+
+    private IExecutionService Execution => app.GetRequiredService<IExecutionService>();
+
     /// <summary>
-    /// A page that keeps the connection, as the test page does (not in the build yet).
+    /// Stands for the test page (not in the build yet): a page that keeps the connection.
     /// </summary>
     private sealed class ExecutionPage : ContentPage, IExecutionAware
     {
     }
 
     [Fact]
-    public async Task Connect_shows_the_associate_page_until_the_device_accepts_and_an_input_change_arrives()
+    public async Task The_discovered_device_is_listed_with_its_serial_and_chosen_into_the_root()
     {
-        device.Start();
-        await Start();
-        var testSetService = app.GetRequiredService<ITestSetService>();
-        await OnHost(() => testSetService.StartDiscovery());
-        await Until(() => testSetService.AvailableTestSets.Any(x => x.SerialNumber == "AB123"));
-        await OnHost(() =>
-        {
-            testSetService.SelectedTestSet = testSetService.AvailableTestSets.First(x => x.SerialNumber == "AB123");
-            testSetService.StopDiscovery();
-            return ((IShellView)shell).Navigate(new ExecutionPage());
-        });
+        await StartAndChoose();
 
-        await OnHost(() => { app.GetRequiredService<IExecutionService>().ConnectAndObserveCommand.Execute(null); return 0; });
-        await Until(() => shell.CurrentPage is IAssociateView);
-        await Until(() => device.AcceptAssociation());
-        await Until(() => testSetService.IsConnected && shell.CurrentPage is ExecutionPage);
-
-        device.SetInput(1, true);
-        await Until(() => testSetService.Root!.SignalPool.BinaryInputSignals[0].IsClosed == true);
+        Assert.IsAssignableFrom<IChooseTestSetView>(shell.CurrentPage);
+        Assert.Equal("AB123", TestSetService.Root!.TestSetConfig.TestSet.SerialNumber);
+        Assert.False(TestSetService.Root.TestSetConfig.TestSet.IsPlaceholder);
     }
 
-    private async Task Start()
+    [Fact]
+    public async Task Connecting_shows_the_associate_page_until_the_device_accepts_and_disconnect_ends_the_session()
     {
+        await StartAndChoose();
+        await ConnectAndAssociate();
+
+        await OnHost(() => Execution.DisconnectCommand.Execute(null));
+        await Until(() => !TestSetService.IsConnected);
+        Assert.Empty(device.State.Locks);
+    }
+
+    [Fact]
+    public async Task An_input_changed_at_the_device_reaches_its_binary_input()
+    {
+        await StartAndChoose();
+        await ConnectAndAssociate();
+
+        device.SetInput(1, true);
+        await Until(() => TestSetService.Root!.SignalPool.BinaryInputSignals[0].IsClosed == true);
+    }
+
+    [Fact]
+    public async Task An_old_firmware_is_refused_with_the_message_for_it()
+    {
+        device.State.Firmware = "2.54.0026";
+        await StartAndChoose();
+        await OnHost(() => ((IShellView)shell).Navigate(new ExecutionPage()));
+
+        await OnHost(() => Execution.ConnectAndObserveCommand.Execute(null));
+        await Until(() => PendingAlert() != null);
+        var texts = new ResourceManager("Velteto.CmcSwift.Applications.Properties.Resources", typeof(IExecutionService).Assembly);
+        Assert.Equal(texts.GetString("IncompatibleFirmwareVersionTitle"), PendingAlert()!.Title);
+        Assert.False(TestSetService.IsConnected);
+        Assert.Empty(device.State.Locks);
+    }
+
+    /// <summary>
+    /// Starts the program with the device advertised, opens the choose-test-set page from the start page and taps
+    /// the device once the list shows its serial.
+    /// </summary>
+    private async Task StartAndChoose()
+    {
+        device.Start();
         var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         await OnHost(() =>
         {
@@ -87,9 +123,41 @@ public sealed class ConnectTests : IDisposable
             };
             window.Created();
             app = mauiApp.Services;
-            return 0;
         });
         await shown.Task.WaitAsync(timeout);
+
+        await OnHost(() => app.GetRequiredService<StartPageViewModel>().ChooseTestSetCommand.Execute(null));
+        OButton? button = null;
+        await Until(() => (button = TestSetButton("AB123")) != null);
+        await OnHost(() => button!.Command.Execute(button.CommandParameter));
+    }
+
+    /// <summary>
+    /// The button of the list on the shown page whose test set has the serial.
+    /// </summary>
+    private OButton? TestSetButton(string serial) => shell.CurrentPage.GetVisualTreeDescendants().OfType<OButton>()
+        .FirstOrDefault(x => x.GetVisualTreeDescendants().OfType<Label>().Any(y => y.AutomationId == "TestSetSerialNo" && y.Text == serial));
+
+    private async Task ConnectAndAssociate()
+    {
+        await OnHost(() => ((IShellView)shell).Navigate(new ExecutionPage()));
+        await OnHost(() => Execution.ConnectAndObserveCommand.Execute(null));
+
+        await Until(() => shell.CurrentPage is IAssociateView);
+        Assert.False(TestSetService.IsConnected);
+        await Until(() => device.AcceptAssociation());
+        await Until(() => TestSetService.IsConnected && shell.CurrentPage is ExecutionPage);
+        Assert.True(TestSetService.IsAssociated);
+    }
+
+    /// <summary>
+    /// The alert that the shown page holds for the screen (the host shows none here).
+    /// </summary>
+    private AlertArguments? PendingAlert()
+    {
+        var pending = (List<Action>)typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(shell)!;
+        return pending.Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<AlertArguments>().FirstOrDefault())
+            .LastOrDefault(x => x != null);
     }
 
     private static async Task Until(Func<bool> condition)
@@ -102,4 +170,6 @@ public sealed class ConnectTests : IDisposable
     }
 
     private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
+
+    private static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);
 }

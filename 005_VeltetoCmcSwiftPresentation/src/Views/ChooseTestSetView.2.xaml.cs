@@ -16,15 +16,6 @@ namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class ChooseTestSetView : OContentPage, IChooseTestSetView
 {
-    #region Constructor(s)
-
-    public ChooseTestSetView()
-    {
-        InitializeComponent();
-    }
-
-    #endregion
-
     #region Methods / EventHandlers
 
     /// <summary>

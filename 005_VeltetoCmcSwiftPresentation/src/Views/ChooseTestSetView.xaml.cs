@@ -12,10 +12,74 @@ namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class ChooseTestSetView : OContentPage, Applications.Views.IChooseTestSetView
 {
+    private Applications.ViewModels.ChooseTestSetViewModel? viewModel;
+
+    // The elements that InitializeComponent builds and names.
+    private ChooseTestSetView testsetPage = null!;
+    private ScrollView testSetsListScrollViewer = null!;
+    private VerticalStackLayout selectedTestSetPanel = null!;
+    private Label progressLabel = null!;
+    private VerticalStackLayout testSetsList = null!;
+    private Expander cmc500legendExpander = null!;
 
     public ChooseTestSetView()
     {
         this.InitializeComponent();
+    }
+
+    /// <summary>
+    /// The chosen test set now stands at the top, under "test set in use", so the page scrolls up to it.
+    /// </summary>
+    public void NotifyTestSetSelected()
+    {
+        _ = testSetsListScrollViewer.ScrollToAsync(0, 0, true);
+    }
+
+    protected override void OnBindingContextChanged()
+    {
+        base.OnBindingContextChanged();
+        viewModel ??= (Applications.ViewModels.ChooseTestSetViewModel)BindingContext;
+    }
+
+    /// <summary>
+    /// Discovery runs while the page is shown.
+    /// </summary>
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        viewModel!.ViewAppearing();
+    }
+
+    protected override void OnDisappearing()
+    {
+        viewModel!.ViewDisappearing();
+        base.OnDisappearing();
+    }
+
+    private object LoadTestSetTemplate() => CreateTestSetTemplate().CreateContent();
+
+    private object LoadPlaceholderTemplate() => new TestSetTemplate { parentValues = [this] }.LoadDataTemplate();
+
+    /// <summary>
+    /// Each test set of the list is a button that selects it (the XAML's TestSetButtonTemplate).
+    /// </summary>
+    private object LoadTestSetDataTemplate()
+    {
+        var testSetPanel = new VerticalStackLayout();
+        testSetPanel.SetBinding(BindableLayout.ItemsSourceProperty, new Binding(".", converter: Converters.ToListOfOne.Instance));
+        BindableLayout.SetItemTemplateSelector(testSetPanel, (DataTemplateSelector)Resources["TestSetTemplateSelector"]);
+        var button = new OButton { Content = testSetPanel };
+        button.SetBinding(OCommandView.CommandProperty, new Binding("BindingContext.NewTestSetSelectedCommand", source: testsetPage));
+        button.SetBinding(OCommandView.CommandParameterProperty, new Binding("."));
+        return button;
+    }
+
+    private sealed partial class TestSetTemplate
+    {
+        /// <summary>
+        /// The elements whose resources FindResource searches before the application's.
+        /// </summary>
+        internal object[] parentValues = [];
     }
 
     /// <summary>
