@@ -16,6 +16,12 @@ public class PresentationModule : Module
         // The view models are singletons, so each view is created once for its view model.
         builder.RegisterType<ShellView>().As<IShellView>().SingleInstance();
         builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
+        builder.RegisterType<TechnicalSupportView>().As<ITechnicalSupportView>().SingleInstance();
+        builder.RegisterType<AboutView>().As<IAboutView>().SingleInstance();
+        builder.RegisterType<LicenseView>().As<ILicenseView>().SingleInstance();
+        builder.RegisterType<DebugView>().As<IDebugView>().SingleInstance();
+        builder.RegisterType<ControlGalleryView>().As<IControlGalleryView>().SingleInstance();
+        builder.RegisterType<ConnectHelpView>().As<IConnectHelpView>().SingleInstance();
 
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();
         builder.RegisterType<DataService>().As<IDataService>().SingleInstance();

@@ -148,6 +148,11 @@ public abstract class QuantityBase : ValidatableModel, IReadOnlyQuantity, IValid
     public string FullDisplayText => this.FormatValue(this.value, true);
 
     /// <summary>
+    /// Another value (in base units) as this quantity shows it, with unit.
+    /// </summary>
+    public string GetFullDisplayText(double baseValue) => this.FormatValue(baseValue, true);
+
+    /// <summary>
     /// Base units per active unit, e.g. 1/1000 for a primary unit of ratio 1000.
     /// </summary>
     private double ActiveUnitFactor => this.Unit.Active!.UnitToBase(1, this.unitFactor);

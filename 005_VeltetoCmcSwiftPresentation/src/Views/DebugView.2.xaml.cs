@@ -2,6 +2,7 @@ using Microsoft.Maui.Controls;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.Quantities;
 using System.Waf.Applications;
+using IView = System.Waf.Applications.IView;
 
 namespace Velteto.CmcSwift.Presentation.Views;
 

@@ -1,4 +1,5 @@
 using System.Waf.Applications;
+using IView = System.Waf.Applications.IView;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.Maui.Controls;

@@ -1,4 +1,5 @@
 using Velteto.CmcSwift.Applications.ViewModels;
+using Velteto.Maui.Controls;
 
 namespace Velteto.CmcSwift.Presentation.Views;
 public partial class TechnicalSupportView : OContentPage, Applications.Views.ITechnicalSupportView

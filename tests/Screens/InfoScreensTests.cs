@@ -1,0 +1,120 @@
+using System.Windows.Input;
+using Android.Bluetooth;
+using CmcDevice;
+using MauiHost;
+using Velteto.CmcSwift.Applications.Services;
+using Velteto.CmcSwift.Applications.ViewModels;
+using Velteto.CmcSwift.MauiSystem;
+using Velteto.CmcSwift.Presentation.Views;
+using Xunit;
+
+namespace Velteto.CmcSwift.Tests.Screens;
+
+/// <summary>
+/// The information screens, opened from the program's start through their navigation commands.
+/// </summary>
+public sealed class InfoScreensTests : IDisposable
+{
+    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
+    private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-info").FullName;
+    private readonly HostEmail email = HostEssentials.Install();
+    private NavigationPage shell = null!;
+
+    public InfoScreensTests()
+    {
+        Environment.SetEnvironmentVariable("CMCSWIFT_DATA", dataFolder);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(dataFolder, true);
+    }
+
+    [Fact]
+    public async Task Report_issue_composes_an_email_naming_the_selected_test_set()
+    {
+        var outbox = email.Outbox;
+        var start = await Start();
+        var support = await Open<TechnicalSupportView, TechnicalSupportViewModel>(start.TechnicalSupportCommand);
+
+        await OnHost(() => support.ReportIssueCommand.Execute(null));
+
+        await Until(() => !outbox.IsEmpty);
+        var testSet = support.Root.TestSetConfig.TestSet;
+        Assert.Contains($"{testSet.TestSetType} {testSet.SerialNumber}", outbox.Single().Body);
+    }
+
+    [Fact]
+    public async Task About_opens_the_licenses_the_debug_page_and_the_control_gallery()
+    {
+        var about = await Open<AboutView, AboutViewModel>((await Start()).AboutPageCommand);
+
+        await Open<LicenseView, LicenseViewModel>(about.ShowThirdPartyLicenseCommand);
+        var source = await OnHost(() => shell.CurrentPage.FindByName<WebView>("webView").Source);
+        Assert.Contains("Newtonsoft.Json", ((HtmlWebViewSource)source).Html);
+
+        await Open<DebugView, DebugViewModel>(about.ShowDebugPageCommand);
+        await Open<ControlGalleryView, ControlGalleryViewModel>(about.ShowControlGalleryPageCommand);
+    }
+
+    [Fact]
+    public async Task Debug_page_finds_and_connects_the_stand_in_device_over_Bluetooth()
+    {
+        using var device = new DeviceServer(0);
+        device.Start();
+        using var bluetooth = new BluetoothServer(device, 0);
+        bluetooth.Start();
+        Environment.SetEnvironmentVariable(BluetoothAdapter.DevicesVariable,
+            $$"""{"name":"CMC-{{device.State.SerialNumber}}","address":"00:80:25:AB:12:30","host":"127.0.0.1","port":{{bluetooth.Port}}}""");
+        var about = await Open<AboutView, AboutViewModel>((await Start()).AboutPageCommand);
+        var debug = await Open<DebugView, DebugViewModel>(about.ShowDebugPageCommand);
+
+        await OnHost(() => debug.BluetoothScanCommand.Execute(null));
+        await Until(() => debug.BluetoothStatus == "Scan stopped");
+        Assert.Equal("00:80:25:AB:12:30", Assert.Single(debug.BluetoothTestSets).Identifier);
+        await OnHost(() => debug.BluetoothConnectCommand.Execute(null));
+
+        await Until(() => debug.BluetoothConnectStatus.StartsWith("Connected with"));
+        var received = await OnHost(() => shell.CurrentPage.FindByName<Label>("totalBytesReceived"));
+        await Until(() => received.Text?.EndsWith(" B") == true && received.Text != "0 B");
+    }
+
+    /// <summary>
+    /// Does the host's part: builds the app, creates its window and returns the start page once it is shown.
+    /// </summary>
+    private async Task<StartPageViewModel> Start()
+    {
+        await OnHost(() =>
+        {
+            var app = MauiProgram.CreateMauiApp();
+            var window = app.Services.GetRequiredService<IApplication>().CreateWindow(new ActivationState(new MauiContext(app.Services)));
+            shell = (NavigationPage)((Window)window).Page!;
+            window.Created();
+        });
+        await Until(() => shell.CurrentPage is StartPageView);
+        return await OnHost(() => (StartPageViewModel)shell.CurrentPage.BindingContext);
+    }
+
+    /// <summary>
+    /// Runs the navigation command as a tap does and waits for its page, with its view model bound.
+    /// </summary>
+    private async Task<TViewModel> Open<TView, TViewModel>(ICommand command)
+    {
+        await OnHost(() => command.Execute(null));
+        await Until(() => shell.CurrentPage is TView);
+        return await OnHost(() => (TViewModel)shell.CurrentPage.BindingContext);
+    }
+
+    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
+
+    private static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);
+
+    private static async Task Until(Func<bool> condition)
+    {
+        using var cancellation = new CancellationTokenSource(timeout);
+        while (!await OnHost(condition))
+        {
+            await Task.Delay(50, cancellation.Token);
+        }
+    }
+}
