@@ -18,6 +18,12 @@ public class PresentationModule : Module
         builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
         builder.RegisterType<ChooseTestSetView>().As<IChooseTestSetView>().SingleInstance();
         builder.RegisterType<AssociateView>().As<IAssociateView>().SingleInstance();
+        builder.RegisterType<TechnicalSupportView>().As<ITechnicalSupportView>().SingleInstance();
+        builder.RegisterType<AboutView>().As<IAboutView>().SingleInstance();
+        builder.RegisterType<LicenseView>().As<ILicenseView>().SingleInstance();
+        builder.RegisterType<DebugView>().As<IDebugView>().SingleInstance();
+        builder.RegisterType<ControlGalleryView>().As<IControlGalleryView>().SingleInstance();
+        builder.RegisterType<ConnectHelpView>().As<IConnectHelpView>().SingleInstance();
 
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();
         builder.RegisterType<DataService>().As<IDataService>().SingleInstance();
