@@ -151,12 +151,15 @@ public sealed class ConnectTests : IDisposable
     }
 
     /// <summary>
-    /// The alert that the shown page holds for the screen (the host shows none here).
+    /// The alert that the page of the app's window holds for the screen (the host shows none here). Another test's
+    /// app may have become the current application meanwhile, so its window is looked at too.
     /// </summary>
     private AlertArguments? PendingAlert()
     {
-        var pending = (List<Action>)typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(shell)!;
-        return pending.Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<AlertArguments>().FirstOrDefault())
+        var field = typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        return Application.Current!.Windows.Select(x => x.Page).Prepend(shell).OfType<Page>()
+            .SelectMany(x => (List<Action>)field.GetValue(x)!)
+            .Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<AlertArguments>().FirstOrDefault())
             .LastOrDefault(x => x != null);
     }
 
