@@ -17,6 +17,8 @@ public class PresentationModule : Module
         builder.RegisterType<ShellView>().As<IShellView>().SingleInstance();
         builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
         builder.RegisterType<AssociateView>().As<IAssociateView>().SingleInstance();
+        builder.RegisterType<SecurityCredentialsInvalidView>().As<ISecurityCredentialsInvalidView>().SingleInstance();
+        builder.RegisterType<SecurityLevel2ExpectedView>().As<ISecurityLevel2ExpectedView>().SingleInstance();
 
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();
         builder.RegisterType<DataService>().As<IDataService>().SingleInstance();

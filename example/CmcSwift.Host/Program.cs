@@ -1,7 +1,7 @@
 // The host's part that Android plays for the app, and no more: a main thread with MAUI's dispatcher, the app built
-// by MauiProgram, its window created (which starts the app), then the navigation stack printed once the start page
-// is shown. The app keeps its data in the folder that CMCSWIFT_DATA names (default: CmcSwift in the user's local
-// application data).
+// by MauiProgram and given its application handler, its window created (which starts the app), then the navigation
+// stack printed once the start page is shown. The app keeps its data in the folder that CMCSWIFT_DATA names (default:
+// CmcSwift in the user's local application data).
 using MauiHost;
 using Velteto.CmcSwift.MauiSystem;
 
@@ -19,7 +19,9 @@ await dispatcher.DispatchAsync(() =>
 {
     var app = MauiProgram.CreateMauiApp();
     var application = app.Services.GetRequiredService<IApplication>();
-    window = application.CreateWindow(new ActivationState(new MauiContext(app.Services)));
+    var context = new MauiContext(app.Services);
+    application.Handler = new HostApplicationHandler(context);
+    window = application.CreateWindow(new ActivationState(context));
     var shell = (NavigationPage)((Window)window).Page!;
     // The shell's first page stands only until the app shows its start page.
     shell.PropertyChanged += (_, e) =>

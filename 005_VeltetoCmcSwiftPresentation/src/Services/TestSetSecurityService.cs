@@ -10,7 +10,8 @@ namespace Velteto.CmcSwift.Presentation.Services;
 /// <summary>
 /// The client certificates of test sets in security level 2: each is signed by the test set's
 /// security service against its password and kept in the app's data folder, one per model and
-/// serial number, for the TLS connections to that test set.
+/// serial number, for the TLS connections to that test set. The test sets' own certificates that
+/// the app trusts are kept there too (TrustedRoots.pem); without them the system's roots apply.
 /// </summary>
 internal static class TestSetSecurityService
 {
@@ -21,11 +22,12 @@ internal static class TestSetSecurityService
 
     private static string CertificateFolder => Path.Combine(AppInfoService.DataDirectory, "Certificates");
 
+    private static string TrustedRootsFileName => Path.Combine(CertificateFolder, "TrustedRoots.pem");
+
     public static Task<SslClientOptions> CreateSslClientOptions(SslClientContext context)
     {
         var certificate = LoadClientCertificate(context.Model, context.SerialNumber);
-        return Task.FromResult(new SslClientOptions(true,
-            clientCertificates: certificate is null ? null : new X509Certificate2Collection(certificate)));
+        return Task.FromResult(CreateSslOptions(certificate is null ? null : new X509Certificate2Collection(certificate)));
     }
 
     public static Task<bool> ExistsClientCertificate(string model, string serialNumber)
@@ -41,7 +43,7 @@ internal static class TestSetSecurityService
     public static async Task<SecurityLevel> GetSecurityLevel(IPAddress ipAddress, CancellationToken cancellation)
     {
         using var client = new SamClient();
-        await client.Connect(ipAddress, samPort, new SslClientOptions(true), cancellation);
+        await client.Connect(ipAddress, samPort, CreateSslOptions(null), cancellation);
         return await client.GetSecurityLevel(cancellation);
     }
 
@@ -56,13 +58,24 @@ internal static class TestSetSecurityService
         var request = new CertificateRequest("CN=CMC Swift", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 
         using var client = new SamClient();
-        await client.Connect(ipAddress, samPort, new SslClientOptions(true), cancellation);
+        await client.Connect(ipAddress, samPort, CreateSslOptions(null), cancellation);
         var signed = await client.SignClientCsr(password, request.CreateSigningRequestPem(), cancellation);
 
         using var certificate = X509Certificate2.CreateFromPem(signed);
         using var withKey = certificate.CopyWithPrivateKey(key);
         Directory.CreateDirectory(CertificateFolder);
         await File.WriteAllBytesAsync(GetFileName(model, serialNumber), withKey.Export(X509ContentType.Pfx), cancellation);
+    }
+
+    private static SslClientOptions CreateSslOptions(X509Certificate2Collection? clientCertificates)
+    {
+        X509Certificate2Collection? trustedRoots = null;
+        if (File.Exists(TrustedRootsFileName))
+        {
+            trustedRoots = new X509Certificate2Collection();
+            trustedRoots.ImportFromPemFile(TrustedRootsFileName);
+        }
+        return new SslClientOptions(true, trustedRootCertificates: trustedRoots, clientCertificates: clientCertificates);
     }
 
     private static X509Certificate2? LoadClientCertificate(string model, string serialNumber)

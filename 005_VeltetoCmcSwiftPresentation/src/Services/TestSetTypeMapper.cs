@@ -11,7 +11,7 @@ namespace Velteto.CmcSwift.Presentation.Services
         /// ToTsc keep their own switch arms.
         /// </summary>
         private static readonly Velteto.TestSetControl.Core.TestSetType[] supportedTestSets = {
-            Cmc353, Cmc356, Cmc256Plus };
+            Cmc353, Cmc356, Cmc256Plus, Cmc500 };
 
         public static bool IsSupported(this Velteto.TestSetControl.Core.TestSetType testSetType) =>
             supportedTestSets.Any(x => testSetType == x);
@@ -26,6 +26,7 @@ namespace Velteto.CmcSwift.Presentation.Services
                 Cmc256Plus => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256Plus,
                 Cmc353 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc353,
                 Cmc356 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356,
+                Cmc500 => Velteto.CmcSwift.Domain.Core.TestSetType.Cmc500,
                 _ => throw new NotSupportedException(testSetType.ToString())
             };
         }
@@ -39,6 +40,7 @@ namespace Velteto.CmcSwift.Presentation.Services
                 Velteto.CmcSwift.Domain.Core.TestSetType.Cmc256Plus => Cmc256Plus,
                 Velteto.CmcSwift.Domain.Core.TestSetType.Cmc353 => Cmc353,
                 Velteto.CmcSwift.Domain.Core.TestSetType.Cmc356 => Cmc356,
+                Velteto.CmcSwift.Domain.Core.TestSetType.Cmc500 => Cmc500,
                 _ => throw new NotSupportedException(testSetType.ToString())
             };
         }

@@ -5,6 +5,7 @@ using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Presentation.Controls;
 
 using System.Waf.Applications;
+using IView = System.Waf.Applications.IView;
 
 namespace Velteto.CmcSwift.Presentation.Views
 {

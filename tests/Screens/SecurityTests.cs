@@ -1,0 +1,188 @@
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using Android.Net.Nsd;
+using CmcDevice;
+using MauiHost;
+using Velteto.CmcSwift.Applications.Services;
+using Velteto.CmcSwift.Applications.ViewModels;
+using Velteto.CmcSwift.Applications.Views;
+using Velteto.CmcSwift.MauiSystem;
+using Velteto.Maui.Controls;
+using Xunit;
+
+namespace Velteto.CmcSwift.Tests.Screens;
+
+/// <summary>
+/// Connecting a NET3 board (a CMC500 whose options name net board 3) in security level 1 or 2, from the program's
+/// start: the security pages, certificate renewal through the device's security service, TLS.
+/// </summary>
+[Collection(NsdManager.ServicesVariable)]
+public sealed class SecurityTests : IDisposable
+{
+    private const string password = "secret";
+    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
+    private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-security").FullName;
+    private readonly string services = Path.GetTempFileName();
+    // Plain CMEP on any free port, not the library's 2200: the board is reached over TLS only.
+    private readonly DeviceServer device = new(0);
+    private SecurityServer? security;
+    private IServiceProvider app = null!;
+    private NavigationPage shell = null!;
+
+    public SecurityTests()
+    {
+        Environment.SetEnvironmentVariable("CMCSWIFT_DATA", dataFolder);
+        Environment.SetEnvironmentVariable(NsdManager.ServicesVariable, services);
+        device.State.Model = "CMC500";
+        device.State.Options = "USH-3BXS";
+    }
+
+    private string ClientCertificate => Path.Combine(dataFolder, "Certificates", "CMC500_AB123.pfx");
+
+    public void Dispose()
+    {
+        if (app != null)
+        {
+            OnHost(() => { app.GetRequiredService<IExecutionService>().DisconnectCommand.Execute(null); return 0; }).Wait(timeout);
+        }
+        security?.Dispose();
+        device.Dispose();
+        File.Delete(services);
+        Directory.Delete(dataFolder, true);
+    }
+
+    /// <summary>
+    /// A page that keeps the connection, as the test page does.
+    /// </summary>
+    private sealed class ExecutionPage : ContentPage, IExecutionAware
+    {
+    }
+
+    [Fact]
+    public async Task Wrong_password_is_refused_and_the_page_stays()
+    {
+        var page = await ConnectTo(level: 2);
+        Assert.IsAssignableFrom<ISecurityCredentialsInvalidView>(page);
+
+        await Renew(page, "wrong");
+
+        // The alert (RenewCredentialsTitle) waits for a platform to show it; the log tells why it is shown.
+        await Until(() => Log().Contains("Renew credentials error Velteto.CmcSwift.Applications.Services.TestSetException: Bad password."));
+        Assert.Same(page, shell.CurrentPage);
+        Assert.False(File.Exists(ClientCertificate));
+    }
+
+    [Fact]
+    public async Task Right_password_renews_the_certificate_and_goes_online_over_tls()
+    {
+        var page = await ConnectTo(level: 2);
+        Assert.IsAssignableFrom<ISecurityCredentialsInvalidView>(page);
+
+        await Renew(page, password);
+
+        await Until(() => shell.CurrentPage is IAssociateView);
+        Assert.Equal(security!.Certificate.Subject, X509CertificateLoader.LoadPkcs12FromFile(ClientCertificate, null).Issuer);
+        await Until(() => device.AcceptAssociation());
+        await Until(() => app.GetRequiredService<ITestSetService>().IsConnected && shell.CurrentPage is ExecutionPage);
+    }
+
+    [Fact]
+    public async Task Level_1_while_holding_a_certificate_asks_to_confirm_and_connects_without_it()
+    {
+        using (var key = RSA.Create(2048))
+        {
+            var certificate = new CertificateRequest("CN=CMC Swift", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+                .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+            Directory.CreateDirectory(Path.GetDirectoryName(ClientCertificate)!);
+            File.WriteAllBytes(ClientCertificate, certificate.Export(X509ContentType.Pfx));
+        }
+        var page = await ConnectTo(level: 1);
+        Assert.IsAssignableFrom<ISecurityLevel2ExpectedView>(page);
+
+        await OnHost(() => { ((SecurityLevel2ExpectedViewModel)page.BindingContext).ConnectCommand.Execute(null); return 0; });
+
+        await Until(() => shell.CurrentPage is IAssociateView);
+        Assert.False(File.Exists(ClientCertificate));
+        await Until(() => device.AcceptAssociation());
+        await Until(() => app.GetRequiredService<ITestSetService>().IsConnected);
+    }
+
+    /// <summary>
+    /// Starts the device in the security level, trusted by the app, and the app; connects to it from a page that keeps
+    /// the connection. Returns the page shown next.
+    /// </summary>
+    private async Task<Page> ConnectTo(int level)
+    {
+        security = new SecurityServer(device, password, level);
+        security.Start();
+        device.Start();
+        Directory.CreateDirectory(Path.Combine(dataFolder, "Certificates"));
+        File.WriteAllText(Path.Combine(dataFolder, "Certificates", "TrustedRoots.pem"), security.Certificate.ExportCertificatePem());
+        await Start();
+        var testSetService = app.GetRequiredService<ITestSetService>();
+        await OnHost(() => testSetService.StartDiscovery());
+        await Until(() => testSetService.AvailableTestSets.Any(x => x.SerialNumber == "AB123"));
+        var executionPage = new ExecutionPage();
+        await OnHost(() =>
+        {
+            testSetService.SelectedTestSet = testSetService.AvailableTestSets.First(x => x.SerialNumber == "AB123");
+            testSetService.StopDiscovery();
+            return ((IShellView)shell).Navigate(executionPage);
+        });
+        await OnHost(() => { app.GetRequiredService<IExecutionService>().ConnectCommand.Execute(null); return 0; });
+        await Until(() => shell.CurrentPage != executionPage);
+        return shell.CurrentPage;
+    }
+
+    /// <summary>
+    /// Enters the password on the invalid-credentials page and connects.
+    /// </summary>
+    private Task Renew(Page page, string enteredPassword) => OnHost(() =>
+    {
+        page.FindByName<OPasswordEntry>("passwordEntry").Text = enteredPassword;
+        ((SecurityCredentialsInvalidViewModel)page.BindingContext).ConnectCommand.Execute(null);
+        return 0;
+    });
+
+    private string Log()
+    {
+        using var reader = new StreamReader(new FileStream(Path.Combine(dataFolder, "CmcSwift.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
+        return reader.ReadToEnd();
+    }
+
+    private async Task Start()
+    {
+        var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        await OnHost(() =>
+        {
+            var mauiApp = MauiProgram.CreateMauiApp();
+            var context = new MauiContext(mauiApp.Services);
+            var application = mauiApp.Services.GetRequiredService<IApplication>();
+            application.Handler = new HostApplicationHandler(context);
+            var window = application.CreateWindow(new ActivationState(context));
+            shell = (NavigationPage)((Window)window).Page!;
+            shell.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName == nameof(NavigationPage.CurrentPage))
+                {
+                    shown.TrySetResult();
+                }
+            };
+            window.Created();
+            app = mauiApp.Services;
+            return 0;
+        });
+        await shown.Task.WaitAsync(timeout);
+    }
+
+    private static async Task Until(Func<bool> condition)
+    {
+        using var cancel = new CancellationTokenSource(timeout);
+        while (!await OnHost(condition))
+        {
+            await Task.Delay(50, cancel.Token);
+        }
+    }
+
+    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
+}
