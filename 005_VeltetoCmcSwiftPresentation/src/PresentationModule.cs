@@ -22,6 +22,9 @@ public class PresentationModule : Module
         builder.RegisterType<DebugView>().As<IDebugView>().SingleInstance();
         builder.RegisterType<ControlGalleryView>().As<IControlGalleryView>().SingleInstance();
         builder.RegisterType<ConnectHelpView>().As<IConnectHelpView>().SingleInstance();
+        builder.RegisterType<AssociateView>().As<IAssociateView>().SingleInstance();
+        builder.RegisterType<SecurityCredentialsInvalidView>().As<ISecurityCredentialsInvalidView>().SingleInstance();
+        builder.RegisterType<SecurityLevel2ExpectedView>().As<ISecurityLevel2ExpectedView>().SingleInstance();
 
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();
         builder.RegisterType<DataService>().As<IDataService>().SingleInstance();
