@@ -1,5 +1,6 @@
 using System.Windows.Input;
 using Android.Bluetooth;
+using Android.Net.Nsd;
 using CmcDevice;
 using MauiHost;
 using Velteto.CmcSwift.Applications.Services;
@@ -13,6 +14,7 @@ namespace Velteto.CmcSwift.Tests.Screens;
 /// <summary>
 /// The information screens, opened from the program's start through their navigation commands.
 /// </summary>
+[Collection(NsdManager.ServicesVariable)]
 public sealed class InfoScreensTests : IDisposable
 {
     private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
@@ -42,6 +44,15 @@ public sealed class InfoScreensTests : IDisposable
         await Until(() => !outbox.IsEmpty);
         var testSet = support.Root.TestSetConfig.TestSet;
         Assert.Contains($"{testSet.TestSetType} {testSet.SerialNumber}", outbox.Single().Body);
+    }
+
+    [Fact]
+    public async Task Connect_help_of_the_choose_test_set_page_leads_to_technical_support()
+    {
+        var chooseTestSet = await Open<ChooseTestSetView, ChooseTestSetViewModel>((await Start()).ChooseTestSetCommand);
+        var help = await Open<ConnectHelpView, ConnectHelpViewModel>(chooseTestSet.ShowConnectHelpCommand);
+
+        await Open<TechnicalSupportView, TechnicalSupportViewModel>(help.ShowTechnicalSupportPageCommand);
     }
 
     [Fact]
