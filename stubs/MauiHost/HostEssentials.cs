@@ -1,6 +1,7 @@
 // Stand-in for platform services that the host (Android) gives MAUI and that the app's pages and e-mails need: the
 // named font sizes (FontSize="Small" in XAML), the device's description (DeviceInfo) and its mail app (Email), whose
-// composed messages land in an outbox, as drafts the user would see. On a plain .NET build MAUI has none of them
+// composed messages land in an outbox, as drafts the user would see; its screen (DeviceDisplay), vibrator and
+// accelerometer, which a test runs with (the phone lies still). On a plain .NET build MAUI has none of them
 // (NotImplementedException, NotImplementedInReferenceAssemblyException); Install() hands these stand-ins to MAUI through
 // DependencyService and Essentials' SetCurrent/SetDefault, the seams a platform fills.
 using System.Collections.Concurrent;
@@ -18,9 +19,16 @@ public static class HostEssentials
         var mail = new HostEmail();
         Set(typeof(Email), "SetDefault", mail);
         Set(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
+        Set(typeof(DeviceDisplay), "SetCurrent", Display);
+        Set(typeof(Vibration), "SetDefault", Vibrator);
+        Set(typeof(Microsoft.Maui.Devices.Sensors.Accelerometer), "SetDefault", new HostAccelerometer());
         DependencyService.RegisterSingleton<IFontNamedSizeService>(new HostFontNamedSizes());
         return mail;
     });
+
+    public static HostDeviceDisplay Display { get; } = new();
+
+    public static HostVibration Vibrator { get; } = new();
 
     /// <summary>Installs the stand-ins once and returns the mail app.</summary>
     public static HostEmail Install() => email.Value;
@@ -80,4 +88,52 @@ internal sealed class HostFontNamedSizes : IFontNamedSizeService
         NamedSize.Caption => 12,
         _ => 14,
     };
+}
+
+/// <summary>
+/// The phone's screen: 1080 x 2340 pixels, upright; it remembers whether the app keeps it on.
+/// </summary>
+public sealed class HostDeviceDisplay : IDeviceDisplay
+{
+    public bool KeepScreenOn { get; set; }
+
+    public DisplayInfo MainDisplayInfo { get; } = new(1080, 2340, 2.75, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
+
+    public event EventHandler<DisplayInfoChangedEventArgs>? MainDisplayInfoChanged { add { } remove { } }
+}
+
+/// <summary>
+/// The vibrator: counts how often it vibrated.
+/// </summary>
+public sealed class HostVibration : IVibration
+{
+    public int Count { get; private set; }
+
+    public bool IsSupported => true;
+
+    public void Vibrate() => Count++;
+
+    public void Vibrate(TimeSpan duration) => Count++;
+
+    public void Cancel()
+    {
+    }
+}
+
+/// <summary>
+/// The accelerometer of a phone that lies still: it reports no change while monitored.
+/// </summary>
+internal sealed class HostAccelerometer : Microsoft.Maui.Devices.Sensors.IAccelerometer
+{
+    public bool IsSupported => true;
+
+    public bool IsMonitoring { get; private set; }
+
+    public event EventHandler<Microsoft.Maui.Devices.Sensors.AccelerometerChangedEventArgs>? ReadingChanged { add { } remove { } }
+
+    public event EventHandler? ShakeDetected { add { } remove { } }
+
+    public void Start(Microsoft.Maui.Devices.Sensors.SensorSpeed sensorSpeed) => IsMonitoring = true;
+
+    public void Stop() => IsMonitoring = false;
 }

@@ -22,7 +22,7 @@ public class EventsViewModel : ViewModelCore<IEventsView>, IBinaryInputsMonitorS
     private int lastSeenEventsCount;
     private int newlyEvents;
 
-    public EventsViewModel(IEventsView view, INavigationService navigationService, IAppInfoService appInfoService): base(view)
+    public EventsViewModel(IEventsView view, INavigationService navigationService, IAppInfoService appInfoService): base(view, false)
     {
         this.navigationService = navigationService;
         this.appInfoService = appInfoService;

@@ -14,7 +14,7 @@ public class PolarityCheckViewModel : ViewModelCore<IPolarityCheckView>
 {
     private AnalogOutputSignalModel? selectedSignal;
 
-    public PolarityCheckViewModel(IPolarityCheckView view) : base(view)
+    public PolarityCheckViewModel(IPolarityCheckView view) : base(view, false)
     {
         // Root is read when the command runs, not here, because Root is assigned after
         // construction.

@@ -15,7 +15,7 @@ using MCT = Microsoft.Maui.Controls;
 
 namespace Velteto.CmcSwift.Presentation.Views
 {
-   public partial class AuxDCView : OContentPage, IAuxDCView
+   public partial class AuxDCView : OContentPage, IAuxDCView, Velteto.CmcSwift.Applications.Services.IExecutionAware
    {
       AuxDCViewModel viewModel = null!;
 

@@ -8,7 +8,7 @@ namespace Velteto.CmcSwift.Presentation.Views
     /// <summary>
     /// The event view.
     /// </summary>
-    public partial class EventsView : ExecutionContentPage, IEventsView
+    public partial class EventsView : ExecutionContentPage, IEventsView, Velteto.CmcSwift.Applications.Services.IExecutionAware
     {
         /// <summary>
         /// Set once from the first non-null binding context and kept for the life of the page.

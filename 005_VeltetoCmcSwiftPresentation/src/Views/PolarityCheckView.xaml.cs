@@ -8,7 +8,7 @@ using System.ComponentModel;
 
 namespace Velteto.CmcSwift.Presentation.Views
 {
-    public partial class PolarityCheckView : ExecutionContentPage, IPolarityCheckView
+    public partial class PolarityCheckView : ExecutionContentPage, IPolarityCheckView, IExecutionAware
     {
         private PolarityCheckViewModel? viewModel;
 

@@ -1,0 +1,222 @@
+using System.Reflection;
+using System.Windows.Input;
+using Android.Net.Nsd;
+using CmcDevice;
+using MauiHost;
+using Microsoft.Maui.Controls.Internals;
+using Velteto.CmcSwift.Applications.Services;
+using Velteto.CmcSwift.Applications.ViewModels;
+using Velteto.CmcSwift.Applications.Views;
+using Velteto.CmcSwift.Domain.Core;
+using Velteto.CmcSwift.Domain.TestResults;
+using Velteto.CmcSwift.Domain.TestSequence;
+using Velteto.CmcSwift.MauiSystem;
+using Velteto.Quantities;
+using Xunit;
+
+namespace Velteto.CmcSwift.Tests.Screens;
+
+/// <summary>
+/// The execution screens from the program's start, connected to the stand-in device as the user connects them.
+/// </summary>
+[Collection(NsdManager.ServicesVariable)]
+public sealed class ExecutionTests : IDisposable
+{
+    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
+    private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-execution").FullName;
+    private readonly string services = Path.GetTempFileName();
+    private readonly DeviceServer device = new();
+    private IServiceProvider app = null!;
+    private NavigationPage shell = null!;
+
+    public ExecutionTests()
+    {
+        HostEssentials.Install();
+        Environment.SetEnvironmentVariable("CMCSWIFT_DATA", dataFolder);
+        Environment.SetEnvironmentVariable(NsdManager.ServicesVariable, services);
+    }
+
+    public void Dispose()
+    {
+        if (app != null)
+        {
+            OnHost(() => Execution.DisconnectCommand.Execute(null)).Wait(timeout);
+        }
+        device.Dispose();
+        File.Delete(services);
+        Directory.Delete(dataFolder, true);
+    }
+
+    private ITestSetService TestSetService => app.GetRequiredService<ITestSetService>();
+
+    private IExecutionService Execution => app.GetRequiredService<IExecutionService>();
+
+    [Fact]
+    public async Task Both_states_run_with_the_users_values_a_toggled_binary_output_closes_stop_ends_and_the_events_page_lists_the_run()
+    {
+        var page = await OpenAndConnect(x => x.TestPageCommand);
+        var test = (TestViewModel)page.BindingContext;
+        var states = TestSetService.Root.Sequence.States;
+        await OnHost(() => { VoltageL1(states[0]).Value = 10; VoltageL1(states[1]).Value = 20; });
+
+        await OnHost(() => ExecutionBarCommand(page).Execute(null));
+        await Until(() => Output("v1:1") == (10, true));
+        await OnHost(() => ((Velteto.Maui.Controls.OSwitch)page.FindByName<View>("executionBar").FindByName("statesSwitch")).IsToggled = true);
+        await Until(() => Output("v1:1") == (20, true));
+        await Until(() => TestSetService.Root.TestResult.EventList.Count(x => x.EventItemType == EventItemType.AnalogOutputOn) == 2);
+        await OnHost(() => test.ToggleBinaryOutputCommand.Execute(test.BinaryOutputModels[0]));
+        await Until(() => Device(x => x.OutputsClosed) == 1);
+
+        await OnHost(() => Execution.StopCommand.Execute(null));
+        await Until(() => !TestSetService.IsExecuting && !Device(x => x.AnalogOn));
+        await Until(() => TestSetService.Root.TestResult.EventList.Any(x => x.EventItemType == EventItemType.AnalogOffOff));
+        await OnHost(() => test.ShowEventsPageCommand.Execute(null));
+        await Until(() => shell.CurrentPage is IEventsView && EventRows() == TestSetService.Root.TestResult.EventList.Count);
+        Assert.True(TestSetService.IsConnected);
+        Assert.Equal(new[] { EventItemType.AnalogOffOff, EventItemType.BinaryOutputClose, EventItemType.AnalogOutputOn, EventItemType.AnalogOutputOn, EventItemType.Start },
+            TestSetService.Root.TestResult.EventList.Select(x => x.EventItemType).Where(x => x != EventItemType.BinaryOutputOpen));
+    }
+
+    [Fact]
+    public async Task An_overload_the_device_reports_while_executing_reaches_the_user()
+    {
+        var page = await OpenAndConnect(x => x.TestPageCommand);
+        await OnHost(() => ExecutionBarCommand(page).Execute(null));
+        await Until(() => Output("i1:1").On);
+
+        device.SetOverload("i1:1", true);
+        await Until(() => TestSetService.Overload);
+        await Until(() => TestSetService.Root.TestResult.EventList.Any(x => x.EventItemType == EventItemType.OverloadActive));
+    }
+
+    [Fact]
+    public async Task The_aux_DC_preset_and_on_off_reach_the_device_and_a_value_out_of_range_is_refused()
+    {
+        var page = await OpenAndConnect(x => x.TestPageCommand);
+        await OnHost(() => ((TestViewModel)page.BindingContext).ShowAuxDCCommand.Execute(null));
+        await Until(() => shell.CurrentPage is IAuxDCView);
+        var auxDC = (AuxDCViewModel)shell.CurrentPage.BindingContext;
+
+        await OnHost(() => auxDC.SelectAuxDCPresetCommand.Execute(null));
+        await Until(() => AnswerActionSheet("48 V"));
+        await Until(() => auxDC.TestSetConfig.AuxDCVoltage.Value == 48);
+        await OnHost(() => Execution.ActivateAuxDCCommand.Execute(null));
+        await Until(() => Device(x => (x.AuxDCVoltage, x.AuxDCOn)) == (48, true));
+        await Until(() => TestSetService.AuxDCState.IsOn);
+        await OnHost(() => Execution.DeactivateAuxDCCommand.Execute(null));
+        await Until(() => !Device(x => x.AuxDCOn) && TestSetService.AuxDCState.IsOff);
+
+        await OnHost(() => auxDC.TestSetConfig.AuxDCVoltage.Value = 300);
+        Assert.True(await OnHost(() => auxDC.TestSetConfig.AuxDCVoltage.HasErrors && !Execution.ActivateAuxDCCommand.CanExecute(null)));
+    }
+
+    [Fact]
+    public async Task The_polarity_check_runs_its_signal_on_the_chosen_output_until_stopped()
+    {
+        var page = await OpenAndConnect(x => x.PolarityCheckPageCommand);
+        var polarityCheck = (PolarityCheckViewModel)page.BindingContext;
+        await OnHost(() => polarityCheck.SelectedSignal = polarityCheck.AvailableSignals.First(x => x.Signal.SignalType == SignalType.I));
+
+        await OnHost(() => ExecutionBarCommand(page).Execute(null));
+        await Until(() => Device(x => x.Signals.GetValueOrDefault("i1:1")?.Wave) == "sum" && Output("i1:1").On);
+        await OnHost(() => Execution.StopCommand.Execute(null));
+        await Until(() => !TestSetService.IsExecuting && !Device(x => x.AnalogOn));
+    }
+
+    /// <summary>
+    /// Starts the program, chooses the discovered device, opens the page from the start page and connects from it;
+    /// the device's operator accepts the association.
+    /// </summary>
+    private async Task<Page> OpenAndConnect(Func<StartPageViewModel, ICommand> open)
+    {
+        device.Start();
+        var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        await OnHost(() =>
+        {
+            var mauiApp = MauiProgram.CreateMauiApp();
+            var context = new MauiContext(mauiApp.Services);
+            var application = mauiApp.Services.GetRequiredService<IApplication>();
+            application.Handler = new HostApplicationHandler(context);
+            var window = application.CreateWindow(new ActivationState(context));
+            shell = (NavigationPage)((Window)window).Page!;
+            shell.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName == nameof(NavigationPage.CurrentPage))
+                {
+                    shown.TrySetResult();
+                }
+            };
+            window.Created();
+            app = mauiApp.Services;
+        });
+        await shown.Task.WaitAsync(timeout);
+        await OnHost(() => TestSetService.StartDiscovery());
+        await Until(() => TestSetService.AvailableTestSets.Any(x => x.SerialNumber == "AB123"));
+        await OnHost(() =>
+        {
+            TestSetService.SelectedTestSet = TestSetService.AvailableTestSets.First(x => x.SerialNumber == "AB123");
+            TestSetService.StopDiscovery();
+            open(app.GetRequiredService<StartPageViewModel>()).Execute(null);
+        });
+        await Until(() => shell.CurrentPage is IExecutionAware);
+        var page = shell.CurrentPage;
+
+        await OnHost(() => Execution.ConnectAndObserveCommand.Execute(null));
+        await Until(() => device.AcceptAssociation());
+        await Until(() => TestSetService.IsConnected && shell.CurrentPage == page);
+        return page;
+    }
+
+    /// <summary>
+    /// The voltage of L1 that the state's first voltage system outputs.
+    /// </summary>
+    private static QuantityBase VoltageL1(State state) => state.AnalogOutputSystemValues
+        .First(x => x.System.Signals[0].Signal.SignalType == SignalType.V).Setting.Outputs[0].Values[0].Amplitude;
+
+    /// <summary>
+    /// What the execution bar's slider runs once the user has slid it.
+    /// </summary>
+    private static ICommand ExecutionBarCommand(Page page) => ((Velteto.Maui.Controls.OUnlockSlider)page.FindByName<View>("executionBar").FindByName("unlockSlider")).Command;
+
+    private T Device<T>(Func<DeviceState, T> read)
+    {
+        lock (device.State)
+        {
+            return read(device.State);
+        }
+    }
+
+    /// <summary>
+    /// A channel's amplitude and whether it is driven.
+    /// </summary>
+    private (double Amplitude, bool On) Output(string channel) => Device(x =>
+        x.Signals.GetValueOrDefault(channel) is { } signal ? (signal.Amplitude, x.AnalogOn && signal.On) : (0, false));
+
+    private int EventRows() => shell.CurrentPage.GetVisualTreeDescendants().OfType<VerticalStackLayout>()
+        .Single(x => x.AutomationId == "eventList").Children.Count;
+
+    /// <summary>
+    /// Picks the button of the action sheet that the page holds for the screen (the host shows none here).
+    /// </summary>
+    private bool AnswerActionSheet(string button)
+    {
+        var pending = (List<Action>)typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(shell)!;
+        var sheet = pending.Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<ActionSheetArguments>().FirstOrDefault())
+            .LastOrDefault(x => x != null);
+        sheet?.SetResult(button);
+        return sheet != null;
+    }
+
+    private static async Task Until(Func<bool> condition)
+    {
+        using var cancel = new CancellationTokenSource(timeout);
+        while (!await OnHost(condition))
+        {
+            await Task.Delay(50, cancel.Token);
+        }
+    }
+
+    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
+
+    private static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);
+}
