@@ -17,6 +17,11 @@ public class PresentationModule : Module
         builder.RegisterType<ShellView>().As<IShellView>().SingleInstance();
         builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
 
+        // The configuration screens.
+        builder.RegisterType<BinaryInputsView>().As<IBinaryInputsView>().SingleInstance();
+        builder.RegisterType<SetAllBinaryInputsView>().As<ISetAllBinaryInputsView>().SingleInstance();
+        builder.RegisterType<BinaryOutputsView>().As<IBinaryOutputsView>().SingleInstance();
+
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();
         builder.RegisterType<DataService>().As<IDataService>().SingleInstance();
         builder.RegisterType<MessageService>().As<IMessageService>().SingleInstance();

@@ -10,6 +10,7 @@ namespace Velteto.CmcSwift.Tests.Start;
 /// <summary>
 /// The program's start through the real container, on a data folder of its own.
 /// </summary>
+[Collection("CMCSWIFT_DATA")]
 public sealed class StartTests : IDisposable
 {
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-start").FullName;
@@ -59,7 +60,7 @@ public sealed class StartTests : IDisposable
     /// <summary>
     /// Does the host's part: builds the app, creates its window and waits for the start page.
     /// </summary>
-    private static async Task<(IServiceProvider Services, NavigationPage Shell)> Start()
+    internal static async Task<(IServiceProvider Services, NavigationPage Shell)> Start()
     {
         var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         var (services, shell) = await OnHost(() =>
@@ -81,5 +82,5 @@ public sealed class StartTests : IDisposable
         return (services, shell);
     }
 
-    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
+    internal static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
 }

@@ -10,11 +10,6 @@ namespace Velteto.CmcSwift.Presentation.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AnalogOutputsView : OContentPage, IAnalogOutputsView
     {
-        public AnalogOutputsView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row template for one ratio setting. Each item must expose Primary and
         /// Secondary, because the bindings name those members of IAnalogOutputRatioSetting.

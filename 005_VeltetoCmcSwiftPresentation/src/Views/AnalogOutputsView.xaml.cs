@@ -2,6 +2,7 @@ using System.ComponentModel;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Domain.TestSignals;
+using Velteto.CmcSwift.Presentation.TemplateSelectors;
 using Velteto.Maui.Controls;
 
 namespace Velteto.CmcSwift.Presentation.Views;
@@ -12,7 +13,19 @@ public partial class AnalogOutputsView : OContentPage, IAnalogOutputsView
 
     private const double heightFactor = 4;
 
-    public AnalogOutputsView() => InitializeComponent();
+    public AnalogOutputsView()
+    {
+        InitializeComponent();
+        // The ratio settings are edited in the entries of these templates.
+        var ratioTemplateSelector = (AnalogOutputRatioTemplateSelector)Resources["AnalogOutputRatioTemplateSelector"];
+        ratioTemplateSelector.AnalogOutputRatioRatioTemplate = RatioRatioSettingTemplate;
+        ratioTemplateSelector.AnalogOutputRatioTemplate = CreateRatioSettingTemplate();
+    }
+
+    /// <summary>
+    /// The view of one analog output signal, built for this page (see <see cref="AnalogOutputView"/>).
+    /// </summary>
+    internal View CreateAnalogOutputView() => (View)new bu(this).LoadDataTemplate();
 
     protected override void OnAppearing()
     {
@@ -50,4 +63,10 @@ public partial class AnalogOutputsView : OContentPage, IAnalogOutputsView
        wiringImageControl.Clear();
     }
 
+    private sealed partial class bu
+    {
+        private readonly AnalogOutputsView root;
+
+        internal bu(AnalogOutputsView root) => this.root = root;
+    }
 }

@@ -22,5 +22,5 @@ public partial class SetAllBinaryInputsView : ISetAllBinaryInputsView
         vm.InitializeDefaultValue();
     }
 
-    object IView.BindingContext { get => BindingContext; set => BindingContext = value; }
+    object System.Waf.Applications.IView.BindingContext { get => BindingContext; set => BindingContext = value; }
 }
