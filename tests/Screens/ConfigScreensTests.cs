@@ -58,6 +58,24 @@ public sealed class ConfigScreensTests : IDisposable
         Assert.Equal((BinaryContactType.Wet, 110d), (second.BinaryContactType, second.NominalVoltage.Value));
     }
 
+    [Fact]
+    public async Task BinaryOutputsDisabledEnabledAndRenamedSurviveRestart()
+    {
+        var (services, shell) = await StartTests.Start();
+        var outputs = await Open<BinaryOutputsViewModel>(shell, () => StartPage(shell).BinaryOutputsCommand);
+        await OnHost(() =>
+        {
+            outputs.BinaryOutputModels[0].IsEnabled = false;
+            outputs.BinaryOutputModels[1].IsEnabled = true;
+            outputs.BinaryOutputModels[1].Signal!.Name = "Breaker";
+            return 0;
+        });
+
+        var root = await SaveAndRestart(services);
+        Assert.Equal("Breaker", Assert.Single(root.SignalPool.BinaryOutputSignals, x => x.Config.Index == 2).Name);
+        Assert.Equal([2], root.TestSetConfig.BinaryOutputConfigs.Select(x => x.Index));
+    }
+
     private static StartPageViewModel StartPage(NavigationPage shell) => (StartPageViewModel)shell.CurrentPage.BindingContext;
 
     /// <summary>
