@@ -18,8 +18,12 @@ public class PresentationModule : Module
         builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
 
         // The configuration screens.
+        builder.RegisterType<AnalogOutputsView>().As<IAnalogOutputsView>().SingleInstance();
+        builder.RegisterType<ConfigureAnalogOutputsView>().As<IConfigureAnalogOutputsView>().SingleInstance();
+        builder.RegisterType<SystemConfigView>().As<ISystemConfigView>().SingleInstance();
         builder.RegisterType<BinaryInputsView>().As<IBinaryInputsView>().SingleInstance();
         builder.RegisterType<SetAllBinaryInputsView>().As<ISetAllBinaryInputsView>().SingleInstance();
+        builder.RegisterType<DebounceDeglitchView>().As<IDebounceDeglitchView>().SingleInstance();
         builder.RegisterType<BinaryOutputsView>().As<IBinaryOutputsView>().SingleInstance();
 
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();

@@ -111,8 +111,8 @@ public class TwoPaneLayout : Grid {
         // does not, since reaching Wide needs a positive width and TwoPaneModeWidth below it, both
         // possible with Pane2 null.
         if (Pane2 is not null) {
-          SetRow(Pane2, 1);
-          SetColumn(Pane2, 0);
+          SetRow((BindableObject)Pane2, 1);
+          SetColumn((BindableObject)Pane2, 0);
         }
 
         // A zero-width second column keeps the single stacked column at full width.
@@ -121,8 +121,8 @@ public class TwoPaneLayout : Grid {
       }
 
       case LayoutState.Wide: {
-        SetRow(Pane2, 0);
-        SetColumn(Pane2, 1);
+        SetRow((BindableObject)Pane2, 0);
+        SetColumn((BindableObject)Pane2, 1);
         columnDefinitions[1].Width = GridLength.Star;
         break;
       }

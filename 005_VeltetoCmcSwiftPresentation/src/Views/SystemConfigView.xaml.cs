@@ -27,7 +27,7 @@ public partial class SystemConfigView : OContentPage, ISystemConfigView
     /// Implemented explicitly so IView callers reach the page's own BindingContext, which the XAML
     /// compiled bindings resolve against as a SystemConfigViewModel.
     /// </summary>
-    object IView.BindingContext
+    object System.Waf.Applications.IView.BindingContext
     {
         get => base.BindingContext;
         set => base.BindingContext = value;
