@@ -3,7 +3,8 @@
 //          [--options UX-2BXS] [--name CMC] (a bare number is the port) [--bluetooth-port 2300] (its Bluetooth side).
 //          A NET3 board's security side: --security-level 1|2 [--password x] [--sam-port 4201] [--scmep-port 4200]
 //          [--certificate-file device.pem] (SecurityServer).
-// Its operator types: accept (associate the waiting client), input <1-10> on|off, safety <state>, quit.
+// Its operator types: accept (associate the waiting client), input <1-10> on|off, safety <state>,
+// overload <i1:1> on|off, quit.
 using CmcDevice;
 
 var options = new Dictionary<string, string>();
@@ -37,7 +38,7 @@ AppDomain.CurrentDomain.ProcessExit += (_, _) => bluetooth.Dispose();
 Console.WriteLine($"Bluetooth side {bluetooth.Address}: OMBlue on 127.0.0.1:{bluetooth.Port}"
     + (BluetoothServer.DevicesFile is { } devices ? $", advertised in {devices}" : $" ({BluetoothServer.DevicesVariable} names no devices file)"));
 using var security = SecurityServer.Start(device, options);
-Console.WriteLine("Commands: accept | input <1-10> on|off | safety <state> | quit");
+Console.WriteLine("Commands: accept | input <1-10> on|off | safety <state> | overload <i1:1> on|off | quit");
 string line;
 while ((line = Console.ReadLine()) != null)
 {
@@ -54,6 +55,9 @@ while ((line = Console.ReadLine()) != null)
             break;
         case "safety" when words.Length == 2 && int.TryParse(words[1], out var safety):
             device.SetSafetyState(safety);
+            break;
+        case "overload" when words.Length == 3:
+            device.SetOverload(words[1], words[2] == "on");
             break;
         case null:
             break;
