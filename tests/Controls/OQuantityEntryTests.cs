@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Velteto.CmcSwift.Tests.Controls;
 
+[Collection("MAUI app")]
 public class OQuantityEntryTests
 {
     [Fact]

@@ -5,6 +5,7 @@ using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Domain.Roots;
 using Velteto.CmcSwift.Domain.TestSetConfigs;
+using Velteto.CmcSwift.Presentation.Views;
 using Velteto.CmcSwift.Tests.Start;
 using static Velteto.CmcSwift.Tests.Start.StartTests;
 
@@ -12,9 +13,10 @@ namespace Velteto.CmcSwift.Tests.Screens;
 
 /// <summary>
 /// The configuration screens, each opened from the program's start through its navigation command and changed
-/// through its view model as the user would; the change is saved and found again after a restart.
+/// through its view model as the user would; the change is saved and found again after a restart. The app's
+/// Application.Current and data folder (CMCSWIFT_DATA) are the process's: the tests that set them share a collection.
 /// </summary>
-[Collection("CMCSWIFT_DATA")]
+[Collection("MAUI app")]
 public sealed class ConfigScreensTests : IDisposable
 {
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-config").FullName;
@@ -27,6 +29,40 @@ public sealed class ConfigScreensTests : IDisposable
     public void Dispose()
     {
         Directory.Delete(dataFolder, true);
+    }
+
+    [Fact]
+    public async Task ChainedVoltageOutputsAndTheirRatioSurviveRestart()
+    {
+        var (services, shell) = await StartTests.Start();
+        var analogOutputs = await Open<AnalogOutputsViewModel>(shell, () => StartPage(shell).AnalogOutputsCommand);
+        Assert.NotEmpty(await OnHost(() => shell.CurrentPage.GetVisualTreeDescendants().OfType<AnalogOutputView>().Where(x => x.Content is not null).ToArray()));
+
+        var configure = await Open<ConfigureAnalogOutputsViewModel>(shell, () => analogOutputs.ConfigureCommand);
+        await OnHost(() =>
+        {
+            foreach (var model in configure.VOutputConfigModels)
+            {
+                model.IsSelected = true;
+            }
+            configure.ChainVoltageOutputsCommand.Execute(null);
+            services.GetRequiredService<INavigationService>().NavigateBack();
+            return 0;
+        });
+        await Open<AnalogOutputsViewModel>(shell, null);
+        await OnHost(() =>
+        {
+            var signal = analogOutputs.VSignals[0].Signal;
+            signal.IsRatioEnabled = true;
+            signal.Ratio.Setting.Primary.Value = 110e3;
+            return 0;
+        });
+
+        var root = await SaveAndRestart(services);
+        var chained = Assert.Single(root.TestSetConfig.VOutputConfigs);
+        Assert.Equal(2, root.TestSetConfig.Capability.GetVMapping(chained.WiringImageIndex).Groups.Count);
+        var restored = root.SignalPool.VOutputSignals[0];
+        Assert.Equal((true, 110e3), (restored.IsRatioEnabled, restored.Ratio.Setting.Primary.Value));
     }
 
     [Fact]
@@ -74,6 +110,26 @@ public sealed class ConfigScreensTests : IDisposable
         var root = await SaveAndRestart(services);
         Assert.Equal("Breaker", Assert.Single(root.SignalPool.BinaryOutputSignals, x => x.Config.Index == 2).Name);
         Assert.Equal([2], root.TestSetConfig.BinaryOutputConfigs.Select(x => x.Index));
+    }
+
+    [Fact]
+    public async Task DebounceAndDeglitchSurviveRestartAndADeglitchAboveDebounceIsRefused()
+    {
+        var (services, shell) = await StartTests.Start();
+        var inputs = await Open<BinaryInputsViewModel>(shell, () => StartPage(shell).BinaryInputsCommand);
+        var times = await Open<DebounceDeglitchViewModel>(shell, () => inputs.ShowDebounceDeglitchCommand!);
+        var refused = await OnHost(() =>
+        {
+            times.TestSetConfig.DebounceTime.Value = 10e-3;
+            times.TestSetConfig.DeglitchTime.Value = 20e-3;
+            var refused = times.TestSetConfig.DeglitchTime.HasErrors;
+            times.TestSetConfig.DeglitchTime.Value = 5e-3;
+            return (refused, times.TestSetConfig.DeglitchTime.HasErrors);
+        });
+        Assert.Equal((true, false), refused);
+
+        var config = (await SaveAndRestart(services)).TestSetConfig;
+        Assert.Equal((10e-3, 5e-3), (config.DebounceTime.Value, config.DeglitchTime.Value));
     }
 
     private static StartPageViewModel StartPage(NavigationPage shell) => (StartPageViewModel)shell.CurrentPage.BindingContext;

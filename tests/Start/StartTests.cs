@@ -10,7 +10,7 @@ namespace Velteto.CmcSwift.Tests.Start;
 /// <summary>
 /// The program's start through the real container, on a data folder of its own.
 /// </summary>
-[Collection("CMCSWIFT_DATA")]
+[Collection("MAUI app")]
 public sealed class StartTests : IDisposable
 {
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-start").FullName;

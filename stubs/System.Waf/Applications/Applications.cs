@@ -40,13 +40,17 @@ public abstract class ViewModelCore<TView> : Model, IViewModelCore where TView :
 
     protected TView ViewCore { get; }
 
-    /// <summary>Binds the view and runs <see cref="OnInitialize"/>; later calls do nothing.</summary>
+    /// <summary>
+    /// Runs <see cref="OnInitialize"/>, then binds the view anew, so it reads the properties as construction, the
+    /// setters since and OnInitialize left them (also where the view was bound at once); later calls do nothing.
+    /// </summary>
     public void Initialize()
     {
         if (isInitialized) { return; }
         isInitialized = true;
-        ViewCore.BindingContext = this;
         OnInitialize();
+        ViewCore.BindingContext = null!;
+        ViewCore.BindingContext = this;
     }
 
     protected virtual void OnInitialize()
