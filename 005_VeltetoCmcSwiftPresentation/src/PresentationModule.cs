@@ -16,6 +16,16 @@ public class PresentationModule : Module
         // The view models are singletons, so each view is created once for its view model.
         builder.RegisterType<ShellView>().As<IShellView>().SingleInstance();
         builder.RegisterType<StartPageView>().As<IStartPageView>().SingleInstance();
+        builder.RegisterType<ChooseTestSetView>().As<IChooseTestSetView>().SingleInstance();
+        builder.RegisterType<TechnicalSupportView>().As<ITechnicalSupportView>().SingleInstance();
+        builder.RegisterType<AboutView>().As<IAboutView>().SingleInstance();
+        builder.RegisterType<LicenseView>().As<ILicenseView>().SingleInstance();
+        builder.RegisterType<DebugView>().As<IDebugView>().SingleInstance();
+        builder.RegisterType<ControlGalleryView>().As<IControlGalleryView>().SingleInstance();
+        builder.RegisterType<ConnectHelpView>().As<IConnectHelpView>().SingleInstance();
+        builder.RegisterType<AssociateView>().As<IAssociateView>().SingleInstance();
+        builder.RegisterType<SecurityCredentialsInvalidView>().As<ISecurityCredentialsInvalidView>().SingleInstance();
+        builder.RegisterType<SecurityLevel2ExpectedView>().As<ISecurityLevel2ExpectedView>().SingleInstance();
 
         // The configuration screens.
         builder.RegisterType<AnalogOutputsView>().As<IAnalogOutputsView>().SingleInstance();

@@ -8,7 +8,6 @@ using Xunit;
 
 namespace Velteto.CmcSwift.Tests.Controls;
 
-[Collection("MAUI app")]
 public class OQuantityEntryTests
 {
     [Fact]

@@ -13,10 +13,8 @@ namespace Velteto.CmcSwift.Tests.Screens;
 
 /// <summary>
 /// The configuration screens, each opened from the program's start through its navigation command and changed
-/// through its view model as the user would; the change is saved and found again after a restart. The app's
-/// Application.Current and data folder (CMCSWIFT_DATA) are the process's: the tests that set them share a collection.
+/// through its view model as the user would; the change is saved and found again after a restart.
 /// </summary>
-[Collection("MAUI app")]
 public sealed class ConfigScreensTests : IDisposable
 {
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-config").FullName;

@@ -10,7 +10,6 @@ namespace Velteto.CmcSwift.Tests.Start;
 /// <summary>
 /// The program's start through the real container, on a data folder of its own.
 /// </summary>
-[Collection("MAUI app")]
 public sealed class StartTests : IDisposable
 {
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-start").FullName;
