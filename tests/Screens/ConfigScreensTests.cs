@@ -1,4 +1,3 @@
-using System.Windows.Input;
 using Xunit;
 using Velteto.CmcSwift.Applications.Controllers;
 using Velteto.CmcSwift.Applications.Services;
@@ -33,10 +32,10 @@ public sealed class ConfigScreensTests : IDisposable
     public async Task ChainedVoltageOutputsAndTheirRatioSurviveRestart()
     {
         var (services, shell) = await StartTests.Start();
-        var analogOutputs = await Open<AnalogOutputsViewModel>(shell, () => StartPage(shell).AnalogOutputsCommand);
+        var analogOutputs = await Open<AnalogOutputsViewModel>(shell, () => StartPage(shell).AnalogOutputsCommand.Execute(null));
         Assert.NotEmpty(await OnHost(() => shell.CurrentPage.GetVisualTreeDescendants().OfType<AnalogOutputView>().Where(x => x.Content is not null).ToArray()));
 
-        var configure = await Open<ConfigureAnalogOutputsViewModel>(shell, () => analogOutputs.ConfigureCommand);
+        var configure = await Open<ConfigureAnalogOutputsViewModel>(shell, () => analogOutputs.ConfigureCommand.Execute(null));
         await OnHost(() =>
         {
             foreach (var model in configure.VOutputConfigModels)
@@ -56,7 +55,7 @@ public sealed class ConfigScreensTests : IDisposable
             return 0;
         });
 
-        var root = await SaveAndRestart(services);
+        var (root, _, _) = await SaveAndRestart(services);
         var chained = Assert.Single(root.TestSetConfig.VOutputConfigs);
         Assert.Equal(2, root.TestSetConfig.Capability.GetVMapping(chained.WiringImageIndex).Groups.Count);
         var restored = root.SignalPool.VOutputSignals[0];
@@ -67,9 +66,9 @@ public sealed class ConfigScreensTests : IDisposable
     public async Task BinaryInputsSetAllRenameAndContactTypeSurviveRestart()
     {
         var (services, shell) = await StartTests.Start();
-        var inputs = await Open<BinaryInputsViewModel>(shell, () => StartPage(shell).BinaryInputsCommand);
+        var inputs = await Open<BinaryInputsViewModel>(shell, () => StartPage(shell).BinaryInputsCommand.Execute(null));
 
-        var setAll = await Open<SetAllBinaryInputsViewModel>(shell, () => inputs.ShowSetAllCommand!);
+        var setAll = await Open<SetAllBinaryInputsViewModel>(shell, () => inputs.ShowSetAllCommand!.Execute(null));
         await OnHost(() =>
         {
             setAll.BinaryContactType = BinaryContactType.Wet;
@@ -85,7 +84,7 @@ public sealed class ConfigScreensTests : IDisposable
             return 0;
         });
 
-        var root = await SaveAndRestart(services);
+        var (root, _, _) = await SaveAndRestart(services);
         var first = root.SignalPool.BinaryInputSignals[0];
         Assert.Equal(("Trip", BinaryContactType.Dry), (first.Name, first.Config.BinaryContactType));
         var second = root.TestSetConfig.BinaryInputConfigs[1];
@@ -96,7 +95,7 @@ public sealed class ConfigScreensTests : IDisposable
     public async Task BinaryOutputsDisabledEnabledAndRenamedSurviveRestart()
     {
         var (services, shell) = await StartTests.Start();
-        var outputs = await Open<BinaryOutputsViewModel>(shell, () => StartPage(shell).BinaryOutputsCommand);
+        var outputs = await Open<BinaryOutputsViewModel>(shell, () => StartPage(shell).BinaryOutputsCommand.Execute(null));
         await OnHost(() =>
         {
             outputs.BinaryOutputModels[0].IsEnabled = false;
@@ -105,7 +104,7 @@ public sealed class ConfigScreensTests : IDisposable
             return 0;
         });
 
-        var root = await SaveAndRestart(services);
+        var (root, _, _) = await SaveAndRestart(services);
         Assert.Equal("Breaker", Assert.Single(root.SignalPool.BinaryOutputSignals, x => x.Config.Index == 2).Name);
         Assert.Equal([2], root.TestSetConfig.BinaryOutputConfigs.Select(x => x.Index));
     }
@@ -114,8 +113,8 @@ public sealed class ConfigScreensTests : IDisposable
     public async Task DebounceAndDeglitchSurviveRestartAndADeglitchAboveDebounceIsRefused()
     {
         var (services, shell) = await StartTests.Start();
-        var inputs = await Open<BinaryInputsViewModel>(shell, () => StartPage(shell).BinaryInputsCommand);
-        var times = await Open<DebounceDeglitchViewModel>(shell, () => inputs.ShowDebounceDeglitchCommand!);
+        var inputs = await Open<BinaryInputsViewModel>(shell, () => StartPage(shell).BinaryInputsCommand.Execute(null));
+        var times = await Open<DebounceDeglitchViewModel>(shell, () => inputs.ShowDebounceDeglitchCommand!.Execute(null));
         var refused = await OnHost(() =>
         {
             times.TestSetConfig.DebounceTime.Value = 10e-3;
@@ -126,20 +125,65 @@ public sealed class ConfigScreensTests : IDisposable
         });
         Assert.Equal((true, false), refused);
 
-        var config = (await SaveAndRestart(services)).TestSetConfig;
+        var config = (await SaveAndRestart(services)).Root.TestSetConfig;
         Assert.Equal((10e-3, 5e-3), (config.DebounceTime.Value, config.DeglitchTime.Value));
+    }
+
+    [Fact]
+    public async Task SystemsCombinedThenSplitSurviveRestart()
+    {
+        var (services, shell) = await StartTests.Start();
+        var systems = await OpenSystemConfig(services, shell);
+        await OnHost(() =>
+        {
+            foreach (var model in systems.SystemModels)
+            {
+                model.IsSelected = true;
+            }
+            systems.CombineSystemSignalsCommand.Execute(null);
+            return 0;
+        });
+
+        var (root, restarted, restartedShell) = await SaveAndRestart(services);
+        Assert.Equal(2, Assert.Single(root.AnalogOutputManager.Systems).Signals.Count);
+        systems = await OpenSystemConfig(restarted, restartedShell);
+        await OnHost(() =>
+        {
+            systems.SystemModels.Single().IsSelected = true;
+            systems.SplitSystemSignalsCommand.Execute(null);
+            return 0;
+        });
+
+        (root, _, _) = await SaveAndRestart(restarted);
+        Assert.Equal(2, root.AnalogOutputManager.Systems.Count);
+        Assert.All(root.AnalogOutputManager.Systems, x => Assert.Single(x.Signals));
+    }
+
+    /// <summary>
+    /// SystemConfigView opens from the test page (TestViewModel.ShowSystemConfigCommand), which is not in the build
+    /// yet: its view model is shown as AppController shows it.
+    /// </summary>
+    private static Task<SystemConfigViewModel> OpenSystemConfig(IServiceProvider services, NavigationPage shell)
+    {
+        return Open<SystemConfigViewModel>(shell, () =>
+        {
+            var systems = services.GetRequiredService<SystemConfigViewModel>();
+            systems.Root = services.GetRequiredService<ITestSetService>().Root;
+            services.GetRequiredService<INavigationService>().Navigate(systems);
+        });
     }
 
     private static StartPageViewModel StartPage(NavigationPage shell) => (StartPageViewModel)shell.CurrentPage.BindingContext;
 
     /// <summary>
-    /// Runs the command on the host (none: only waits) and waits until the page on top is bound to a TViewModel.
+    /// Opens the page on the host (as the user does, through its command; null: only waits) and waits until the page
+    /// on top is bound to a TViewModel.
     /// </summary>
-    private static async Task<TViewModel> Open<TViewModel>(NavigationPage shell, Func<ICommand>? command)
+    private static async Task<TViewModel> Open<TViewModel>(NavigationPage shell, Action? open)
     {
         await OnHost(() =>
         {
-            command?.Invoke().Execute(null);
+            open?.Invoke();
             return 0;
         });
         for (var i = 0; i < 300; i++)
@@ -153,14 +197,14 @@ public sealed class ConfigScreensTests : IDisposable
         throw new TimeoutException($"{typeof(TViewModel).Name} was not shown.");
     }
 
-    private static async Task<DomainRoot> SaveAndRestart(IServiceProvider services)
+    private static async Task<(DomainRoot Root, IServiceProvider Services, NavigationPage Shell)> SaveAndRestart(IServiceProvider services)
     {
         await OnHost(() =>
         {
             services.GetRequiredService<IAppController>().Save();
             return 0;
         });
-        var (restarted, _) = await StartTests.Start();
-        return restarted.GetRequiredService<ITestSetService>().Root;
+        var (restarted, shell) = await StartTests.Start();
+        return (restarted.GetRequiredService<ITestSetService>().Root, restarted, shell);
     }
 }
