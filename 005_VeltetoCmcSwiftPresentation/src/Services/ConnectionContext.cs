@@ -4,6 +4,7 @@ using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Domain.TestSequence;
 using Velteto.CmcSwift.Domain.TestSetConfigs;
 using Velteto.TestSetControl.BusinessInfrastructure;
+using TestSetException = Velteto.CmcSwift.Applications.Services.TestSetException;
 
 namespace Velteto.CmcSwift.Presentation.Services;
 
@@ -76,7 +77,18 @@ internal partial class TestSetService : Model, ITestSetService
 
         public bool IsFirmwareIncompatible() => service.IsFirmwareIncompatible();
 
-        public void OnTestSetPropertyChanged(object? sender, PropertyChangedEventArgs e) => service.OnTestSetAttributeChanged(sender, e);
+        /// <summary>
+        /// Going offline ends the session as a disconnect, unless the session is already ending.
+        /// </summary>
+        public void OnTestSetPropertyChanged(object? sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(ITestSet.IsOnline) && TestSet?.IsOnline == false && !Cancellation.IsCancellationRequested)
+            {
+                CancellationReason ??= new TestSetException("Test set disconnected", TestSetError.Disconnected, null);
+                TryCancel(CancellationSource);
+            }
+            service.OnTestSetAttributeChanged(sender, e);
+        }
 
         public void OnServicePropertyChanged(object? sender, PropertyChangedEventArgs e) => service.OnExecutingStatePropertyChanged(sender, e);
 
