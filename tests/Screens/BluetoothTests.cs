@@ -2,16 +2,20 @@ using Android.Bluetooth;
 using Android.Net.Nsd;
 using CmcDevice;
 using MauiHost;
+using Microsoft.Maui.Controls.Internals;
 using Velteto.CmcSwift.Applications.Services;
+using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.MauiSystem;
+using Velteto.Maui.Controls;
+using Velteto.WelvaVio.OMBlue;
 using Xunit;
 
 namespace Velteto.CmcSwift.Tests.Screens;
 
 /// <summary>
-/// A Bluetooth test set from the program's start: the stand-in device's Bluetooth side, found by the Android
-/// Bluetooth stand-in through its devices file.
+/// From the program's start with only the stand-in device's Bluetooth side in range (its line in the Bluetooth
+/// stand-in's devices file): the debug page finds and connects it, then the user chooses and connects it.
 /// </summary>
 [Collection(NsdManager.ServicesVariable)]
 public sealed class BluetoothTests : IDisposable
@@ -19,6 +23,7 @@ public sealed class BluetoothTests : IDisposable
     private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-bluetooth").FullName;
     private readonly string devices = Path.GetTempFileName();
+    // CMEP on a free port, not advertised: the app can reach the device over Bluetooth only.
     private readonly DeviceServer device = new(0);
     private readonly BluetoothServer bluetooth;
     private IServiceProvider app = null!;
@@ -26,6 +31,8 @@ public sealed class BluetoothTests : IDisposable
 
     public BluetoothTests()
     {
+        // The pages' named font sizes.
+        HostEssentials.Install();
         Environment.SetEnvironmentVariable("CMCSWIFT_DATA", dataFolder);
         Environment.SetEnvironmentVariable(NsdManager.ServicesVariable, null);
         Environment.SetEnvironmentVariable(BluetoothAdapter.DevicesVariable, devices);
@@ -38,45 +45,49 @@ public sealed class BluetoothTests : IDisposable
     {
         if (app != null)
         {
-            OnHost(() => { app.GetRequiredService<IExecutionService>().DisconnectCommand.Execute(null); return 0; }).Wait(timeout);
+            OnHost(() => app.GetRequiredService<IExecutionService>().DisconnectCommand.Execute(null)).Wait(timeout);
         }
         bluetooth.Dispose();
         device.Dispose();
         File.Delete(devices);
-        if (Environment.GetEnvironmentVariable("KEEPDATA") == null) Directory.Delete(dataFolder, true); else Console.Error.WriteLine("DATA " + dataFolder);
+        Directory.Delete(dataFolder, true);
     }
 
+    private ITestSetService TestSetService => app.GetRequiredService<ITestSetService>();
+
+    /// <summary>
+    /// Stands for the test page (not in the build yet): a page that keeps the connection.
+    /// </summary>
     private sealed class ExecutionPage : ContentPage, IExecutionAware
     {
     }
 
     [Fact]
-    public async Task Spike()
+    public async Task Chosen_after_the_debug_page_connected_it_it_goes_online_over_OMBlue()
     {
-        await Start();
-        var bt = app.GetRequiredService<IBluetoothService>();
-        var found = new List<BluetoothTestSet>();
-        await bt.Scan(x => { lock (found) found.Add(x); });
-        var testSet = Assert.Single(found);
-        await bt.Connect(testSet);
+        await ConnectChosen();
 
-        var testSetService = app.GetRequiredService<ITestSetService>();
-        await Until(() => testSetService.AvailableTestSets.Any(x => x.SerialNumber == device.State.SerialNumber));
-        await OnHost(() =>
-        {
-            testSetService.SelectedTestSet = testSetService.AvailableTestSets.First(x => x.SerialNumber == device.State.SerialNumber);
-            return ((IShellView)shell).Navigate(new ExecutionPage());
-        });
-        await OnHost(() => { app.GetRequiredService<IExecutionService>().ConnectAndObserveCommand.Execute(null); return 0; });
-        await Until(() => device.AcceptAssociation());
-        await Until(() => testSetService.IsConnected && shell.CurrentPage is ExecutionPage);
-        bluetooth.Dispose();
-        await Until(() => !testSetService.IsConnected);
-        var root = testSetService.Root!;
-        await Task.Delay(1500); foreach (var e in root.TestResult.EventList) Console.Error.WriteLine($"EVENT {e.EventItemType} {e.Name} {e.Value}");
+        var stats = (OMBlueStats)app.GetRequiredService<IBluetoothService>().Stats!;
+        Assert.True(stats.TotalPackagesReceived > 0);
+        Assert.StartsWith("[Bluetooth] ", TestSetService.SelectedTestSet.Name);
     }
 
-    private async Task Start()
+    [Fact]
+    public async Task A_link_the_device_closes_ends_the_connection_and_the_test_set_is_no_longer_available()
+    {
+        await ConnectChosen();
+
+        bluetooth.Dispose();
+
+        await Until(() => !TestSetService.IsConnected);
+        Assert.False(TestSetService.SelectedTestSet.IsAvailable);
+    }
+
+    /// <summary>
+    /// Starts the program; About, Debug Settings: scan and connect the device; then the choose-test-set page: taps
+    /// it; connects from a page that keeps the connection, and the device's operator accepts the association.
+    /// </summary>
+    private async Task ConnectChosen()
     {
         var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
         await OnHost(() =>
@@ -93,10 +104,37 @@ public sealed class BluetoothTests : IDisposable
             };
             window.Created();
             app = mauiApp.Services;
-            return 0;
         });
         await shown.Task.WaitAsync(timeout);
+        var start = app.GetRequiredService<StartPageViewModel>();
+
+        await OnHost(() => start.AboutPageCommand.Execute(null));
+        await Until(() => shell.CurrentPage is IAboutView);
+        await OnHost(() => ((AboutViewModel)shell.CurrentPage.BindingContext).ShowDebugPageCommand.Execute(null));
+        await Until(() => shell.CurrentPage is IDebugView);
+        var debug = await OnHost(() => (DebugViewModel)shell.CurrentPage.BindingContext);
+        await OnHost(() => debug.BluetoothScanCommand.Execute(null));
+        await Until(() => debug.BluetoothStatus == "Scan stopped");
+        Assert.Equal(bluetooth.Address, Assert.Single(debug.BluetoothTestSets).Identifier);
+        await OnHost(() => debug.BluetoothConnectCommand.Execute(null));
+        await Until(() => debug.BluetoothConnectStatus.StartsWith("Connected with"));
+
+        await OnHost(() => start.ChooseTestSetCommand.Execute(null));
+        OButton? button = null;
+        await Until(() => (button = TestSetButton(device.State.SerialNumber)) != null);
+        await OnHost(() => button!.Command.Execute(button.CommandParameter));
+
+        await OnHost(() => ((IShellView)shell).Navigate(new ExecutionPage()));
+        await OnHost(() => app.GetRequiredService<IExecutionService>().ConnectAndObserveCommand.Execute(null));
+        await Until(() => device.AcceptAssociation());
+        await Until(() => TestSetService.IsConnected && shell.CurrentPage is ExecutionPage);
     }
+
+    /// <summary>
+    /// The button of the list on the shown page whose test set has the serial.
+    /// </summary>
+    private OButton? TestSetButton(string serial) => shell.CurrentPage.GetVisualTreeDescendants().OfType<OButton>()
+        .FirstOrDefault(x => x.GetVisualTreeDescendants().OfType<Label>().Any(y => y.AutomationId == "TestSetSerialNo" && y.Text == serial));
 
     private static async Task Until(Func<bool> condition)
     {
@@ -108,4 +146,6 @@ public sealed class BluetoothTests : IDisposable
     }
 
     private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
+
+    private static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);
 }

@@ -4,7 +4,6 @@ using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Domain.TestSequence;
 using Velteto.CmcSwift.Domain.TestSetConfigs;
 using Velteto.TestSetControl.BusinessInfrastructure;
-using TestSetException = Velteto.CmcSwift.Applications.Services.TestSetException;
 
 namespace Velteto.CmcSwift.Presentation.Services;
 
@@ -78,16 +77,15 @@ internal partial class TestSetService : Model, ITestSetService
         public bool IsFirmwareIncompatible() => service.IsFirmwareIncompatible();
 
         /// <summary>
-        /// Going offline ends the session as a disconnect, unless the session is already ending.
+        /// The service's handler cancels a running execution through its own source; going offline ends the session too.
         /// </summary>
         public void OnTestSetPropertyChanged(object? sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ITestSet.IsOnline) && TestSet?.IsOnline == false && !Cancellation.IsCancellationRequested)
+            service.OnTestSetAttributeChanged(sender, e);
+            if (e.PropertyName == nameof(ITestSet.IsOnline) && TestSet?.IsOnline == false)
             {
-                CancellationReason ??= new TestSetException("Test set disconnected", TestSetError.Disconnected, null);
                 TryCancel(CancellationSource);
             }
-            service.OnTestSetAttributeChanged(sender, e);
         }
 
         public void OnServicePropertyChanged(object? sender, PropertyChangedEventArgs e) => service.OnExecutingStatePropertyChanged(sender, e);
