@@ -42,7 +42,8 @@ public sealed class BluetoothService : IBluetoothService, IExternalDeviceControl
     public Boolean IsRfcommSupported => IsSupported;
 
     /// <summary>
-    /// RFCOMM is the only channel built here; switched off, no connection is opened.
+    /// The debug page's choice of RFCOMM over the phone's other Bluetooth link, offered where RFCOMM is
+    /// supported. RFCOMM is the only link the code has; switched off, no connection is opened.
     /// </summary>
     public Boolean UseRfcomm { get; set; } = true;
 
