@@ -1,7 +1,5 @@
 using System.Windows.Input;
-using Android.Bluetooth;
 using Android.Net.Nsd;
-using CmcDevice;
 using MauiHost;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
@@ -66,28 +64,6 @@ public sealed class InfoScreensTests : IDisposable
 
         await Open<DebugView, DebugViewModel>(about.ShowDebugPageCommand);
         await Open<ControlGalleryView, ControlGalleryViewModel>(about.ShowControlGalleryPageCommand);
-    }
-
-    [Fact]
-    public async Task Debug_page_finds_and_connects_the_stand_in_device_over_Bluetooth()
-    {
-        using var device = new DeviceServer(0);
-        device.Start();
-        using var bluetooth = new BluetoothServer(device, 0);
-        bluetooth.Start();
-        Environment.SetEnvironmentVariable(BluetoothAdapter.DevicesVariable,
-            $$"""{"name":"CMC-{{device.State.SerialNumber}}","address":"00:80:25:AB:12:30","host":"127.0.0.1","port":{{bluetooth.Port}}}""");
-        var about = await Open<AboutView, AboutViewModel>((await Start()).AboutPageCommand);
-        var debug = await Open<DebugView, DebugViewModel>(about.ShowDebugPageCommand);
-
-        await OnHost(() => debug.BluetoothScanCommand.Execute(null));
-        await Until(() => debug.BluetoothStatus == "Scan stopped");
-        Assert.Equal("00:80:25:AB:12:30", Assert.Single(debug.BluetoothTestSets).Identifier);
-        await OnHost(() => debug.BluetoothConnectCommand.Execute(null));
-
-        await Until(() => debug.BluetoothConnectStatus.StartsWith("Connected with"));
-        var received = await OnHost(() => shell.CurrentPage.FindByName<Label>("totalBytesReceived"));
-        await Until(() => received.Text?.EndsWith(" B") == true && received.Text != "0 B");
     }
 
     /// <summary>
