@@ -31,6 +31,15 @@ public class PresentationModule : Module
         builder.RegisterType<SecurityCredentialsInvalidView>().As<ISecurityCredentialsInvalidView>().SingleInstance();
         builder.RegisterType<SecurityLevel2ExpectedView>().As<ISecurityLevel2ExpectedView>().SingleInstance();
 
+        // The configuration screens.
+        builder.RegisterType<AnalogOutputsView>().As<IAnalogOutputsView>().SingleInstance();
+        builder.RegisterType<ConfigureAnalogOutputsView>().As<IConfigureAnalogOutputsView>().SingleInstance();
+        builder.RegisterType<SystemConfigView>().As<ISystemConfigView>().SingleInstance();
+        builder.RegisterType<BinaryInputsView>().As<IBinaryInputsView>().SingleInstance();
+        builder.RegisterType<SetAllBinaryInputsView>().As<ISetAllBinaryInputsView>().SingleInstance();
+        builder.RegisterType<DebounceDeglitchView>().As<IDebounceDeglitchView>().SingleInstance();
+        builder.RegisterType<BinaryOutputsView>().As<IBinaryOutputsView>().SingleInstance();
+
         builder.RegisterType<TestSetService>().As<ITestSetService>().SingleInstance();
         builder.RegisterType<DataService>().As<IDataService>().SingleInstance();
         builder.RegisterType<MessageService>().As<IMessageService>().SingleInstance();

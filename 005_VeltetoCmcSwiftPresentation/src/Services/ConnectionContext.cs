@@ -76,7 +76,17 @@ internal partial class TestSetService : Model, ITestSetService
 
         public bool IsFirmwareIncompatible() => service.IsFirmwareIncompatible();
 
-        public void OnTestSetPropertyChanged(object? sender, PropertyChangedEventArgs e) => service.OnTestSetAttributeChanged(sender, e);
+        /// <summary>
+        /// The service's handler cancels a running execution through its own source; going offline ends the session too.
+        /// </summary>
+        public void OnTestSetPropertyChanged(object? sender, PropertyChangedEventArgs e)
+        {
+            service.OnTestSetAttributeChanged(sender, e);
+            if (e.PropertyName == nameof(ITestSet.IsOnline) && TestSet?.IsOnline == false)
+            {
+                TryCancel(CancellationSource);
+            }
+        }
 
         public void OnServicePropertyChanged(object? sender, PropertyChangedEventArgs e) => service.OnExecutingStatePropertyChanged(sender, e);
 
