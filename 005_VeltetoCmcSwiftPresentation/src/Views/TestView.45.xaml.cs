@@ -46,7 +46,7 @@ public partial class TestView : ExecutionContentPage, ITestView
             {
                 Margin = new Thickness(10, 0, 0, 0),
                 VerticalOptions = LayoutOptions.Center,
-                Style = (Style)Resources["LabelNarrow"],
+                Style = FindStyle("LabelNarrow"),
                 AutomationId = "outputIndex",
             }.Binding(
                 Label.TextProperty,
@@ -62,7 +62,7 @@ public partial class TestView : ExecutionContentPage, ITestView
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.Start,
-                Style = (Style)Resources["LabelNarrow"],
+                Style = FindStyle("LabelNarrow"),
                 LineBreakMode = LineBreakMode.MiddleTruncation,
                 AutomationId = "outputName",
             }.Binding(
