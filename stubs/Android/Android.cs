@@ -1,6 +1,39 @@
 // Stand-in for the Android platform types (application context, system services, multicast lock) that built code
 // calls; written from the callers.
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+
+namespace Android
+{
+    /// <summary>
+    /// Reads the stand-ins' settings: a variable holding a file's path, or the file's content itself (text starting
+    /// with '{'), one JSON object per line.
+    /// </summary>
+    internal static class Setting
+    {
+        private static readonly JsonSerializerOptions jsonOptions = new() { PropertyNameCaseInsensitive = true };
+
+        /// <summary>
+        /// The entries now; null while the setting cannot be read (e.g. a file being written).
+        /// </summary>
+        public static List<T>? ReadLines<T>(string? setting)
+        {
+            try
+            {
+                string text = string.IsNullOrWhiteSpace(setting) ? ""
+                    : setting.TrimStart().StartsWith('{') ? setting
+                    : File.Exists(setting) ? File.ReadAllText(setting) : "";
+                return text.Split('\n').Where(x => !string.IsNullOrWhiteSpace(x))
+                    .Select(x => JsonSerializer.Deserialize<T>(x, jsonOptions)!).ToList();
+            }
+            catch (Exception ex) when (ex is IOException or JsonException)
+            {
+                return null;
+            }
+        }
+    }
+}
 
 namespace Android.Runtime
 {

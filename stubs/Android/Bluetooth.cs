@@ -18,8 +18,6 @@ namespace Android.Bluetooth
     {
         public const string DevicesVariable = "CMCSWIFT_BLUETOOTH_DEVICES";
 
-        private static readonly JsonSerializerOptions jsonOptions = new() { PropertyNameCaseInsensitive = true };
-
         private BluetoothAdapter()
         {
         }
@@ -39,22 +37,7 @@ namespace Android.Bluetooth
         /// <summary>
         /// The devices in range now; null while the setting cannot be read.
         /// </summary>
-        internal static List<Entry>? Read()
-        {
-            string? setting = Environment.GetEnvironmentVariable(DevicesVariable);
-            try
-            {
-                string text = string.IsNullOrWhiteSpace(setting) ? ""
-                    : setting.TrimStart().StartsWith('{') ? setting
-                    : File.Exists(setting) ? File.ReadAllText(setting) : "";
-                return text.Split('\n').Where(x => !string.IsNullOrWhiteSpace(x))
-                    .Select(x => JsonSerializer.Deserialize<Entry>(x, jsonOptions)!).ToList();
-            }
-            catch (Exception ex) when (ex is IOException or JsonException)
-            {
-                return null;
-            }
-        }
+        internal static List<Entry>? Read() => Setting.ReadLines<Entry>(Environment.GetEnvironmentVariable(DevicesVariable));
 
         internal sealed record Entry(string Name, string Address, string Host, int Port, bool Bonded)
         {

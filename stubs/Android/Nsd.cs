@@ -43,8 +43,6 @@ namespace Android.Net.Nsd
 
         internal static readonly TimeSpan PollInterval = TimeSpan.FromMilliseconds(200);
 
-        private static readonly JsonSerializerOptions jsonOptions = new() { PropertyNameCaseInsensitive = true };
-
         private readonly Dictionary<IDiscoveryListener, CancellationTokenSource> browses = new();
 
         public interface IDiscoveryListener
@@ -155,20 +153,7 @@ namespace Android.Net.Nsd
         private static bool SameType(string? a, string? b) => string.Equals(a?.TrimEnd('.'), b?.TrimEnd('.'), StringComparison.OrdinalIgnoreCase);
 
         private static List<Entry>? Read(string? setting)
-        {
-            try
-            {
-                string text = string.IsNullOrWhiteSpace(setting) ? ""
-                    : setting.TrimStart().StartsWith('{') ? setting
-                    : File.Exists(setting) ? File.ReadAllText(setting) : "";
-                return text.Split('\n').Where(x => !string.IsNullOrWhiteSpace(x))
-                    .Select(x => JsonSerializer.Deserialize<Entry>(x, jsonOptions)!).ToList();
-            }
-            catch (Exception ex) when (ex is IOException or JsonException)
-            {
-                return null;
-            }
-        }
+            => Setting.ReadLines<Entry>(setting);
 
         private sealed record Entry(string Name, string Type, string Host, int Port, Dictionary<string, string?>? Txt);
     }
