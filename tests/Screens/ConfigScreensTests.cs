@@ -133,7 +133,7 @@ public sealed class ConfigScreensTests : IDisposable
     public async Task SystemsCombinedThenSplitSurviveRestart()
     {
         var (services, shell) = await StartTests.Start();
-        var systems = await OpenSystemConfig(services, shell);
+        var systems = await OpenSystemConfig(shell);
         await OnHost(() =>
         {
             foreach (var model in systems.SystemModels)
@@ -146,7 +146,7 @@ public sealed class ConfigScreensTests : IDisposable
 
         var (root, restarted, restartedShell) = await SaveAndRestart(services);
         Assert.Equal(2, Assert.Single(root.AnalogOutputManager.Systems).Signals.Count);
-        systems = await OpenSystemConfig(restarted, restartedShell);
+        systems = await OpenSystemConfig(restartedShell);
         await OnHost(() =>
         {
             systems.SystemModels.Single().IsSelected = true;
@@ -160,17 +160,12 @@ public sealed class ConfigScreensTests : IDisposable
     }
 
     /// <summary>
-    /// SystemConfigView opens from the test page (TestViewModel.ShowSystemConfigCommand), which is not in the build
-    /// yet: its view model is shown as AppController shows it.
+    /// SystemConfigView opens from the test page (TestViewModel.ShowSystemConfigCommand), while not connected.
     /// </summary>
-    private static Task<SystemConfigViewModel> OpenSystemConfig(IServiceProvider services, NavigationPage shell)
+    private static async Task<SystemConfigViewModel> OpenSystemConfig(NavigationPage shell)
     {
-        return Open<SystemConfigViewModel>(shell, () =>
-        {
-            var systems = services.GetRequiredService<SystemConfigViewModel>();
-            systems.Root = services.GetRequiredService<ITestSetService>().Root;
-            services.GetRequiredService<INavigationService>().Navigate(systems);
-        });
+        var test = await Open<TestViewModel>(shell, () => StartPage(shell).TestPageCommand.Execute(null));
+        return await Open<SystemConfigViewModel>(shell, () => test.ShowSystemConfigCommand.Execute(null));
     }
 
     private static StartPageViewModel StartPage(NavigationPage shell) => (StartPageViewModel)shell.CurrentPage.BindingContext;
