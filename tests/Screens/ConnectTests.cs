@@ -15,7 +15,7 @@ namespace Velteto.CmcSwift.Tests.Screens;
 
 /// <summary>
 /// From the program's start with the stand-in device advertised: the user chooses it on the choose-test-set page and
-/// connects from a page that keeps the connection.
+/// connects from the test page, which keeps the connection.
 /// </summary>
 [Collection(NsdManager.ServicesVariable)]
 public sealed class ConnectTests : IDisposable
@@ -47,13 +47,6 @@ public sealed class ConnectTests : IDisposable
     private ITestSetService TestSetService => app.GetRequiredService<ITestSetService>();
 
     private IExecutionService Execution => app.GetRequiredService<IExecutionService>();
-
-    /// <summary>
-    /// Stands for the test page (not in the build yet): a page that keeps the connection.
-    /// </summary>
-    private sealed class ExecutionPage : ContentPage, IExecutionAware
-    {
-    }
 
     [Fact]
     public async Task The_discovered_device_is_listed_with_its_serial_and_chosen_into_the_root()
@@ -91,7 +84,7 @@ public sealed class ConnectTests : IDisposable
     {
         device.State.Firmware = "2.54.0026";
         await StartAndChoose();
-        await OnHost(() => ((IShellView)shell).Navigate(new ExecutionPage()));
+        await OpenTestPage();
 
         await OnHost(() => Execution.ConnectAndObserveCommand.Execute(null));
         await Until(() => PendingAlert() != null);
@@ -112,7 +105,10 @@ public sealed class ConnectTests : IDisposable
         await OnHost(() =>
         {
             var mauiApp = MauiProgram.CreateMauiApp();
-            var window = mauiApp.Services.GetRequiredService<IApplication>().CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
+            var context = new MauiContext(mauiApp.Services);
+            var application = mauiApp.Services.GetRequiredService<IApplication>();
+            application.Handler = new HostApplicationHandler(context);
+            var window = application.CreateWindow(new ActivationState(context));
             shell = (NavigationPage)((Window)window).Page!;
             shell.PropertyChanged += (_, e) =>
             {
@@ -138,15 +134,24 @@ public sealed class ConnectTests : IDisposable
     private OButton? TestSetButton(string serial) => shell.CurrentPage.GetVisualTreeDescendants().OfType<OButton>()
         .FirstOrDefault(x => x.GetVisualTreeDescendants().OfType<Label>().Any(y => y.AutomationId == "TestSetSerialNo" && y.Text == serial));
 
+    /// <summary>
+    /// Opens the test page, which keeps the connection, as the start page opens it.
+    /// </summary>
+    private async Task OpenTestPage()
+    {
+        await OnHost(() => app.GetRequiredService<StartPageViewModel>().TestPageCommand.Execute(null));
+        await Until(() => shell.CurrentPage is ITestView);
+    }
+
     private async Task ConnectAndAssociate()
     {
-        await OnHost(() => ((IShellView)shell).Navigate(new ExecutionPage()));
+        await OpenTestPage();
         await OnHost(() => Execution.ConnectAndObserveCommand.Execute(null));
 
         await Until(() => shell.CurrentPage is IAssociateView);
         Assert.False(TestSetService.IsConnected);
         await Until(() => device.AcceptAssociation());
-        await Until(() => TestSetService.IsConnected && shell.CurrentPage is ExecutionPage);
+        await Until(() => TestSetService.IsConnected && shell.CurrentPage is ITestView);
         Assert.True(TestSetService.IsAssociated);
     }
 
