@@ -2,14 +2,12 @@ using Android.Bluetooth;
 using Android.Net.Nsd;
 using CmcDevice;
 using MauiHost;
-using Microsoft.Maui.Controls.Internals;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
-using Velteto.CmcSwift.MauiSystem;
-using Velteto.Maui.Controls;
 using Velteto.WelvaVio.OMBlue;
 using Xunit;
+using static Velteto.CmcSwift.Tests.Screens.AppHost;
 
 namespace Velteto.CmcSwift.Tests.Screens;
 
@@ -20,7 +18,6 @@ namespace Velteto.CmcSwift.Tests.Screens;
 [Collection(NsdManager.ServicesVariable)]
 public sealed class BluetoothTests : IDisposable
 {
-    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-bluetooth").FullName;
     private readonly string devices = Path.GetTempFileName();
     // CMEP on a free port, not advertised: the app can reach the device over Bluetooth only.
@@ -43,10 +40,7 @@ public sealed class BluetoothTests : IDisposable
 
     public void Dispose()
     {
-        if (app != null)
-        {
-            OnHost(() => app.GetRequiredService<IExecutionService>().DisconnectCommand.Execute(null)).Wait(timeout);
-        }
+        Disconnect(app);
         bluetooth.Dispose();
         device.Dispose();
         File.Delete(devices);
@@ -89,23 +83,7 @@ public sealed class BluetoothTests : IDisposable
     /// </summary>
     private async Task ConnectChosen()
     {
-        var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-        await OnHost(() =>
-        {
-            var mauiApp = MauiProgram.CreateMauiApp();
-            var window = mauiApp.Services.GetRequiredService<IApplication>().CreateWindow(new ActivationState(new MauiContext(mauiApp.Services)));
-            shell = (NavigationPage)((Window)window).Page!;
-            shell.PropertyChanged += (_, e) =>
-            {
-                if (e.PropertyName == nameof(NavigationPage.CurrentPage))
-                {
-                    shown.TrySetResult();
-                }
-            };
-            window.Created();
-            app = mauiApp.Services;
-        });
-        await shown.Task.WaitAsync(timeout);
+        (app, shell) = await StartApp();
         var start = app.GetRequiredService<StartPageViewModel>();
 
         await OnHost(() => start.AboutPageCommand.Execute(null));
@@ -120,32 +98,11 @@ public sealed class BluetoothTests : IDisposable
         await Until(() => debug.BluetoothConnectStatus.StartsWith("Connected with"));
 
         await OnHost(() => start.ChooseTestSetCommand.Execute(null));
-        OButton? button = null;
-        await Until(() => (button = TestSetButton(device.State.SerialNumber)) != null);
-        await OnHost(() => button!.Command.Execute(button.CommandParameter));
+        await TapTestSet(shell, device.State.SerialNumber);
 
         await OnHost(() => ((IShellView)shell).Navigate(new ExecutionPage()));
         await OnHost(() => app.GetRequiredService<IExecutionService>().ConnectAndObserveCommand.Execute(null));
         await Until(() => device.AcceptAssociation());
         await Until(() => TestSetService.IsConnected && shell.CurrentPage is ExecutionPage);
     }
-
-    /// <summary>
-    /// The button of the list on the shown page whose test set has the serial.
-    /// </summary>
-    private OButton? TestSetButton(string serial) => shell.CurrentPage.GetVisualTreeDescendants().OfType<OButton>()
-        .FirstOrDefault(x => x.GetVisualTreeDescendants().OfType<Label>().Any(y => y.AutomationId == "TestSetSerialNo" && y.Text == serial));
-
-    private static async Task Until(Func<bool> condition)
-    {
-        using var cancel = new CancellationTokenSource(timeout);
-        while (!await OnHost(condition))
-        {
-            await Task.Delay(50, cancel.Token);
-        }
-    }
-
-    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
-
-    private static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);
 }

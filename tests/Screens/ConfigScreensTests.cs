@@ -5,8 +5,7 @@ using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Domain.Roots;
 using Velteto.CmcSwift.Domain.TestSetConfigs;
 using Velteto.CmcSwift.Presentation.Views;
-using Velteto.CmcSwift.Tests.Start;
-using static Velteto.CmcSwift.Tests.Start.StartTests;
+using static Velteto.CmcSwift.Tests.Screens.AppHost;
 
 namespace Velteto.CmcSwift.Tests.Screens;
 
@@ -31,7 +30,7 @@ public sealed class ConfigScreensTests : IDisposable
     [Fact]
     public async Task ChainedVoltageOutputsAndTheirRatioSurviveRestart()
     {
-        var (services, shell) = await StartTests.Start();
+        var (services, shell) = await StartApp();
         var analogOutputs = await Open<AnalogOutputsViewModel>(shell, () => StartPage(shell).AnalogOutputsCommand.Execute(null));
         Assert.NotEmpty(await OnHost(() => shell.CurrentPage.GetVisualTreeDescendants().OfType<AnalogOutputView>().Where(x => x.Content is not null).ToArray()));
 
@@ -65,7 +64,7 @@ public sealed class ConfigScreensTests : IDisposable
     [Fact]
     public async Task BinaryInputsSetAllRenameAndContactTypeSurviveRestart()
     {
-        var (services, shell) = await StartTests.Start();
+        var (services, shell) = await StartApp();
         var inputs = await Open<BinaryInputsViewModel>(shell, () => StartPage(shell).BinaryInputsCommand.Execute(null));
 
         var setAll = await Open<SetAllBinaryInputsViewModel>(shell, () => inputs.ShowSetAllCommand!.Execute(null));
@@ -94,7 +93,7 @@ public sealed class ConfigScreensTests : IDisposable
     [Fact]
     public async Task BinaryOutputsDisabledEnabledAndRenamedSurviveRestart()
     {
-        var (services, shell) = await StartTests.Start();
+        var (services, shell) = await StartApp();
         var outputs = await Open<BinaryOutputsViewModel>(shell, () => StartPage(shell).BinaryOutputsCommand.Execute(null));
         await OnHost(() =>
         {
@@ -112,7 +111,7 @@ public sealed class ConfigScreensTests : IDisposable
     [Fact]
     public async Task DebounceAndDeglitchSurviveRestartAndADeglitchAboveDebounceIsRefused()
     {
-        var (services, shell) = await StartTests.Start();
+        var (services, shell) = await StartApp();
         var inputs = await Open<BinaryInputsViewModel>(shell, () => StartPage(shell).BinaryInputsCommand.Execute(null));
         var times = await Open<DebounceDeglitchViewModel>(shell, () => inputs.ShowDebounceDeglitchCommand!.Execute(null));
         var refused = await OnHost(() =>
@@ -132,7 +131,7 @@ public sealed class ConfigScreensTests : IDisposable
     [Fact]
     public async Task SystemsCombinedThenSplitSurviveRestart()
     {
-        var (services, shell) = await StartTests.Start();
+        var (services, shell) = await StartApp();
         var systems = await OpenSystemConfig(shell);
         await OnHost(() =>
         {
@@ -199,7 +198,7 @@ public sealed class ConfigScreensTests : IDisposable
             services.GetRequiredService<IAppController>().Save();
             return 0;
         });
-        var (restarted, shell) = await StartTests.Start();
+        var (restarted, shell) = await StartApp();
         return (restarted.GetRequiredService<ITestSetService>().Root, restarted, shell);
     }
 }

@@ -2,14 +2,12 @@ using System.Reflection;
 using System.Resources;
 using Android.Net.Nsd;
 using CmcDevice;
-using MauiHost;
 using Microsoft.Maui.Controls.Internals;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
-using Velteto.CmcSwift.MauiSystem;
-using Velteto.Maui.Controls;
 using Xunit;
+using static Velteto.CmcSwift.Tests.Screens.AppHost;
 
 namespace Velteto.CmcSwift.Tests.Screens;
 
@@ -20,7 +18,6 @@ namespace Velteto.CmcSwift.Tests.Screens;
 [Collection(NsdManager.ServicesVariable)]
 public sealed class ConnectTests : IDisposable
 {
-    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-connect").FullName;
     private readonly string services = Path.GetTempFileName();
     private readonly DeviceServer device = new();
@@ -35,10 +32,7 @@ public sealed class ConnectTests : IDisposable
 
     public void Dispose()
     {
-        if (app != null)
-        {
-            OnHost(() => Execution.DisconnectCommand.Execute(null)).Wait(timeout);
-        }
+        Disconnect(app);
         device.Dispose();
         File.Delete(services);
         Directory.Delete(dataFolder, true);
@@ -101,38 +95,10 @@ public sealed class ConnectTests : IDisposable
     private async Task StartAndChoose()
     {
         device.Start();
-        var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-        await OnHost(() =>
-        {
-            var mauiApp = MauiProgram.CreateMauiApp();
-            var context = new MauiContext(mauiApp.Services);
-            var application = mauiApp.Services.GetRequiredService<IApplication>();
-            application.Handler = new HostApplicationHandler(context);
-            var window = application.CreateWindow(new ActivationState(context));
-            shell = (NavigationPage)((Window)window).Page!;
-            shell.PropertyChanged += (_, e) =>
-            {
-                if (e.PropertyName == nameof(NavigationPage.CurrentPage))
-                {
-                    shown.TrySetResult();
-                }
-            };
-            window.Created();
-            app = mauiApp.Services;
-        });
-        await shown.Task.WaitAsync(timeout);
-
+        (app, shell) = await StartApp();
         await OnHost(() => app.GetRequiredService<StartPageViewModel>().ChooseTestSetCommand.Execute(null));
-        OButton? button = null;
-        await Until(() => (button = TestSetButton("AB123")) != null);
-        await OnHost(() => button!.Command.Execute(button.CommandParameter));
+        await TapTestSet(shell, "AB123");
     }
-
-    /// <summary>
-    /// The button of the list on the shown page whose test set has the serial.
-    /// </summary>
-    private OButton? TestSetButton(string serial) => shell.CurrentPage.GetVisualTreeDescendants().OfType<OButton>()
-        .FirstOrDefault(x => x.GetVisualTreeDescendants().OfType<Label>().Any(y => y.AutomationId == "TestSetSerialNo" && y.Text == serial));
 
     /// <summary>
     /// Opens the test page, which keeps the connection, as the start page opens it.
@@ -167,17 +133,4 @@ public sealed class ConnectTests : IDisposable
             .Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<AlertArguments>().FirstOrDefault())
             .LastOrDefault(x => x != null);
     }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        using var cancel = new CancellationTokenSource(timeout);
-        while (!await OnHost(condition))
-        {
-            await Task.Delay(50, cancel.Token);
-        }
-    }
-
-    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
-
-    private static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);
 }

@@ -10,9 +10,9 @@ using Velteto.CmcSwift.Applications.Views;
 using Velteto.CmcSwift.Domain.Core;
 using Velteto.CmcSwift.Domain.TestResults;
 using Velteto.CmcSwift.Domain.TestSequence;
-using Velteto.CmcSwift.MauiSystem;
 using Velteto.Quantities;
 using Xunit;
+using static Velteto.CmcSwift.Tests.Screens.AppHost;
 
 namespace Velteto.CmcSwift.Tests.Screens;
 
@@ -22,7 +22,6 @@ namespace Velteto.CmcSwift.Tests.Screens;
 [Collection(NsdManager.ServicesVariable)]
 public sealed class ExecutionTests : IDisposable
 {
-    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-execution").FullName;
     private readonly string services = Path.GetTempFileName();
     private readonly DeviceServer device = new();
@@ -38,10 +37,7 @@ public sealed class ExecutionTests : IDisposable
 
     public void Dispose()
     {
-        if (app != null)
-        {
-            OnHost(() => Execution.DisconnectCommand.Execute(null)).Wait(timeout);
-        }
+        Disconnect(app);
         device.Dispose();
         File.Delete(services);
         Directory.Delete(dataFolder, true);
@@ -130,34 +126,9 @@ public sealed class ExecutionTests : IDisposable
     private async Task<Page> OpenAndConnect(Func<StartPageViewModel, ICommand> open)
     {
         device.Start();
-        var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-        await OnHost(() =>
-        {
-            var mauiApp = MauiProgram.CreateMauiApp();
-            var context = new MauiContext(mauiApp.Services);
-            var application = mauiApp.Services.GetRequiredService<IApplication>();
-            application.Handler = new HostApplicationHandler(context);
-            var window = application.CreateWindow(new ActivationState(context));
-            shell = (NavigationPage)((Window)window).Page!;
-            shell.PropertyChanged += (_, e) =>
-            {
-                if (e.PropertyName == nameof(NavigationPage.CurrentPage))
-                {
-                    shown.TrySetResult();
-                }
-            };
-            window.Created();
-            app = mauiApp.Services;
-        });
-        await shown.Task.WaitAsync(timeout);
-        await OnHost(() => TestSetService.StartDiscovery());
-        await Until(() => TestSetService.AvailableTestSets.Any(x => x.SerialNumber == "AB123"));
-        await OnHost(() =>
-        {
-            TestSetService.SelectedTestSet = TestSetService.AvailableTestSets.First(x => x.SerialNumber == "AB123");
-            TestSetService.StopDiscovery();
-            open(app.GetRequiredService<StartPageViewModel>()).Execute(null);
-        });
+        (app, shell) = await StartApp();
+        await ChooseDiscovered(TestSetService, "AB123");
+        await OnHost(() => open(app.GetRequiredService<StartPageViewModel>()).Execute(null));
         await Until(() => shell.CurrentPage is IExecutionAware);
         var page = shell.CurrentPage;
 
@@ -206,17 +177,4 @@ public sealed class ExecutionTests : IDisposable
         sheet?.SetResult(button);
         return sheet != null;
     }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        using var cancel = new CancellationTokenSource(timeout);
-        while (!await OnHost(condition))
-        {
-            await Task.Delay(50, cancel.Token);
-        }
-    }
-
-    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
-
-    private static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);
 }

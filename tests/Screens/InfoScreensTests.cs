@@ -3,9 +3,9 @@ using Android.Net.Nsd;
 using MauiHost;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
-using Velteto.CmcSwift.MauiSystem;
 using Velteto.CmcSwift.Presentation.Views;
 using Xunit;
+using static Velteto.CmcSwift.Tests.Screens.AppHost;
 
 namespace Velteto.CmcSwift.Tests.Screens;
 
@@ -15,7 +15,6 @@ namespace Velteto.CmcSwift.Tests.Screens;
 [Collection(NsdManager.ServicesVariable)]
 public sealed class InfoScreensTests : IDisposable
 {
-    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-info").FullName;
     private readonly HostEmail email = HostEssentials.Install();
     private NavigationPage shell = null!;
@@ -71,13 +70,7 @@ public sealed class InfoScreensTests : IDisposable
     /// </summary>
     private async Task<StartPageViewModel> Start()
     {
-        await OnHost(() =>
-        {
-            var app = MauiProgram.CreateMauiApp();
-            var window = app.Services.GetRequiredService<IApplication>().CreateWindow(new ActivationState(new MauiContext(app.Services)));
-            shell = (NavigationPage)((Window)window).Page!;
-            window.Created();
-        });
+        (_, shell) = await StartApp();
         await Until(() => shell.CurrentPage is StartPageView);
         return await OnHost(() => (StartPageViewModel)shell.CurrentPage.BindingContext);
     }
@@ -90,18 +83,5 @@ public sealed class InfoScreensTests : IDisposable
         await OnHost(() => command.Execute(null));
         await Until(() => shell.CurrentPage is TView);
         return await OnHost(() => (TViewModel)shell.CurrentPage.BindingContext);
-    }
-
-    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
-
-    private static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);
-
-    private static async Task Until(Func<bool> condition)
-    {
-        using var cancellation = new CancellationTokenSource(timeout);
-        while (!await OnHost(condition))
-        {
-            await Task.Delay(50, cancellation.Token);
-        }
     }
 }

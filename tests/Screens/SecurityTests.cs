@@ -2,13 +2,12 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Android.Net.Nsd;
 using CmcDevice;
-using MauiHost;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
-using Velteto.CmcSwift.MauiSystem;
 using Velteto.Maui.Controls;
 using Xunit;
+using static Velteto.CmcSwift.Tests.Screens.AppHost;
 
 namespace Velteto.CmcSwift.Tests.Screens;
 
@@ -20,7 +19,6 @@ namespace Velteto.CmcSwift.Tests.Screens;
 public sealed class SecurityTests : IDisposable
 {
     private const string password = "secret";
-    private static readonly TimeSpan timeout = TimeSpan.FromSeconds(30);
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-security").FullName;
     private readonly string services = Path.GetTempFileName();
     // Plain CMEP on any free port, not the library's 2200: the board is reached over TLS only.
@@ -41,10 +39,7 @@ public sealed class SecurityTests : IDisposable
 
     public void Dispose()
     {
-        if (app != null)
-        {
-            OnHost(() => { app.GetRequiredService<IExecutionService>().DisconnectCommand.Execute(null); return 0; }).Wait(timeout);
-        }
+        Disconnect(app);
         security?.Dispose();
         device.Dispose();
         File.Delete(services);
@@ -118,17 +113,10 @@ public sealed class SecurityTests : IDisposable
         device.Start();
         Directory.CreateDirectory(Path.Combine(dataFolder, "Certificates"));
         File.WriteAllText(Path.Combine(dataFolder, "Certificates", "TrustedRoots.pem"), security.Certificate.ExportCertificatePem());
-        await Start();
-        var testSetService = app.GetRequiredService<ITestSetService>();
-        await OnHost(() => testSetService.StartDiscovery());
-        await Until(() => testSetService.AvailableTestSets.Any(x => x.SerialNumber == "AB123"));
+        (app, shell) = await StartApp();
+        await ChooseDiscovered(app.GetRequiredService<ITestSetService>(), "AB123");
         var executionPage = new ExecutionPage();
-        await OnHost(() =>
-        {
-            testSetService.SelectedTestSet = testSetService.AvailableTestSets.First(x => x.SerialNumber == "AB123");
-            testSetService.StopDiscovery();
-            return ((IShellView)shell).Navigate(executionPage);
-        });
+        await OnHost(() => ((IShellView)shell).Navigate(executionPage));
         await OnHost(() => { app.GetRequiredService<IExecutionService>().ConnectCommand.Execute(null); return 0; });
         await Until(() => shell.CurrentPage != executionPage);
         return shell.CurrentPage;
@@ -149,40 +137,4 @@ public sealed class SecurityTests : IDisposable
         using var reader = new StreamReader(new FileStream(Path.Combine(dataFolder, "CmcSwift.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
         return reader.ReadToEnd();
     }
-
-    private async Task Start()
-    {
-        var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
-        await OnHost(() =>
-        {
-            var mauiApp = MauiProgram.CreateMauiApp();
-            var context = new MauiContext(mauiApp.Services);
-            var application = mauiApp.Services.GetRequiredService<IApplication>();
-            application.Handler = new HostApplicationHandler(context);
-            var window = application.CreateWindow(new ActivationState(context));
-            shell = (NavigationPage)((Window)window).Page!;
-            shell.PropertyChanged += (_, e) =>
-            {
-                if (e.PropertyName == nameof(NavigationPage.CurrentPage))
-                {
-                    shown.TrySetResult();
-                }
-            };
-            window.Created();
-            app = mauiApp.Services;
-            return 0;
-        });
-        await shown.Task.WaitAsync(timeout);
-    }
-
-    private static async Task Until(Func<bool> condition)
-    {
-        using var cancel = new CancellationTokenSource(timeout);
-        while (!await OnHost(condition))
-        {
-            await Task.Delay(50, cancel.Token);
-        }
-    }
-
-    private static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
 }
