@@ -1,7 +1,7 @@
-// The host's part that Android plays for the app, and no more: a main thread with MAUI's dispatcher, the app built
-// by MauiProgram and given its application handler, its window created (which starts the app), then the navigation
-// stack printed once the start page is shown. The app keeps its data in the folder that CMCSWIFT_DATA names (default:
-// CmcSwift in the user's local application data).
+// The host's part that Android plays for the app, and no more: a main thread with MAUI's dispatcher, the phone's
+// services, the app built by MauiProgram and given its application handler, its window created (which starts the app)
+// with the handler of its navigation page, then the navigation stack printed once the start page is shown. The app keeps
+// its data in the folder that CMCSWIFT_DATA names (default: CmcSwift in the user's local application data).
 using MauiHost;
 using Velteto.CmcSwift.MauiSystem;
 
@@ -12,6 +12,7 @@ if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("CMCSWIFT_DATA")))
 }
 
 var dispatcher = HostDispatcher.Start();
+HostEssentials.Install();
 var shown = new TaskCompletionSource<NavigationPage>(TaskCreationOptions.RunContinuationsAsynchronously);
 IWindow? window = null;
 
@@ -22,7 +23,9 @@ await dispatcher.DispatchAsync(() =>
     var context = new MauiContext(app.Services);
     application.Handler = new HostApplicationHandler(context);
     window = application.CreateWindow(new ActivationState(context));
+    window.Handler = new HostWindowHandler(context);
     var shell = (NavigationPage)((Window)window).Page!;
+    shell.Handler = new HostNavigationHandler(context);
     // The shell's first page stands only until the app shows its start page.
     shell.PropertyChanged += (_, e) =>
     {

@@ -20,6 +20,7 @@ internal static class AppHost
     public static async Task<(IServiceProvider Services, NavigationPage Shell)> StartApp()
     {
         var shown = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+        HostEssentials.Install();
         var started = await OnHost(() =>
         {
             var mauiApp = MauiProgram.CreateMauiApp();
@@ -27,7 +28,9 @@ internal static class AppHost
             var application = mauiApp.Services.GetRequiredService<IApplication>();
             application.Handler = new HostApplicationHandler(context);
             var window = application.CreateWindow(new ActivationState(context));
+            window.Handler = new HostWindowHandler(context);
             var shell = (NavigationPage)((Window)window).Page!;
+            shell.Handler = new HostNavigationHandler(context);
             shell.PropertyChanged += (_, e) =>
             {
                 if (e.PropertyName == nameof(NavigationPage.CurrentPage))

@@ -1,7 +1,6 @@
 using Android.Bluetooth;
 using Android.Net.Nsd;
 using CmcDevice;
-using MauiHost;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
 using Velteto.CmcSwift.Applications.Views;
@@ -28,8 +27,6 @@ public sealed class BluetoothTests : IDisposable
 
     public BluetoothTests()
     {
-        // The pages' named font sizes.
-        HostEssentials.Install();
         Environment.SetEnvironmentVariable("CMCSWIFT_DATA", dataFolder);
         Environment.SetEnvironmentVariable(NsdManager.ServicesVariable, null);
         Environment.SetEnvironmentVariable(BluetoothAdapter.DevicesVariable, devices);

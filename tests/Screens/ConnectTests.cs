@@ -1,7 +1,7 @@
-using System.Reflection;
 using System.Resources;
 using Android.Net.Nsd;
 using CmcDevice;
+using MauiHost;
 using Microsoft.Maui.Controls.Internals;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
@@ -81,9 +81,8 @@ public sealed class ConnectTests : IDisposable
         await OpenTestPage();
 
         await OnHost(() => Execution.ConnectAndObserveCommand.Execute(null));
-        await Until(() => PendingAlert() != null);
         var texts = new ResourceManager("Velteto.CmcSwift.Applications.Properties.Resources", typeof(IExecutionService).Assembly);
-        Assert.Equal(texts.GetString("IncompatibleFirmwareVersionTitle"), PendingAlert()!.Title);
+        await Until(() => HostWindowHandler.Shown.OfType<AlertArguments>().Any(x => x.Title == texts.GetString("IncompatibleFirmwareVersionTitle")));
         Assert.False(TestSetService.IsConnected);
         Assert.Empty(device.State.Locks);
     }
@@ -119,18 +118,5 @@ public sealed class ConnectTests : IDisposable
         await Until(() => device.AcceptAssociation());
         await Until(() => TestSetService.IsConnected && shell.CurrentPage is ITestView);
         Assert.True(TestSetService.IsAssociated);
-    }
-
-    /// <summary>
-    /// The alert that the page of the app's window holds for the screen (the host shows none here). Another test's
-    /// app may have become the current application meanwhile, so its window is looked at too.
-    /// </summary>
-    private AlertArguments? PendingAlert()
-    {
-        var field = typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic)!;
-        return Application.Current!.Windows.Select(x => x.Page).Prepend(shell).OfType<Page>()
-            .SelectMany(x => (List<Action>)field.GetValue(x)!)
-            .Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<AlertArguments>().FirstOrDefault())
-            .LastOrDefault(x => x != null);
     }
 }

@@ -2,7 +2,6 @@ using System.Reflection;
 using System.Windows.Input;
 using Android.Net.Nsd;
 using CmcDevice;
-using MauiHost;
 using Microsoft.Maui.Controls.Internals;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
@@ -30,7 +29,6 @@ public sealed class ExecutionTests : IDisposable
 
     public ExecutionTests()
     {
-        HostEssentials.Install();
         Environment.SetEnvironmentVariable("CMCSWIFT_DATA", dataFolder);
         Environment.SetEnvironmentVariable(NsdManager.ServicesVariable, services);
     }
@@ -117,6 +115,17 @@ public sealed class ExecutionTests : IDisposable
         await Until(() => Device(x => x.Signals.GetValueOrDefault("i1:1")?.Wave) == "sum" && Output("i1:1").On);
         await OnHost(() => Execution.StopCommand.Execute(null));
         await Until(() => !TestSetService.IsExecuting && !Device(x => x.AnalogOn));
+    }
+
+    [Fact]
+    public async Task Leaving_the_test_page_by_the_header_back_button_ends_the_connection()
+    {
+        await OpenAndConnect(x => x.TestPageCommand);
+        var back = ((Velteto.Maui.Controls.ONavigationPage)shell).NavigateBackCommand;
+
+        Assert.True(await OnHost(() => back.CanExecute(null)));
+        await OnHost(() => back.Execute(null));
+        await Until(() => shell.CurrentPage is not IExecutionAware && !TestSetService.IsConnected);
     }
 
     /// <summary>

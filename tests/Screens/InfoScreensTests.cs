@@ -16,7 +16,6 @@ namespace Velteto.CmcSwift.Tests.Screens;
 public sealed class InfoScreensTests : IDisposable
 {
     private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-info").FullName;
-    private readonly HostEmail email = HostEssentials.Install();
     private NavigationPage shell = null!;
 
     public InfoScreensTests()
@@ -32,8 +31,8 @@ public sealed class InfoScreensTests : IDisposable
     [Fact]
     public async Task Report_issue_composes_an_email_naming_the_selected_test_set()
     {
-        var outbox = email.Outbox;
         var start = await Start();
+        var outbox = ((HostEmail)Microsoft.Maui.ApplicationModel.Communication.Email.Default).Outbox;
         var support = await Open<TechnicalSupportView, TechnicalSupportViewModel>(start.TechnicalSupportCommand);
 
         await OnHost(() => support.ReportIssueCommand.Execute(null));
