@@ -1,5 +1,4 @@
 using System.Windows.Input;
-using Xamarin.Forms;
 
 namespace Velteto.CmcSwift.Presentation.GestureRecognizers {
 	/// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Xamarin.Forms;
 
 namespace Velteto.CmcSwift.Presentation.GestureRecognizers {
 	public static class GestureRecognizerHelper {

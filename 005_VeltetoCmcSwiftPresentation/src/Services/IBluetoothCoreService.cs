@@ -1,4 +1,5 @@
 using Velteto.NTsil.Core;
+using Velteto.TestSetControl.NTsil.DnsSDAdapter;
 using System;
 
 namespace Velteto.CmcSwift.Presentation.Services

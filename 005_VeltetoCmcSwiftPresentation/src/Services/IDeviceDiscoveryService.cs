@@ -1,4 +1,5 @@
 using System;
+using Velteto.TestSetControl.NTsil.DnsSDAdapter;
 using System.Threading.Tasks;
 
 namespace Velteto.CmcSwift.Presentation.Services

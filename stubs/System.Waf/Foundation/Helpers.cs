@@ -1,4 +1,4 @@
-// Stand-in for WAF (System.Waf.Foundation): TaskHelper, ThrottledAction and TraceSourceExtensions, only the members the
+// Stand-in for WAF (System.Waf.Foundation): TaskHelper and TraceSourceExtensions, only the members the
 // project calls.
 using System.Diagnostics;
 
@@ -18,60 +18,6 @@ public static class TaskHelper
             task.ContinueWith(x => _ = x.Exception, CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted | TaskContinuationOptions.ExecuteSynchronously,
                 TaskScheduler.Default);
         }
-    }
-}
-
-public enum ThrottledActionMode
-{
-    /// <summary>The first request starts the delay; all requests within it lead to one invocation at its end.</summary>
-    InvokeMaxEveryDelayTime
-}
-
-/// <summary>Throttles an action; it runs on the SynchronizationContext that created this object, if there was one.</summary>
-public sealed class ThrottledAction
-{
-    private readonly object syncRoot = new();
-    private readonly Action action;
-    private readonly TimeSpan delayTime;
-    private readonly SynchronizationContext? context = SynchronizationContext.Current;
-    private readonly Timer timer;
-    private bool isPending;
-
-    public ThrottledAction(Action action, ThrottledActionMode mode, TimeSpan delayTime)
-    {
-        this.action = action ?? throw new ArgumentNullException(nameof(action));
-        this.delayTime = delayTime;
-        timer = new Timer(TimerCallback);
-    }
-
-    public void InvokeAccumulated()
-    {
-        lock (syncRoot)
-        {
-            if (isPending) { return; }
-            isPending = true;
-            timer.Change(delayTime, Timeout.InfiniteTimeSpan);
-        }
-    }
-
-    public void Cancel()
-    {
-        lock (syncRoot)
-        {
-            isPending = false;
-            timer.Change(Timeout.InfiniteTimeSpan, Timeout.InfiniteTimeSpan);
-        }
-    }
-
-    private void TimerCallback(object? state)
-    {
-        lock (syncRoot)
-        {
-            if (!isPending) { return; }
-            isPending = false;
-        }
-        if (context is null) { action(); }
-        else { context.Post(_ => action(), null); }
     }
 }
 
