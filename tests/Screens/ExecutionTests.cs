@@ -2,6 +2,7 @@ using System.Reflection;
 using System.Windows.Input;
 using Android.Net.Nsd;
 using CmcDevice;
+using MauiHost;
 using Microsoft.Maui.Controls.Internals;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Applications.ViewModels;
@@ -69,6 +70,24 @@ public sealed class ExecutionTests : IDisposable
         Assert.True(TestSetService.IsConnected);
         Assert.Equal(new[] { EventItemType.AnalogOffOff, EventItemType.BinaryOutputClose, EventItemType.AnalogOutputOn, EventItemType.AnalogOutputOn, EventItemType.Start },
             TestSetService.Root.TestResult.EventList.Select(x => x.EventItemType).Where(x => x != EventItemType.BinaryOutputOpen));
+    }
+
+    [Fact]
+    public async Task A_fault_states_typed_values_reach_the_device_and_a_value_out_of_range_is_refused()
+    {
+        var page = await OpenAndConnect(x =>
+        {
+            var manager = TestSetService.Root.AnalogOutputManager;
+            manager.Combine(manager.Systems.ToList());
+            return x.TestPageCommand;
+        });
+        await OnHost(() => Find<Velteto.Maui.Controls.OPicker>(page, "chooseInputMode").SelectedItem = AnalogOutputSystemSettingMode.Fault);
+
+        await OnHost(() => Type(page, "vfAmplitude", "9999"));
+        Assert.Contains(HostWindowHandler.Shown.OfType<AlertArguments>(), x => x.Message.StartsWith("The value must be at most"));
+        await OnHost(() => { Type(page, "vfAmplitude", "20"); Type(page, "ifAmplitude", "3"); });
+        await OnHost(() => ExecutionBarCommand(page).Execute(null));
+        await Until(() => Output("v1:1") == (20, true) && Output("i1:1") == (3, true));
     }
 
     [Fact]
@@ -157,6 +176,19 @@ public sealed class ExecutionTests : IDisposable
     /// What the execution bar's slider runs once the user has slid it.
     /// </summary>
     private static ICommand ExecutionBarCommand(Page page) => ((Velteto.Maui.Controls.OUnlockSlider)page.FindByName<View>("executionBar").FindByName("unlockSlider")).Command;
+
+    private static T Find<T>(Page page, string automationId) where T : VisualElement =>
+        page.GetVisualTreeDescendants().OfType<T>().First(x => x.AutomationId == automationId);
+
+    /// <summary>
+    /// Types the text into the quantity entry and completes it, as the user does.
+    /// </summary>
+    private static void Type(Page page, string automationId, string text)
+    {
+        var entry = Find<Velteto.Maui.Controls.OPickerQuantityEntry>(page, automationId).GetVisualTreeDescendants().OfType<Velteto.Maui.Controls.OQuantityInnerEntry>().Single();
+        entry.Text = text;
+        entry.SendCompleted();
+    }
 
     private T Device<T>(Func<DeviceState, T> read)
     {

@@ -25,7 +25,7 @@ public partial class TestView : ExecutionContentPage, ITestView
         var settingTemplates = (TemplateSelectors.AnalogSettingTemplateSelector)Resources["AnalogSettingTemplateSelector"];
         settingTemplates.V3BalancedTemplate = new DataTemplate(new V3BalancedSettingTemplate { parentValues = [this] }.LoadDataTemplate);
         settingTemplates.V3I3BalancedTemplate = CreateV3I3BalancedSettingTemplate();
-        settingTemplates.V3I3FaultTemplate = new DataTemplate(CreateFaultSettingView);
+        settingTemplates.V3I3FaultTemplate = CreateV3I3FaultSettingTemplate();
         settingTemplates.I3FaultTemplate = new DataTemplate(new dm().LoadDataTemplate);
         BindableLayout.SetItemTemplate(binaryOutputsList, new DataTemplate(createBinaryOutputButton));
         BindableLayout.SetItemTemplate(binaryInputsList, CreateBinaryInputTemplate());

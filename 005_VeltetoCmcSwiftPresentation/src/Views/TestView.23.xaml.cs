@@ -1,7 +1,5 @@
 using System;
-using System.Applications.Services;
 using System.Linq;
-using System.Presentation.Services;
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Velteto.CmcSwift.Applications.ViewModels;
@@ -10,34 +8,11 @@ using Velteto.CmcSwift.Presentation.Controls;
 using Velteto.CmcSwift.Presentation.Services;
 using Velteto.CmcSwift.Presentation.TemplateSelectors;
 using Velteto.Maui.Controls;
-using PanCardView.Processors;
-using static Velteto.CmcSwift.Presentation.Controls.ResponsePreviewBorder;
 
 namespace Velteto.CmcSwift.Presentation.Views
 {
     public partial class TestView : ExecutionContentPage, ITestView 
     {
-        public TestView(ITestViewModel testViewModel, IMetroMessageBoxService metroMessageBoxService, IIconPathService iconService)
-            : base(testViewModel.Execution, AppCenterService.Default, metroMessageBoxService, iconService)
-        {
-            InitializeComponent();
-
-            // Subviews exist only once the page is loaded. Moving to the index of the first
-            // subview makes the card view show it first. With no subviews, the handler does
-            // nothing.
-            Loaded += delegate
-            {
-                var firstView = CardView.Subviews.FirstOrDefault();
-                if (firstView != null)
-                {
-                    _ = CardView.GetPositionForView(firstView);
-                    int idx = CardView.Subviews.IndexOf(firstView);
-                    _ = CardView.UpdatePosition(idx);
-                }
-            };
-           
-        }
-
         private DataTemplate CreateV3I3FaultSettingTemplate()
         {
             // The factory runs once per templated item, so every fault gets its own grid and
