@@ -61,6 +61,9 @@ public sealed class InfoScreensTests : IDisposable
         Assert.Contains("Newtonsoft.Json", ((HtmlWebViewSource)source).Html);
 
         await Open<DebugView, DebugViewModel>(about.ShowDebugPageCommand);
+        var bluetoothTab = await OnHost(() => ((TabbedPage)shell.CurrentPage).Children.Single(x => x.Title == "Bluetooth"));
+        await OnHost(() => bluetoothTab.GetVisualTreeDescendants().OfType<Velteto.Maui.Controls.OSwitch>().Single().IsToggled = false);
+        Assert.Equal("Bluetooth connect - Rfcomm: False", await OnHost(() => bluetoothTab.GetVisualTreeDescendants().OfType<Button>().Last().Text));
         await Open<ControlGalleryView, ControlGalleryViewModel>(about.ShowControlGalleryPageCommand);
     }
 

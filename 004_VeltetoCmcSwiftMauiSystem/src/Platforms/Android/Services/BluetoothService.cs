@@ -1,5 +1,6 @@
 using Android.Bluetooth;
 using Android.Bluetooth.LE;
+using System.Waf.Foundation;
 using Velteto.CmcSwift.Applications.Services;
 using Velteto.CmcSwift.Droid.Services;
 using Velteto.NTsil.Core;
@@ -13,7 +14,7 @@ namespace Velteto.CmcSwift.MauiSystem.Platforms.Android.Services;
 /// external device: each of its clients gets its own RFCOMM socket with an OMBlue session, on
 /// which it opens the channel of its protocol.
 /// </summary>
-public sealed class BluetoothService : IBluetoothService, IExternalDeviceControl
+public sealed class BluetoothService : Model, IBluetoothService, IExternalDeviceControl
 {
     /// <summary>
     /// The serial port profile, which the test set offers over RFCOMM.
@@ -25,6 +26,7 @@ public sealed class BluetoothService : IBluetoothService, IExternalDeviceControl
     private readonly Dictionary<String, BluetoothDevice> devices = [];
     private BluetoothDevice? connectedDevice;
     private OMBlueStats? stats;
+    private Boolean useRfcomm = true;
 
     public BluetoothService()
     {
@@ -45,7 +47,11 @@ public sealed class BluetoothService : IBluetoothService, IExternalDeviceControl
     /// The debug page's choice of RFCOMM over the phone's other Bluetooth link, offered where RFCOMM is
     /// supported. RFCOMM is the only link the code has; switched off, no connection is opened.
     /// </summary>
-    public Boolean UseRfcomm { get; set; } = true;
+    public Boolean UseRfcomm
+    {
+        get => useRfcomm;
+        set => SetProperty(ref useRfcomm, value);
+    }
 
     /// <summary>
     /// The OMBlue counters of the last connection.
