@@ -84,7 +84,7 @@ namespace CmcDevice
                 }
                 return "";
             },
-            ["inp:buf:clr"] = (state, command) => { Require(state, command, sampleBufferGroup); state.Events.Clear(); return ""; },
+            ["inp:buf:clr"] = (state, command) => { Require(state, command, sampleBufferGroup); state.Events.Clear(); state.EventsCleared = state.Clock.Elapsed; return ""; },
             ["inp:buf:get?"] = (state, command) =>
             {
                 Require(state, command, sampleBufferGroup);
@@ -119,7 +119,7 @@ namespace CmcDevice
         }
 
         /// <summary>
-        /// An entry "bin(1),seconds,input mask,channel,0"; past the capacity the buffer holds one "overrun" entry.
+        /// An entry "bin(1),seconds since the last clear,input mask,channel,0"; past the capacity the buffer holds one "overrun" entry.
         /// </summary>
         static void AddEvent(DeviceState state, int channel)
         {
@@ -131,7 +131,7 @@ namespace CmcDevice
                 }
                 return;
             }
-            state.Events.Enqueue($"bin(1),{state.Clock.Elapsed.TotalSeconds.ToString("F6", System.Globalization.CultureInfo.InvariantCulture)},{state.Inputs},{channel},0");
+            state.Events.Enqueue($"bin(1),{(state.Clock.Elapsed - state.EventsCleared).TotalSeconds.ToString("F6", System.Globalization.CultureInfo.InvariantCulture)},{state.Inputs},{channel},0");
         }
 
         /// <summary>

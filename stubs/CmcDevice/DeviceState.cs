@@ -60,10 +60,11 @@ namespace CmcDevice
         public uint OutputsClosed { get; set; }
 
         // Event buffer: what inp:buf:sam records ("off", "bin" inputs, "on" inputs and analog output changes),
-        // the entries not yet read, and the clock of their time stamps.
+        // the entries not yet read, and the clock of their time stamps, which count from the last inp:buf:clr.
         public string Sampling { get; set; } = "off";
         public Queue<string> Events { get; } = new Queue<string>();
         public System.Diagnostics.Stopwatch Clock { get; } = System.Diagnostics.Stopwatch.StartNew();
+        public TimeSpan EventsCleared { get; set; }
 
         // Analog outputs: the amplifier configurations of a CMC356 (voltage amplifier 1, current amplifiers 2 and 3),
         // which of them is routed to each triple ("v(1)" -> uid), the signals of each channel ("v1:1", sig 2 "v1:1:2"),

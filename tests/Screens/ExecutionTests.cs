@@ -77,10 +77,12 @@ public sealed class ExecutionTests : IDisposable
         var page = await OpenAndConnect(x => x.TestPageCommand);
         await OnHost(() => ExecutionBarCommand(page).Execute(null));
         await Until(() => Output("i1:1").On);
+        await Until(() => TestSetService.Root.TestResult.EventList.Any(x => x.EventItemType == EventItemType.AnalogOutputOn));
 
         device.SetOverload("i1:1", true);
         await Until(() => TestSetService.Overload);
         await Until(() => TestSetService.Root.TestResult.EventList.Any(x => x.EventItemType == EventItemType.OverloadActive));
+        Assert.True(TestSetService.Root.TestResult.EventList.First(x => x.EventItemType == EventItemType.OverloadActive).RelativeTime >= TimeSpan.Zero);
     }
 
     [Fact]
