@@ -1,6 +1,6 @@
 // Stand-in for the CMC relay test set: listens for CMEP on 127.0.0.1 and advertises itself while it runs.
-// Options: [--port 2200] [--model CMC356-NET2] [--serial AB123] [--firmware 2.68.0007] [--min-client 2.40.0000]
-//          [--options UX-2BXS] [--name CMC] (a bare number is the port) [--bluetooth-port 2300] (its Bluetooth side).
+// Options: [--port 2200] [--model CMC356-NET2 | --model CMC500 --options USH-2BXS] [--serial AB123] [--firmware 2.68.0007]
+//          [--min-client 2.40.0000] [--name CMC] (a bare number is the port) [--bluetooth-port 2300] (its Bluetooth side).
 //          A NET3 board's security side: --security-level 1|2 [--password x] [--sam-port 4201] [--scmep-port 4200]
 //          [--certificate-file device.pem] (SecurityServer).
 // Its operator types: accept (associate the waiting client), input <1-10> on|off, safety <state>,
