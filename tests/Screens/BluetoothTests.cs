@@ -46,13 +46,6 @@ public sealed class BluetoothTests : IDisposable
 
     private ITestSetService TestSetService => app.GetRequiredService<ITestSetService>();
 
-    /// <summary>
-    /// Stands for the test page (not in the build yet): a page that keeps the connection.
-    /// </summary>
-    private sealed class ExecutionPage : ContentPage, IExecutionAware
-    {
-    }
-
     [Fact]
     public async Task Chosen_after_the_debug_page_connected_it_it_goes_online_over_OMBlue()
     {
@@ -76,7 +69,7 @@ public sealed class BluetoothTests : IDisposable
 
     /// <summary>
     /// Starts the program; About, Debug Settings: scan and connect the device; then the choose-test-set page: taps
-    /// it; connects from a page that keeps the connection, and the device's operator accepts the association.
+    /// it; connects from the test page, which keeps the connection, and the device's operator accepts the association.
     /// </summary>
     private async Task ConnectChosen()
     {
@@ -97,9 +90,10 @@ public sealed class BluetoothTests : IDisposable
         await OnHost(() => start.ChooseTestSetCommand.Execute(null));
         await TapTestSet(shell, device.State.SerialNumber);
 
-        await OnHost(() => ((IShellView)shell).Navigate(new ExecutionPage()));
+        await OnHost(() => start.TestPageCommand.Execute(null));
+        await Until(() => shell.CurrentPage is ITestView);
         await OnHost(() => app.GetRequiredService<IExecutionService>().ConnectAndObserveCommand.Execute(null));
         await Until(() => device.AcceptAssociation());
-        await Until(() => TestSetService.IsConnected && shell.CurrentPage is ExecutionPage);
+        await Until(() => TestSetService.IsConnected && shell.CurrentPage is ITestView);
     }
 }

@@ -210,12 +210,13 @@ public sealed class ExecutionTests : IDisposable
         .Single(x => x.AutomationId == "eventList").Children.Count;
 
     /// <summary>
-    /// Picks the button of the action sheet that the shown page holds for the screen (the host shows none here).
+    /// Picks the button of the action sheet that the shown page holds for the screen (a pushed page has no handler here,
+    /// so the host's dialogs do not get it).
     /// </summary>
     private bool AnswerActionSheet(string button)
     {
         var pending = typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic)!;
-        var sheet = new[] { shell, shell.CurrentPage }.SelectMany(x => (List<Action>)pending.GetValue(x)!).Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<ActionSheetArguments>().FirstOrDefault())
+        var sheet = ((List<Action>)pending.GetValue(shell.CurrentPage)!).Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<ActionSheetArguments>().FirstOrDefault())
             .LastOrDefault(x => x != null);
         sheet?.SetResult(button);
         return sheet != null;

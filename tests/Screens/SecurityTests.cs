@@ -46,13 +46,6 @@ public sealed class SecurityTests : IDisposable
         Directory.Delete(dataFolder, true);
     }
 
-    /// <summary>
-    /// A page that keeps the connection, as the test page does.
-    /// </summary>
-    private sealed class ExecutionPage : ContentPage, IExecutionAware
-    {
-    }
-
     [Fact]
     public async Task Wrong_password_is_refused_and_the_page_stays()
     {
@@ -61,7 +54,7 @@ public sealed class SecurityTests : IDisposable
 
         await Renew(page, "wrong");
 
-        // The alert (RenewCredentialsTitle) waits for a platform to show it; the log tells why it is shown.
+        // The log tells why the alert (RenewCredentialsTitle) is shown.
         await Until(() => Log().Contains("Renew credentials error Velteto.CmcSwift.Applications.Services.TestSetException: Bad password."));
         Assert.Same(page, shell.CurrentPage);
         Assert.False(File.Exists(ClientCertificate));
@@ -78,7 +71,7 @@ public sealed class SecurityTests : IDisposable
         await Until(() => shell.CurrentPage is IAssociateView);
         Assert.Equal(security!.Certificate.Subject, X509CertificateLoader.LoadPkcs12FromFile(ClientCertificate, null).Issuer);
         await Until(() => device.AcceptAssociation());
-        await Until(() => app.GetRequiredService<ITestSetService>().IsConnected && shell.CurrentPage is ExecutionPage);
+        await Until(() => app.GetRequiredService<ITestSetService>().IsConnected && shell.CurrentPage is ITestView);
     }
 
     [Fact]
@@ -103,8 +96,8 @@ public sealed class SecurityTests : IDisposable
     }
 
     /// <summary>
-    /// Starts the device in the security level, trusted by the app, and the app; connects to it from a page that keeps
-    /// the connection. Returns the page shown next.
+    /// Starts the device in the security level, trusted by the app, and the app; connects to it from the test page,
+    /// which keeps the connection. Returns the page shown next.
     /// </summary>
     private async Task<Page> ConnectTo(int level)
     {
@@ -115,10 +108,10 @@ public sealed class SecurityTests : IDisposable
         File.WriteAllText(Path.Combine(dataFolder, "Certificates", "TrustedRoots.pem"), security.Certificate.ExportCertificatePem());
         (app, shell) = await StartApp();
         await ChooseDiscovered(app.GetRequiredService<ITestSetService>(), "AB123");
-        var executionPage = new ExecutionPage();
-        await OnHost(() => ((IShellView)shell).Navigate(executionPage));
+        await OnHost(() => app.GetRequiredService<StartPageViewModel>().TestPageCommand.Execute(null));
+        await Until(() => shell.CurrentPage is ITestView);
         await OnHost(() => { app.GetRequiredService<IExecutionService>().ConnectCommand.Execute(null); return 0; });
-        await Until(() => shell.CurrentPage != executionPage);
+        await Until(() => shell.CurrentPage is not ITestView);
         return shell.CurrentPage;
     }
 
