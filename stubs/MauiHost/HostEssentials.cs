@@ -1,7 +1,8 @@
 // Stand-in for platform services that the host (Android) gives MAUI and that the app's pages and e-mails need: the
 // named font sizes (FontSize="Small" in XAML), the device's description (DeviceInfo) and its mail app (Email), whose
-// composed messages land in an outbox, as drafts the user would see; its screen (DeviceDisplay), vibrator and
-// accelerometer, which a test runs with (the phone lies still). On a plain .NET build MAUI has none of them
+// composed messages land in an outbox, as drafts the user would see; its browser and phone dialer, which keep what
+// they were asked to open; its screen (DeviceDisplay), vibrator and accelerometer, which a test runs with (the phone
+// lies still). On a plain .NET build MAUI has none of them
 // (NotImplementedException, NotImplementedInReferenceAssemblyException); Install() hands these stand-ins to MAUI through
 // DependencyService and Essentials' SetCurrent/SetDefault, the seams a platform fills.
 using System.Collections.Concurrent;
@@ -18,6 +19,8 @@ public static class HostEssentials
     {
         var mail = new HostEmail();
         Set(typeof(Email), "SetDefault", mail);
+        Set(typeof(Browser), "SetDefault", WebBrowser);
+        Set(typeof(PhoneDialer), "SetDefault", Dialer);
         Set(typeof(DeviceInfo), "SetCurrent", new HostDeviceInfo());
         Set(typeof(DeviceDisplay), "SetCurrent", Display);
         Set(typeof(Vibration), "SetDefault", Vibrator);
@@ -25,6 +28,10 @@ public static class HostEssentials
         DependencyService.RegisterSingleton<IFontNamedSizeService>(new HostFontNamedSizes());
         return mail;
     });
+
+    public static HostBrowser WebBrowser { get; } = new();
+
+    public static HostPhoneDialer Dialer { get; } = new();
 
     public static HostDeviceDisplay Display { get; } = new();
 
@@ -49,6 +56,32 @@ public sealed class HostEmail : IEmail
         Outbox.Enqueue(message ?? new EmailMessage());
         return Task.CompletedTask;
     }
+}
+
+/// <summary>
+/// The phone's browser: the addresses it was asked to open, oldest first.
+/// </summary>
+public sealed class HostBrowser : IBrowser
+{
+    public ConcurrentQueue<Uri> Opened { get; } = new();
+
+    public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options)
+    {
+        Opened.Enqueue(uri);
+        return Task.FromResult(true);
+    }
+}
+
+/// <summary>
+/// The phone's dialer: the numbers it was asked to dial, oldest first.
+/// </summary>
+public sealed class HostPhoneDialer : IPhoneDialer
+{
+    public ConcurrentQueue<string> Opened { get; } = new();
+
+    public bool IsSupported => true;
+
+    public void Open(string number) => Opened.Enqueue(number);
 }
 
 internal sealed class HostDeviceInfo : IDeviceInfo

@@ -1,5 +1,5 @@
 // Stand-in for the handler that the platform gives the app's window, and for the phone's dialogs: its MauiContext hands
-// MAUI the alerts and action sheets that the app's pages request, as the phone shows them; each waits in Shown until it
+// MAUI the alerts, action sheets and prompts that the app's pages request, as the phone shows them; each waits in Shown until it
 // is answered (the user's tap: a test's own SetResult).
 using System.Collections.Concurrent;
 using Microsoft.Maui.Controls.Internals;
@@ -14,7 +14,7 @@ public sealed class HostWindowHandler : ElementHandler<IWindow, object>
         SetMauiContext(new MauiContext(new HostDialogs(context.Services)));
     }
 
-    /// <summary>The dialogs shown (AlertArguments, ActionSheetArguments), oldest first.</summary>
+    /// <summary>The dialogs shown (AlertArguments, ActionSheetArguments, PromptArguments), oldest first.</summary>
     public static ConcurrentQueue<object> Shown { get; } = new();
 
     protected override object CreatePlatformElement() => new object();
@@ -30,6 +30,7 @@ public sealed class HostWindowHandler : ElementHandler<IWindow, object>
         {
             "Microsoft.Maui.Controls.DisplayAlert" => new Func<Page, AlertArguments, Task<bool>>((_, alert) => Show(alert, alert.Result.Task)),
             "Microsoft.Maui.Controls.DisplayActionSheet" => new Func<Page, ActionSheetArguments, Task<string>>((_, sheet) => Show(sheet, sheet.Result.Task)),
+            "Microsoft.Maui.Controls.DisplayPrompt" => new Func<Page, PromptArguments, Task<string>>((_, prompt) => Show(prompt, prompt.Result.Task)),
             _ => (services as IKeyedServiceProvider)?.GetKeyedService(serviceType, serviceKey),
         };
 

@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Windows.Input;
 using Android.Net.Nsd;
 using CmcDevice;
@@ -210,14 +209,11 @@ public sealed class ExecutionTests : IDisposable
         .Single(x => x.AutomationId == "eventList").Children.Count;
 
     /// <summary>
-    /// Picks the button of the action sheet that the shown page holds for the screen (a pushed page has no handler here,
-    /// so the host's dialogs do not get it).
+    /// Picks the button of the action sheet that the phone shows and that is not answered yet.
     /// </summary>
     private bool AnswerActionSheet(string button)
     {
-        var pending = typeof(Page).GetField("_pendingActions", BindingFlags.Instance | BindingFlags.NonPublic)!;
-        var sheet = ((List<Action>)pending.GetValue(shell.CurrentPage)!).Select(x => x.Target!.GetType().GetFields().Select(y => y.GetValue(x.Target)).OfType<ActionSheetArguments>().FirstOrDefault())
-            .LastOrDefault(x => x != null);
+        var sheet = HostWindowHandler.Shown.OfType<ActionSheetArguments>().LastOrDefault(x => !x.Result.Task.IsCompleted);
         sheet?.SetResult(button);
         return sheet != null;
     }

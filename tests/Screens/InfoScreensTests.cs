@@ -52,6 +52,18 @@ public sealed class InfoScreensTests : IDisposable
     }
 
     [Fact]
+    public async Task The_product_page_opens_the_browser_and_a_support_number_the_dialer()
+    {
+        await Start();
+        await OnHost(() => ((Button)Find("ProductPageButton")).SendClicked());
+        await Until(() => HostEssentials.WebBrowser.Opened.Contains(new Uri("https://www.vendor.example/cmcswift")));
+
+        await Open<TechnicalSupportView, TechnicalSupportViewModel>((await OnHost(() => (StartPageViewModel)shell.CurrentPage.BindingContext)).TechnicalSupportCommand);
+        await OnHost(() => ((Velteto.Maui.Controls.OCommandView)Find("OpenPhoneEurope")).SendClicked());
+        Assert.Equal("+43 00000 0000", HostEssentials.Dialer.Opened.Last());
+    }
+
+    [Fact]
     public async Task About_opens_the_licenses_the_debug_page_and_the_control_gallery()
     {
         var about = await Open<AboutView, AboutViewModel>((await Start()).AboutPageCommand);
@@ -59,6 +71,13 @@ public sealed class InfoScreensTests : IDisposable
         await Open<LicenseView, LicenseViewModel>(about.ShowThirdPartyLicenseCommand);
         var source = await OnHost(() => shell.CurrentPage.FindByName<WebView>("webView").Source);
         Assert.Contains("Newtonsoft.Json", ((HtmlWebViewSource)source).Html);
+
+        for (var tap = 0; tap < 3; tap++)
+        {
+            await OnHost(() => about.VersionNumberTabbedCommand.Execute(null));
+        }
+        await Until(() => HostWindowHandler.Shown.OfType<Microsoft.Maui.Controls.Internals.PromptArguments>().Any(x => x.Result.TrySetResult("31415")));
+        await Until(() => about.AppInfoService.IsDebugMode);
 
         await Open<DebugView, DebugViewModel>(about.ShowDebugPageCommand);
         var bluetoothTab = await OnHost(() => ((TabbedPage)shell.CurrentPage).Children.Single(x => x.Title == "Bluetooth"));
@@ -76,6 +95,9 @@ public sealed class InfoScreensTests : IDisposable
         await Until(() => shell.CurrentPage is StartPageView);
         return await OnHost(() => (StartPageViewModel)shell.CurrentPage.BindingContext);
     }
+
+    private Element Find(string automationId) =>
+        shell.CurrentPage.GetVisualTreeDescendants().OfType<Element>().Single(x => x.AutomationId == automationId);
 
     /// <summary>
     /// Runs the navigation command as a tap does and waits for its page, with its view model bound.
