@@ -90,6 +90,9 @@ internal static class AppHost
         }
     }
 
+    public static T Find<T>(Page page, string automationId) where T : VisualElement =>
+        page.GetVisualTreeDescendants().OfType<T>().First(x => x.AutomationId == automationId);
+
     public static Task<T> OnHost<T>(Func<T> func) => HostDispatcher.Start().DispatchAsync(func);
 
     public static Task OnHost(Action action) => HostDispatcher.Start().DispatchAsync(action);

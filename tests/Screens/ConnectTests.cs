@@ -1,6 +1,5 @@
 using System.Resources;
 using Android.Net.Nsd;
-using CmcDevice;
 using MauiHost;
 using Microsoft.Maui.Controls.Internals;
 using Velteto.CmcSwift.Applications.Services;
@@ -16,32 +15,8 @@ namespace Velteto.CmcSwift.Tests.Screens;
 /// connects from the test page, which keeps the connection.
 /// </summary>
 [Collection(NsdManager.ServicesVariable)]
-public sealed class ConnectTests : IDisposable
+public sealed class ConnectTests() : AdvertisedDeviceTests("cmcswift-connect")
 {
-    private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-connect").FullName;
-    private readonly string services = Path.GetTempFileName();
-    private readonly DeviceServer device = new();
-    private IServiceProvider app = null!;
-    private NavigationPage shell = null!;
-
-    public ConnectTests()
-    {
-        Environment.SetEnvironmentVariable("CMCSWIFT_DATA", dataFolder);
-        Environment.SetEnvironmentVariable(NsdManager.ServicesVariable, services);
-    }
-
-    public void Dispose()
-    {
-        Disconnect(app);
-        device.Dispose();
-        File.Delete(services);
-        Directory.Delete(dataFolder, true);
-    }
-
-    private ITestSetService TestSetService => app.GetRequiredService<ITestSetService>();
-
-    private IExecutionService Execution => app.GetRequiredService<IExecutionService>();
-
     [Fact]
     public async Task The_discovered_device_is_listed_with_its_serial_and_chosen_into_the_root()
     {

@@ -19,32 +19,8 @@ namespace Velteto.CmcSwift.Tests.Screens;
 /// The execution screens from the program's start, connected to the stand-in device as the user connects them.
 /// </summary>
 [Collection(NsdManager.ServicesVariable)]
-public sealed class ExecutionTests : IDisposable
+public sealed class ExecutionTests() : AdvertisedDeviceTests("cmcswift-execution")
 {
-    private readonly string dataFolder = Directory.CreateTempSubdirectory("cmcswift-execution").FullName;
-    private readonly string services = Path.GetTempFileName();
-    private readonly DeviceServer device = new();
-    private IServiceProvider app = null!;
-    private NavigationPage shell = null!;
-
-    public ExecutionTests()
-    {
-        Environment.SetEnvironmentVariable("CMCSWIFT_DATA", dataFolder);
-        Environment.SetEnvironmentVariable(NsdManager.ServicesVariable, services);
-    }
-
-    public void Dispose()
-    {
-        Disconnect(app);
-        device.Dispose();
-        File.Delete(services);
-        Directory.Delete(dataFolder, true);
-    }
-
-    private ITestSetService TestSetService => app.GetRequiredService<ITestSetService>();
-
-    private IExecutionService Execution => app.GetRequiredService<IExecutionService>();
-
     [Fact]
     public async Task Both_states_run_with_the_users_values_a_toggled_binary_output_closes_stop_ends_and_the_events_page_lists_the_run()
     {
@@ -177,9 +153,6 @@ public sealed class ExecutionTests : IDisposable
     /// What the execution bar's slider runs once the user has slid it.
     /// </summary>
     private static ICommand ExecutionBarCommand(Page page) => ((Velteto.Maui.Controls.OUnlockSlider)page.FindByName<View>("executionBar").FindByName("unlockSlider")).Command;
-
-    private static T Find<T>(Page page, string automationId) where T : VisualElement =>
-        page.GetVisualTreeDescendants().OfType<T>().First(x => x.AutomationId == automationId);
 
     /// <summary>
     /// Types the text into the quantity entry and completes it, as the user does.

@@ -54,12 +54,12 @@ public sealed class InfoScreensTests : IDisposable
     [Fact]
     public async Task The_product_page_opens_the_browser_and_a_support_number_the_dialer()
     {
-        await Start();
-        await OnHost(() => ((Button)Find("ProductPageButton")).SendClicked());
+        var start = await Start();
+        await OnHost(() => Find<Button>(shell.CurrentPage, "ProductPageButton").SendClicked());
         await Until(() => HostEssentials.WebBrowser.Opened.Contains(new Uri("https://www.vendor.example/cmcswift")));
 
-        await Open<TechnicalSupportView, TechnicalSupportViewModel>((await OnHost(() => (StartPageViewModel)shell.CurrentPage.BindingContext)).TechnicalSupportCommand);
-        await OnHost(() => ((Velteto.Maui.Controls.OCommandView)Find("OpenPhoneEurope")).SendClicked());
+        await Open<TechnicalSupportView, TechnicalSupportViewModel>(start.TechnicalSupportCommand);
+        await OnHost(() => Find<Velteto.Maui.Controls.OCommandView>(shell.CurrentPage, "OpenPhoneEurope").SendClicked());
         Assert.Equal("+43 00000 0000", HostEssentials.Dialer.Opened.Last());
     }
 
@@ -95,9 +95,6 @@ public sealed class InfoScreensTests : IDisposable
         await Until(() => shell.CurrentPage is StartPageView);
         return await OnHost(() => (StartPageViewModel)shell.CurrentPage.BindingContext);
     }
-
-    private Element Find(string automationId) =>
-        shell.CurrentPage.GetVisualTreeDescendants().OfType<Element>().Single(x => x.AutomationId == automationId);
 
     /// <summary>
     /// Runs the navigation command as a tap does and waits for its page, with its view model bound.
