@@ -65,7 +65,7 @@ public class MainActivity : FormsAppCompatActivity
 
         // Essentials has to be initialized before Forms and before any service resolved below uses
         // it.
-        Platform.Init(this, savedInstanceState);
+        Xamarin.Essentials.Platform.Init(this, savedInstanceState);
         Forms.Init(this, savedInstanceState);
 
         var builder = new ContainerBuilder();
