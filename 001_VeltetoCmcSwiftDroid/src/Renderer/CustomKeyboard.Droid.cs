@@ -58,6 +58,7 @@ namespace Velteto.CmcSwift.Droid.Renderer
         protected override void OnConfigurationChanged(Configuration newConfig)
         {
             base.OnConfigurationChanged(newConfig);
+            var previousVisibility = this.Visibility;
             // The key layout depends on screen width, so a configuration change discards every key
             // and rebuilds.
             if (this.rootRelativeLayout != null)
@@ -67,6 +68,7 @@ namespace Velteto.CmcSwift.Droid.Renderer
             }
 
             this.SetupVeltetoKeyboard();
+            this.Visibility = previousVisibility;
         }
 
         public void RegisterKeyboardParent(IKeyboardParent newKeyboardParent)
