@@ -22,9 +22,9 @@ namespace Velteto.CmcSwift.Droid.Renderer
         {
             base.OnElementChanged(e);
 
-            // Assumes the old element had a handler attached; androidView is only set when a
+            // The old element may have had no handler attached; androidView is only set when a
             // pressed or released recognizer was present.
-            if (e.OldElement != null)
+            if (e.OldElement != null && this.androidView != null)
             {
                 this.androidView.Touch -= this.OnTouch;
             }
