@@ -445,6 +445,11 @@ namespace Velteto.CmcSwift.Droid.Renderer
                 var downView = currentView.FocusSearch(FocusSearchDirection.Down);
                 currentView = nextView ?? downView;
 
+                if (currentView == null)
+                {
+                    return null;
+                }
+
                 if (currentView is FormsEditText nextFormsEditText)
                 {
                     nextFormsElement = nextFormsEditText;
