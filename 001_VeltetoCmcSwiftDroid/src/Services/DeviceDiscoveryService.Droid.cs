@@ -36,6 +36,11 @@ namespace Velteto.CmcSwift.Droid.Services
 		/// </summary>
 		private readonly Lazy<WifiManager.MulticastLock> multicastLock;
 		private volatile bool isSearching = false;
+		/// <summary>
+		/// NSD handles one resolve at a time, so services found while a resolve runs wait here.
+		/// </summary>
+		private readonly Queue<NsdServiceInfo> pendingResolves = new Queue<NsdServiceInfo>();
+		private bool isResolving;
 
 		public DeviceDiscoveryService()
 		{
@@ -134,9 +139,58 @@ namespace Velteto.CmcSwift.Droid.Services
 			}
 
 			Log.Default.Trace($"DISCO: Resolve service: {serviceInfo.ServiceName}");
+			lock (this.pendingResolves)
+			{
+				if (this.isResolving)
+				{
+					this.pendingResolves.Enqueue(serviceInfo);
+					return;
+				}
+
+				this.isResolving = true;
+			}
+
+			this.Resolve(serviceInfo);
+		}
+
+		private void Resolve(NsdServiceInfo serviceInfo)
+		{
 			// A new resolve listener per service, because each resolve request needs its own
 			// listener.
-			this.nsdManager.ResolveService(serviceInfo, new ResolveListener(ServiceResolveFailed, this.ServiceResolved));
+			this.nsdManager.ResolveService(serviceInfo, new ResolveListener(
+				(info, errorCode) =>
+				{
+					ServiceResolveFailed(info, errorCode);
+					this.ResolveNext();
+				},
+				info =>
+				{
+					try
+					{
+						this.ServiceResolved(info);
+					}
+					finally
+					{
+						this.ResolveNext();
+					}
+				}));
+		}
+
+		private void ResolveNext()
+		{
+			NsdServiceInfo next;
+			lock (this.pendingResolves)
+			{
+				if (this.pendingResolves.Count == 0)
+				{
+					this.isResolving = false;
+					return;
+				}
+
+				next = this.pendingResolves.Dequeue();
+			}
+
+			this.Resolve(next);
 		}
 
 		private void ServiceLost(NsdServiceInfo? serviceInfo)
