@@ -205,7 +205,7 @@ internal class ExecutionController : IExecutionService
                         // service menu event; any change with a mode, or without info, does not.
                         var serviceMenuEvent = e.ChangedType == AnalogOutputChangedType.Value && e.Info?.NewValue is not null && e.Info.NewMode is null;
                         // A new mode takes precedence over the new value when both are present.
-                        var value = e.Info is not null ? e.Info.NewMode ?? e.Info.NewValue.FullDisplayText : "";
+                        var value = e.Info is not null ? e.Info.NewMode ?? e.Info.NewValue?.FullDisplayText ?? "" : "";
                         Root.TestResult.AddCauseEvent(e.Timestamp, eventItemType, displayText, value, serviceMenuEvent);
                    },
                    (e) =>
