@@ -37,6 +37,10 @@ public sealed class ConfigScreensTests : IDisposable
         var configure = await Open<ConfigureAnalogOutputsViewModel>(shell, () => analogOutputs.ConfigureCommand.Execute(null));
         await OnHost(() =>
         {
+            // Another wiring picked on an output that is not chosen is only kept for that output.
+            var notChosen = configure.IOutputConfigModels.First(x => !x.IsSelected && x.Configs.Count > 1);
+            notChosen.SelectedConfig = notChosen.Configs[1];
+            notChosen.SelectedConfig = notChosen.Configs[0];
             foreach (var model in configure.VOutputConfigModels)
             {
                 model.IsSelected = true;

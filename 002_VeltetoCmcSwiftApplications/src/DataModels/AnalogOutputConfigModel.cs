@@ -98,9 +98,10 @@ public class AnalogOutputConfigModel : Model
             AnalogOutputInfo actualSelectedConfig = this.selectedConfig;
             if (!this.SetProperty<AnalogOutputInfo>(ref this.selectedConfig, value, nameof(SelectedConfig)))
                 return;
-            // Removal runs only when the selection really changed; if this model is not selected,
-            // Single throws because the previous wiring has no entry in target.
-            this.RemoveOutputConfig(actualSelectedConfig);
+            // Removal runs only when the selection really changed and this model is selected;
+            // otherwise the previous wiring has no entry in target.
+            if (this.IsSelected)
+                this.RemoveOutputConfig(actualSelectedConfig);
             this.AddOutputConfig(this.IsSelected);
         }
     }
