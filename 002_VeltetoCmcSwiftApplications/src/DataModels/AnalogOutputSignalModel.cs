@@ -143,6 +143,7 @@ public class AnalogOutputSignalModel : Model
                 // Indexing [0] throws if no neutral candidates were built, such as for a signal
                 // without three channels.
                 this.SetNeutralSignalConfig(this.AvailableNeutralConfigs[0]);
+                this.UpdateNames();
                 return;
             }
         }
@@ -152,6 +153,7 @@ public class AnalogOutputSignalModel : Model
             // null values.
             this.SelectedNeutralConfig = (AnalogOutputNeutralConfigModel)null;
             this.Signal.Config.ClearZeroConfig();
+            this.UpdateNames();
         }
     }
 
