@@ -14,13 +14,13 @@ namespace Velteto.CmcSwift.Applications.Services
         public AuxDCOutputState OutputState { get; } =
             Voltage > 0 ? OutputState : AuxDCOutputState.Off;
 
-        public bool IsOn { get; } = OutputState == AuxDCOutputState.On;
-        public bool IsOff { get; } = OutputState == AuxDCOutputState.Off;
+        public bool IsOn { get; } = Voltage > 0 && OutputState == AuxDCOutputState.On;
+        public bool IsOff { get; } = !(Voltage > 0) || OutputState == AuxDCOutputState.Off;
 
         public bool IsOnButNotArmed { get; } =
-            OutputState == AuxDCOutputState.OnButNotArmed;
+            Voltage > 0 && OutputState == AuxDCOutputState.OnButNotArmed;
 
-        public bool IsEnabled { get; } = OutputState is AuxDCOutputState.On
+        public bool IsEnabled { get; } = Voltage > 0 && OutputState is AuxDCOutputState.On
             or AuxDCOutputState.OnButNotArmed;
     }
 }
