@@ -95,8 +95,15 @@ namespace Velteto.CmcSwift.Applications.ViewModels
             // Only string parameters are used as the recipient. Any other parameter does nothing.
             if (parameter is string address)
             {
-                string subject = Resources.ContactTechnicalSupport;
-                await feedbackService.ComposeEmailCore(address, subject, Root.TestSetConfig.TestSet);
+                try
+                {
+                    string subject = Resources.ContactTechnicalSupport;
+                    await feedbackService.ComposeEmailCore(address, subject, Root.TestSetConfig.TestSet);
+                }
+                catch (Exception exception)
+                {
+                    Log.Default.TrackError(exception, "Error composing email");
+                }
             }
         }
     }
