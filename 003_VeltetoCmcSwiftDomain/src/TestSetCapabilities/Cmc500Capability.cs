@@ -101,14 +101,16 @@ namespace Velteto.CmcSwift.Domain.TestSetCapabilities
         public override AnalogOutputInfo GetDefaultConfig(ITestSetTypeInfo info, SignalType signalType)
         {
             // Slot 1 is checked before slot 2, so when both are H the default is the B-group 3x60
-            // config, not the C-group one. With neither H, IB3x30 is returned even when slot 1 is
-            // not S and the B group is not listed by GetIGroups.
+            // config, not the C-group one. With neither H, IB3x30 is returned unless slot 0 is U
+            // and slot 1 is not S, in which case the A-group IA3x30 is returned.
             AnalogOutputInfo GetDefaultI(ITestSetTypeInfo e) =>
                 e.AnalogOutputsOption[1] == AnalogOutputOption.H
                     ? IB3x60
                     : e.AnalogOutputsOption[2] == AnalogOutputOption.H
                         ? IC3x60
-                        : IB3x30;
+                        : e.AnalogOutputsOption[0] == AnalogOutputOption.U && e.AnalogOutputsOption[1] != AnalogOutputOption.S
+                            ? IA3x30
+                            : IB3x30;
 
             return signalType switch
             {
