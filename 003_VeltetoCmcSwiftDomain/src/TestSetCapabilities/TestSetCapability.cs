@@ -226,7 +226,7 @@ namespace Velteto.CmcSwift.Domain.TestSetCapabilities
             if (info.AnalogInputsOption == AnalogInputsOption.AnalogInputs)
             {
                 if (info.TestSetType == TestSetType.Cmc256Plus) return Cmc256Plus;
-                if (info.TestSetType == TestSetType.Cmc353) return Cmc353;
+                if (info.TestSetType == TestSetType.Cmc353) return new TestSetCapability(TestSetType.Cmc353);
                 if (info.TestSetType == TestSetType.Cmc356) return Cmc356;
                 if (info.TestSetType == TestSetType.Cmc430) return Cmc430;
                 if (info.TestSetType == TestSetType.Cmc850) return Cmc850;
