@@ -44,18 +44,21 @@ namespace Velteto.CmcSwift.Domain.TestSetConfigs
             get => binaryContactType;
             set
             {
-                // The field is assigned before the checks, so an unsupported AC value throws but
-                // stays stored.
-                if (SetProperty(ref binaryContactType, value))
+                // The checks run before the field is assigned, so an unsupported AC value throws
+                // and is not stored.
+                if (value != binaryContactType)
                 {
                     if (testSetCapabilityProvider == null)
                     {
                         throw new InvalidOperationException($"{nameof(testSetCapabilityProvider)} must not be null");
                     }
-                    if (!testSetCapabilityProvider.Capability.SupportsBinaryInputAC && BinaryContactType == BinaryContactType.AC)
+                    if (!testSetCapabilityProvider.Capability.SupportsBinaryInputAC && value == BinaryContactType.AC)
                     {
                         throw new NotSupportedException("Binary input AC is not supported by this test set");
                     }
+                }
+                if (SetProperty(ref binaryContactType, value))
+                {
                     UpdateNominalVoltageRange();
                 }
             }
