@@ -60,8 +60,8 @@ namespace Velteto.CmcSwift.Domain.TestSignals
 			// The signal registers itself before its children are created, so ratios and settings
 			// can resolve it on attach.
 			ServiceLocator.Add<IAnalogOutputSignal>(this, this);
-            // A three-channel signal takes sec as its secondary; other channel counts take nSec.
-            ratio = NewContained(new AnalogOutputRatio<T, TSqr3, T3>(isDeserializing, prim, channelsCount == 3 ? sec : nSec, reducedSettingModes));
+            // The main ratio takes sec as its secondary for every channel count.
+            ratio = NewContained(new AnalogOutputRatio<T, TSqr3, T3>(isDeserializing, prim, sec, reducedSettingModes));
 			// The residual ratio exists only with automatic N or a zero-sequence config; callers
 			// must handle a null NRatio.
 			if (hasNAuto || config?.ZeroConfig is not null)
