@@ -71,8 +71,8 @@ public sealed class AnalogOutputSystemComparer : IEqualityComparer<AnalogOutputS
 
     public int GetHashCode(AnalogOutputSystem obj)
     {
-        // Aggregate without a seed throws for a system with no signals. XOR ignores order, so
+        // Aggregate is seeded so a system with no signals hashes to zero. XOR ignores order, so
         // hashes agree whenever sequences are equal.
-        return obj.Signals.Select(x => x.Signal.GetHashCode()).Aggregate((result, next) => next ^ result);
+        return obj.Signals.Select(x => x.Signal.GetHashCode()).Aggregate(0, (result, next) => next ^ result);
     }
 }
