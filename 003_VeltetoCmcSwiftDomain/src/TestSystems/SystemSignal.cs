@@ -139,8 +139,8 @@ public abstract class SystemSignal : Composite
         // calculated from the NominalFactor.
         if (NominalNFactor != null && signal.NominalNFactor != null)
         {
-            // Scales the N values by the same ratio relative to the signal's own N factor.
-            var ratio = NominalFactor.Factor1 / signal.NominalNFactor.Factor1;
+            // Scales the signal's own N values by the relative change of the nominal.
+            var ratio = NominalFactor.Factor1 / signal.NominalFactor.Factor1;
             NominalNFactor.Factor1 = signal.NominalNFactor.Factor1 * ratio;
             NominalNFactor.Factor2 = signal.NominalNFactor.Factor2 * ratio;
         }
