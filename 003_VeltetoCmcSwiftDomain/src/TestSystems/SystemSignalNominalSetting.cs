@@ -55,7 +55,7 @@ namespace Velteto.CmcSwift.Domain.TestSystems
             // Limits are copied from the signal's current ratio setting, so a later change of
             // setting mode does not update them here.
             Primary.MinValue = config.Primary.MinValue;
-            Primary.MaxValue = config.Secondary.MaxValue;
+            Primary.MaxValue = config.Primary.MaxValue;
             Secondary.MinValue = config.Secondary.MinValue;
             Secondary.MaxValue = config.Secondary.MaxValue;
         }
