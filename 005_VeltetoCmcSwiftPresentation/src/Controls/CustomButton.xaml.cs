@@ -233,7 +233,7 @@ namespace Velteto.CmcSwift.Presentation.Controls
         {
             // After the finger has moved away, release must not run the command, even if the
             // finger ends up back over the button.
-            if (this.isTabCanceledByMoving)
+            if (this.isTabCanceledByMoving || !IsEnabled || !this.commandIsEnabled)
             {
                 return;
             }
