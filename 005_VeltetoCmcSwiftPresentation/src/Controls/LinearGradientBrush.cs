@@ -12,7 +12,7 @@ namespace Velteto.CmcSwift.Presentation.Controls
     {
         public static readonly BindableProperty ColorStartProperty =
           BindableProperty.Create(nameof(ColorStart), typeof(Color), typeof(LinearGradientBrush),
-            Color.HotPink);
+            Color.HotPink, propertyChanged: OnColorChanged);
 
         public Color ColorStart
         {
@@ -22,12 +22,17 @@ namespace Velteto.CmcSwift.Presentation.Controls
 
         public static readonly BindableProperty ColorEndProperty =
             BindableProperty.Create(nameof(ColorEnd), typeof(Color), typeof(LinearGradientBrush),
-            Color.GreenYellow);
+            Color.GreenYellow, propertyChanged: OnColorChanged);
 
         public Color ColorEnd
         {
             get { return (Color)GetValue(ColorEndProperty); }
             set { SetValue(ColorEndProperty, value); }
+        }
+
+        private static void OnColorChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((LinearGradientBrush)bindable).InvalidateSurface();
         }
 
         protected override void OnPaintSurface(SKPaintSurfaceEventArgs e)
