@@ -513,7 +513,10 @@ public partial class TestSetImageControl
         testSetImageControl.DeregisterUpdates();
 
         if (newValue is TestSetConfig testSetConfig)
+        {
             testSetImageControl.RegisterUpdates(testSetConfig);
+            testSetImageControl.Update();
+        }
     }
 
     private static void TestSetServiceChanged(BindableObject element, object? oldValue, object? newValue)
