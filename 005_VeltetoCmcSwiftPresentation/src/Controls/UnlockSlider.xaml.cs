@@ -332,7 +332,7 @@ public partial class UnlockSlider : ContentView
     /// </summary>
     private bool CanExecuteSlider()
     {
-        return this.HasBeenUnlockedCommand.CanExecute(null);
+        return this.HasBeenUnlockedCommand?.CanExecute(null) ?? true;
     }
     
     /// <summary>
