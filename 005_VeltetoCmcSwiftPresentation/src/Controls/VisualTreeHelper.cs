@@ -27,6 +27,11 @@ public static class VisualTreeHelper {
 
       yield return next;
 
+      // Descendants of a hidden or partly transparent element are hidden too, so they are not walked.
+      if (next is VisualElement visual && (!visual.IsVisible || visual.Opacity < 1.0)) {
+        continue;
+      }
+
       // Children are pushed in reverse so they pop in their original order, giving a preorder
       // walk.
       foreach (var child in next.GetVisualChildren().Reverse()) {
