@@ -66,6 +66,19 @@ public sealed class ExecutionTests() : AdvertisedDeviceTests("cmcswift-execution
     }
 
     [Fact]
+    public async Task A_value_made_invalid_while_executing_ends_the_run_and_never_reaches_the_device()
+    {
+        var page = await OpenAndConnect(x => x.TestPageCommand);
+        var state = TestSetService.Root.Sequence.States[0];
+        await OnHost(() => ExecutionBarCommand(page).Execute(null));
+        await Until(() => Output("v1:1").On);
+
+        await OnHost(() => state.Frequency.Value = 600);
+        await Until(() => !TestSetService.IsExecuting);
+        Assert.Equal(50, Device(x => x.Signals["v1:1"].Frequency));
+    }
+
+    [Fact]
     public async Task An_overload_the_device_reports_while_executing_reaches_the_user()
     {
         var page = await OpenAndConnect(x => x.TestPageCommand);

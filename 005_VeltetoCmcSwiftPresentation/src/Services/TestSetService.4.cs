@@ -271,6 +271,7 @@ internal partial class TestSetService : Model, ITestSetService
 					cancellationReason = new global::Velteto.CmcSwift.Applications.Services.TestSetException("Validation error occurred.", TestSetError.ValidationError, null);
 				}
 				TryCancel(cancellationSource);
+				return;
 			}
 			if (firstChange != null)
 			{
