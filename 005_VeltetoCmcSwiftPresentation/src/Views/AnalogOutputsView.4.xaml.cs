@@ -106,14 +106,14 @@ namespace Velteto.CmcSwift.Presentation.Views
                     // The common reference group is active only when ratio is enabled on the first
                     // signal and on all others.
                     bool commonReference_enabled = signals.First().IsRatioEnabled && signals.All(s => s.IsRatioEnabled == signals.First().IsRatioEnabled);
-                    // The two "until" groups are shown only when neither the neutral config group
-                    // nor the common reference group is active, so at most one of these layouts
+                    // The two "until" groups are shown only when the neutral config group and the
+                    // common reference group are not both active, so at most one of these layouts
                     // applies at a time.
-                    bool signalTypeModeDependency_enabled = !config_Group_enabled && !commonReference_enabled;
+                    bool signalTypeModeDependency_enabled = !config_Group_enabled || !commonReference_enabled;
                     if (this.untilcommonreference_Group is not null)
                     {
-                        // Both operands must hold, and the second requires commonReference_enabled
-                        // to be false, so this group is never shown by this handler.
+                        // Both operands must hold, so this group is shown only when the common
+                        // reference group is active and the neutral config group is not.
                         this.untilcommonreference_Group.IsVisible = (commonReference_enabled && signalTypeModeDependency_enabled);
                         this.untilcommonreference_Group.IsEnabled = (commonReference_enabled && signalTypeModeDependency_enabled);
                     }
@@ -127,8 +127,8 @@ namespace Velteto.CmcSwift.Presentation.Views
                     }
                     if (this.untilcommonreference2_Group is not null)
                     {
-                        // As above, config_Group_enabled and signalTypeModeDependency_enabled
-                        // cannot both be true, so this group always ends up hidden here.
+                        // As above, this group is shown only when the neutral config group is
+                        // active and the common reference group is not.
                         this.untilcommonreference2_Group.IsVisible = (config_Group_enabled && signalTypeModeDependency_enabled);
                         this.untilcommonreference2_Group.IsEnabled = (config_Group_enabled && signalTypeModeDependency_enabled);
                     }
@@ -251,11 +251,10 @@ namespace Velteto.CmcSwift.Presentation.Views
             {
                 this.checkExclusion(this.noramlTestistopfallingtimeinput_voltage, this.noramlTestistopfallingtimeinput);
             };
-            // This handler passes the plain toggle, not the changed current toggle, as the first
-            // argument.
+            // This handler passes the changed current toggle first and the plain toggle second.
             this.noramlTestistopfallingtimeinput_current.CheckedChanged += (sender, e) =>
             {
-                this.checkExclusion(this.noramlTestistopfallingtimeinput, this.noramlTestistopfallingtimeinput_current);
+                this.checkExclusion(this.noramlTestistopfallingtimeinput_current, this.noramlTestistopfallingtimeinput);
             };
 
         }
