@@ -44,7 +44,7 @@ public partial class DebugView : TabbedPage, IDebugView
     {
         try
         {
-            var listview = ((Microsoft.Maui.Controls.ListView)((TepHeader.Content as FlyoutPage).Flyout as ContentPage).Content);
+            var listview = FlyoutListView();
             {
                 // Builds a fresh set carrying only the address of the most recently connected
                 // known set. Aggregate keeps the running result only when it is strictly newer, so
@@ -69,8 +69,8 @@ public partial class DebugView : TabbedPage, IDebugView
                 DebugViewModel.SelectedTestSetName = testSetVM.Name;
                 (Shell.Current.CurrentPage as TestSetTab).BindingContext.SelectedTestSetName = testSetVM.Name;
 
-                ((Microsoft.Maui.Controls.ListView)((TepHeader.Content as FlyoutPage).Flyout as ContentPage).Content).ItemsSource = null;
-                ((Microsoft.Maui.Controls.ListView)((TepHeader.Content as FlyoutPage).Flyout as ContentPage).Content).ItemsSource = BluetoothTestSet.All.OrderByDescending(x => x.LastConnectionTime);
+                listview.ItemsSource = null;
+                listview.ItemsSource = BluetoothTestSet.All.OrderByDescending(x => x.LastConnectionTime);
                 // ItemsSource is reset to null first so the ListView drops its rows. It then
                 // re-reads the known sets, ordered newest LastConnectionTime first.
                 Shell.Current.FlyoutIsPresented = false;
@@ -84,7 +84,7 @@ public partial class DebugView : TabbedPage, IDebugView
 
     private async void BLEDisconnect(object sender, TappedEventArgs e)
     {
-        var listview = ((Microsoft.Maui.Controls.ListView)((TepHeader.Content as FlyoutPage).Flyout as ContentPage).Content);
+        var listview = FlyoutListView();
         try
         {
             // The tapped label's text is matched against the view-model names. If nothing matches,
@@ -103,7 +103,7 @@ public partial class DebugView : TabbedPage, IDebugView
                 if ((Shell.Current.CurrentPage as TestSetTab).BindingContext.SelectedTestSetName == (sender as Label).Text)
                 {
                     (Shell.Current.CurrentPage as TestSetTab).BindingContext.SelectedTestSetName =
-                        (Shell.Current.CurrentPage as TestSetTab).BindingContext.CurrentTestSets.FirstOrDefault(d => d.OpenStatus == OpenStatus.Opened).Name;
+                        (Shell.Current.CurrentPage as TestSetTab).BindingContext.CurrentTestSets.FirstOrDefault(d => d.OpenStatus == OpenStatus.Opened)?.Name;
                 }
 
                 listview.ItemsSource = null;
@@ -126,7 +126,7 @@ public partial class DebugView : TabbedPage, IDebugView
             if ((Shell.Current.CurrentPage as TestSetTab).BindingContext.SelectedTestSetName == (sender as Label).Text)
             {
                 (Shell.Current.CurrentPage as TestSetTab).BindingContext.SelectedTestSetName =
-                    (Shell.Current.CurrentPage as TestSetTab).BindingContext.CurrentTestSets.FirstOrDefault(d => d.OpenStatus == OpenStatus.Opened).Name;
+                    (Shell.Current.CurrentPage as TestSetTab).BindingContext.CurrentTestSets.FirstOrDefault(d => d.OpenStatus == OpenStatus.Opened)?.Name;
             }
 
             listview.ItemsSource = null;
@@ -137,7 +137,7 @@ public partial class DebugView : TabbedPage, IDebugView
 
     private async void BLEConnectWrong(object sender, TappedEventArgs e)
     {
-        var listview = ((Microsoft.Maui.Controls.ListView)((TepHeader.Content as FlyoutPage).Flyout as ContentPage).Content);
+        var listview = FlyoutListView();
         var clickedDevice = (sender as Microsoft.Maui.Controls.Label).Text;
         // The tapped text "A B" gives "B", and "A B C" gives "B" too. Text without a space is used
         // whole after trimming.
@@ -152,10 +152,10 @@ public partial class DebugView : TabbedPage, IDebugView
         }
 
         var knownDeviceList = listview.ItemsSource.Cast<BluetoothTestSet>();
-        // This matches on the connection logger's name containing that word. First throws when no
-        // connected set matches.
-        var dummy = knownDeviceList.Where(x => x.Connection != null && x.Connection.Logger.Name.Contains(parts)).First();
-        var result = dummy.Connection;
+        // This matches on the connection logger's name containing that word. When no connected
+        // set matches, the result is null and "Not Found" is printed.
+        var dummy = knownDeviceList.Where(x => x.Connection != null && x.Connection.Logger.Name.Contains(parts)).FirstOrDefault();
+        var result = dummy?.Connection;
 
         try
         {
@@ -194,6 +194,12 @@ public partial class DebugView : TabbedPage, IDebugView
     /// This is null whenever BindingContext is not a DebugViewModel.
     /// </summary>
     public DebugViewModel DebugViewModel => BindingContext as DebugViewModel;
+
+    private Microsoft.Maui.Controls.ListView FlyoutListView()
+    {
+        return ((VerticalStackLayout)((TepHeader.Content as FlyoutPage).Flyout as ContentPage).Content).Children.OfType<Microsoft.Maui.Controls.ListView>().First();
+    }
+
     protected override void OnAppearing()
     {
         {
@@ -266,7 +272,7 @@ public partial class DebugView : TabbedPage, IDebugView
     {
         // This is re-evaluated on every read. CreateFlyoutPage snapshots it once with ToList for
         // the Picker.
-        get => this.DebugViewModel.TestSets.Select(testSet => this.CreateMenuItem(testSet as TestSetTab));
+        get => this.DebugViewModel.TestSets.Select(testSet => new MenuMetadata<string>(testSet.Name));
     }
 
     public Microsoft.Maui.Controls.NavigationPage CreateNavigateFlyoutPage() 
