@@ -42,6 +42,9 @@ namespace Velteto.CmcSwift.Presentation.Views
             {
                 mCloseCommand = ((ICloseableViewModel)this.GetViewModel()).Close;
                 mSignOutCommand = (ISignOutCommand)this.GetViewModel();
+                if (!mLoadedHandlersAdded)
+                {
+                mLoadedHandlersAdded = true;
                 ((OBasePageViewModel)this.GetViewModel()).PropertyChanged += (s, e) =>
                 {
                     switch (this.GetViewModel())
@@ -93,6 +96,7 @@ namespace Velteto.CmcSwift.Presentation.Views
                         };
                     }),
                 });
+                }
                 CloseButton.IsVisible =
                     App.Current!.Windows.Count > 0 && App.Current.Windows[0].GetViewModel() is TestWindowViewModel;
                 switch (this.GetViewModel())
@@ -104,6 +108,8 @@ namespace Velteto.CmcSwift.Presentation.Views
                 }
             };
         }
+
+        private bool mLoadedHandlersAdded;
 
         private void CloseButton_Clicked(object? sender, EventArgs e)
         {
