@@ -156,9 +156,11 @@ namespace Velteto.CmcSwift.Presentation.Views
                 Text = StartPageResources.ShowAnalogOutputSignalCollection
             };
             // Every click pushes a new page that reuses the same BetterList instance as its
-            // content.
+            // content, after taking it off the page that held it before.
             showAllAnalogOutputSignalCollectionButton.Clicked += async (sender, e) =>
             {
+                if (betterList.Parent is Microsoft.Maui.Controls.ContentPage previousPage)
+                    previousPage.Content = null;
                 var page = new Microsoft.Maui.Controls.ContentPage
                 {
                     Content = betterList
