@@ -55,7 +55,7 @@ public partial class TestView : ExecutionContentPage, ITestView
     /// </summary>
     void V3I3_Hide_TimeOut(object? sender, ElapsedEventArgs e)
     {
-        Dispatcher.Dispatch(() => UpdateDisplay(_accessed3V, false));
+        Dispatcher.Dispatch(() => UpdateDisplay(_accessed3V && DataContext is TestViewModel, false));
     }
     void V3I3_Show_TimeOut(object? sender, ElapsedEventArgs e)
     {
