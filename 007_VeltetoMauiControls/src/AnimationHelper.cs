@@ -44,9 +44,9 @@ public static class AnimationHelper
         // complete until that callback runs.
         TaskCompletionSource<AnimationResult> tcs = new();
 
-        // SetResult throws if called twice, so the finished callback must run at most once per
-        // commit; a repeating animation still completes the task only when it finally stops.
-        animation.Commit(owner, name, rate, length, easing, (finalValue, isCanceled) => tcs.SetResult(new AnimationResult(finalValue, isCanceled)), repeat);
+        // The finished callback may run once per cycle of a repeating animation; TrySetResult
+        // keeps the first result and ignores later calls, so the task completes after the first cycle.
+        animation.Commit(owner, name, rate, length, easing, (finalValue, isCanceled) => tcs.TrySetResult(new AnimationResult(finalValue, isCanceled)), repeat);
 
         // Cancellation is reported through IsCanceled in the result, not by faulting or canceling
         // the task, so awaiting code must check the flag.
