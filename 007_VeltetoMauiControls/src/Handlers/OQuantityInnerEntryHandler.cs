@@ -64,6 +64,7 @@ public class OQuantityInnerEntryHandler : EntryHandler
         public void DisconnectHandler()
         {
             FocusChange -= OnFocusChange;
+            ONavigationPage.BackButtonPressing -= SystemBackButtonPressing;
         }
 
         /// <summary>
@@ -201,7 +202,7 @@ public class OQuantityInnerEntryHandler : EntryHandler
             // insertion point and the absolute difference is the length.
             int    selectionStart  = SelectionStart < SelectionEnd ? SelectionStart : SelectionEnd;
             int    selectionLength = Math.Abs(SelectionEnd - SelectionStart);
-            string text            = entry.Text;
+            string text            = entry.Text ?? string.Empty;
             // Backspace with no selection deletes the character before the cursor. With a
             // selection it deletes the selection, and at position zero it does nothing.
             if (key == NumericKeyboardKeys.KeyBackspace && text.Length > 0 && selectionStart > 0 && selectionLength == 0)
@@ -327,6 +328,8 @@ public class OQuantityInnerEntryHandler : EntryHandler
                 View? directTarget = tmp.FocusSearch(FocusSearchDirection.Forward);
                 View? backTarget   = tmp.FocusSearch(FocusSearchDirection.Down);
                 tmp      = directTarget ?? backTarget;
+                if (tmp == null)
+                    return null;
                 editText = tmp as AppCompatEditText;
             }
 
