@@ -45,6 +45,7 @@ internal class NumericKeyboard : RelativeLayout, View.IOnClickListener, View.IOn
     protected override void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
     {
         base.OnConfigurationChanged(newConfig);
+        var wasVisible = Visibility is ViewStates.Visible;
         if (RootLayout is not null)
         {
             RemoveAllViews();
@@ -52,6 +53,8 @@ internal class NumericKeyboard : RelativeLayout, View.IOnClickListener, View.IOn
             KeyboardLayout = null;
         }
         CreateKeyboardUI();
+        if (wasVisible)
+            Visibility = ViewStates.Visible;
     }
 
     /// <summary>
