@@ -188,7 +188,7 @@ internal class NumericWheelPicker : View, Java.Lang.IRunnable {
 
             // The offset is negated because scrolling content up (negative Y) moves to later
             // items.
-            scroller.StartScroll(0, scroller.CurrY, 0, -offset * itemHeight);
+            scroller.StartScroll(0, scrollOffsetY, 0, -offset * itemHeight);
             handler.Post(this);
         } else {
             if (!scroller.IsFinished) {
