@@ -66,7 +66,8 @@ public class ONavigationPage : NavigationPage
 
             // Removes the pages strictly between the target and the top, then pops the top. With
             // stack A,B,C,D and target B, index is 1, so C is removed and popping D leaves A,B.
-            for (var i = 0; i < navi.NavigationStack.Count - index - 2; i++)
+            var removeCount = navi.NavigationStack.Count - index - 2;
+            for (var i = 0; i < removeCount; i++)
             {
                 navi.RemovePage(navi.NavigationStack[^2]);
             }
