@@ -91,6 +91,7 @@ public class OPicker : OButton
     {
         base.OnApplyTemplate();
         dropDownImage = this.GetTemplateChildOrThrow<Image>("dropDownImage");
+        UpdateDropDownImageVisibility();
     }
 
     /// <summary>
@@ -146,14 +147,16 @@ public class OPicker : OButton
     /// </summary>
     private void UpdateDropDownImageVisibility()
     {
+        if (dropDownImage is null)
+            return;
         dropDownImage.IsVisible = ItemsSource is not null && ItemsSource.Cast<object>().Count() > 1;
     }
 
     private void OnSelectedItemChanged(object? newValue)
     {
-        // SelectedDisplayItem is read-only from outside and always follows SelectedItem through
-        // ItemToDisplay.
-        SelectedDisplayItem = ItemToDisplay(newValue);
+        // SelectedDisplayItem is read-only from outside and follows SelectedItem through
+        // ItemToDisplay; a null item without a converter clears it.
+        SelectedDisplayItem = newValue is null && DisplayItemConverter is null ? null! : ItemToDisplay(newValue);
     }
 
     private Page? GetPage()
