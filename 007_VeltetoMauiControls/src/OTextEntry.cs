@@ -68,6 +68,8 @@ public class OTextEntry : OContentView
     {
 #if ANDROID
         var handler = (EntryHandler)entry.Handler;
+        if (handler == null)
+            return;
         var androidEditText = handler.PlatformView;
         // A transparent background removes the underline the native EditText draws as part of its
         // background. Zero padding removes its built-in inset.
