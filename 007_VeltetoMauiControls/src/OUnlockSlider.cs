@@ -148,10 +148,10 @@ public class OUnlockSlider : OCommandView
                 // Knob radius, leaving a 3-unit margin above and below the knob.
                 var space = dirtyRect.Center.Y - 3;
                 var maxDrag = dirtyRect.Width - (6 + 2 * space);
-                // Unlocks when the drag is within 5% of the width from the end. Example: width
-                // 300, height 40 gives space 17 and maxDrag 260, so a drag between 245 and 275
+                // Unlocks when the drag is within 5% of the width from the end, or past it. Example:
+                // width 300, height 40 gives space 17 and maxDrag 260, so a drag of more than 245
                 // unlocks.
-                var isAlmostDone = Math.Abs(maxDrag - dragX) < dirtyRect.Width * 0.05;
+                var isAlmostDone = maxDrag - dragX < dirtyRect.Width * 0.05;
 
                 if (isAlmostDone)
                 {
