@@ -46,6 +46,11 @@ public class OValidationOverlay : OContentView
         base.OnHandlerChanged();
 
 #if ANDROID
+        if (Handler == null)
+        {
+            return;
+        }
+
         var v = ((Microsoft.Maui.Handlers.ContentViewHandler)Handler!).PlatformView;
 
         // A clickable Android view consumes touches, so they do not reach the controls beneath the
