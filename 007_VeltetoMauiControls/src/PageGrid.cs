@@ -1,5 +1,6 @@
 namespace Velteto.Maui.Controls;
 
+using System;
 using System.ComponentModel;
 using System.Threading.Tasks;
 using Microsoft.Maui;
@@ -87,31 +88,33 @@ public class PageGrid : Grid
     }
 
     /// <summary>
-    /// Only adds or removes. Swapping one non-null view for another leaves the first one shown,
-    /// because shownTitleView is already set.
+    /// Only adds or removes. Swapping one non-null view for another removes the first one, then
+    /// adds the new one.
     /// </summary>
     protected virtual void UpdateLayoutCore()
     {
-        if (TitleView == null && shownTitleView != null)
+        if (TitleView != shownTitleView && shownTitleView != null)
         {
             Remove(shownTitleView);
             shownTitleView = null;
         }
-        else if (TitleView != null && shownTitleView == null)
+
+        if (TitleView != null && shownTitleView == null)
         {
-            SetColumnSpan(TitleView, ColumnDefinitions.Count);
+            SetColumnSpan(TitleView, Math.Max(1, ColumnDefinitions.Count));
             Add(TitleView);
             shownTitleView = TitleView;
         }
 
-        if (FooterView == null && shownFooterView != null)
+        if (FooterView != shownFooterView && shownFooterView != null)
         {
             Remove(shownFooterView);
             shownFooterView = null;
         }
-        else if (FooterView != null && shownFooterView == null)
+
+        if (FooterView != null && shownFooterView == null)
         {
-            SetColumnSpan(FooterView, ColumnDefinitions.Count);
+            SetColumnSpan(FooterView, Math.Max(1, ColumnDefinitions.Count));
             SetRow(FooterView, 2);
             Add(FooterView);
             shownFooterView = FooterView;
