@@ -59,6 +59,12 @@ namespace Velteto.NTsil.Cmep
         private protected abstract void OnClosing(Exception exception);
 
         private protected void NotifyConnectStarted() => Interlocked.Exchange(ref isOpen, 1);
-        private protected void NotifyConnectFinished() => IsConnected = true;
+        private protected void NotifyConnectFinished()
+        {
+            IsConnected = true;
+            // A close that ran while connecting has already reset isOpen; stay disconnected then.
+            if (Interlocked.CompareExchange(ref isOpen, 1, 1) == 0)
+                IsConnected = false;
+        }
     }
 }
