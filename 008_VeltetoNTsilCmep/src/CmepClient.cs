@@ -119,7 +119,7 @@ namespace Velteto.NTsil.Cmep
             }
             // Taking the client slot atomically makes a second concurrent or repeated Connect
             // fail.
-            if (Interlocked.Exchange(ref client, transport) != null)
+            if (Interlocked.CompareExchange(ref client, transport, null) != null)
             {
                 throw new InvalidOperationException("Client is already open");
             }
@@ -169,7 +169,7 @@ namespace Velteto.NTsil.Cmep
                 // send first.
                 engineHandle = (int)parameters[0];
             }
-            catch (OperationCanceledException)
+            catch (OperationCanceledException ex)
             {
                 // When a loop error closed the connection, OnClosing stored that error before it
                 // cancelled. Rethrow the real cause instead of a bare cancellation.
@@ -177,6 +177,7 @@ namespace Velteto.NTsil.Cmep
                 {
                     throw error;
                 }
+                Close(ex);
                 throw;
             }
             catch (Exception ex)

@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Sockets;
 using CmcDevice;
 using Velteto.NTsil.Cmep;
 using Xunit;
@@ -38,6 +39,20 @@ namespace Velteto.CmcSwift.Tests.Protocol
 
             Assert.Equal((0, "§"), (set.Status, set.Result));
             Assert.Equal((0, "on,24.5;"), (read.Status, read.Result));
+        }
+
+        [Fact]
+        public async Task A_connect_cancelled_while_waiting_for_the_hello_reply_leaves_the_client_free_to_connect()
+        {
+            // This listener accepts the connection and never answers the hello.
+            var silent = new TcpListener(IPAddress.Loopback, 0);
+            silent.Start();
+            using var cancel = new CancellationTokenSource(TimeSpan.FromMilliseconds(500));
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.Connect(IPAddress.Loopback, ((IPEndPoint)silent.LocalEndpoint).Port, cancellation: cancel.Token));
+            silent.Stop();
+
+            await client.Connect(IPAddress.Loopback, device.Port, cancellation: timeout);
+            Assert.True(client.IsConnected);
         }
 
         [Fact]
