@@ -21,6 +21,7 @@ public class CmeppClient : ClientBase
     private readonly Action<CmeppResponse> responseReceived;
     private readonly ConcurrentDictionary<int, CmeppRequest> replyQueue;
     private readonly ConcurrentDictionary<int, AsyncQueue<byte[]>> readDataTasks;
+    private readonly SemaphoreSlim writeLock = new SemaphoreSlim(1, 1);
     private TransportClient? client;
     private NetworkReaderWriter? netIO;
     private CancellationTokenSource cancel;
@@ -135,7 +136,13 @@ public class CmeppClient : ClientBase
         this.cancel.Token.ThrowIfCancellationRequested();
 
         var queue = this.readDataTasks.GetOrAdd(fileDescriptor, fd => new AsyncQueue<byte[]>());
-        return queue.Dequeue(cancellation);
+        return this.DequeueLinked(queue, cancellation);
+    }
+
+    private async Task<byte[]> DequeueLinked(AsyncQueue<byte[]> queue, CancellationToken cancellation)
+    {
+        using var linked = CancellationTokenSource.CreateLinkedTokenSource(cancellation, this.cancel.Token);
+        return await queue.Dequeue(linked.Token).ConfigureAwait(false);
     }
 
     public Stream CreateStream(int fileDescriptor)
@@ -248,8 +255,16 @@ public class CmeppClient : ClientBase
         append(BinaryPrimitives.GetBytesBigEndian(data.RequestId));                 // RequestId
         append(BinaryPrimitives.GetBytesBigEndian(data.Param1));                    // Param1
 
-        await io.Write(header, cancellation).ConfigureAwait(false);
-        await io.Write(data.Data, cancellation).ConfigureAwait(false);
+        await this.writeLock.WaitAsync(cancellation).ConfigureAwait(false);
+        try
+        {
+            await io.Write(header, cancellation).ConfigureAwait(false);
+            await io.Write(data.Data, cancellation).ConfigureAwait(false);
+        }
+        finally
+        {
+            this.writeLock.Release();
+        }
     }
 
     private sealed class CmeppRequest
