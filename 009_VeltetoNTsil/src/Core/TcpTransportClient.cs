@@ -103,19 +103,28 @@ internal class TcpTransportClient : TransportClient
     async Task<(TcpClient, SslStream?)> ConnectCore(X509Certificate2Collection? clientCertificates, CancellationToken cancellation)
     {
         var client = new TcpClient(ipAddress.AddressFamily);
-        await client.ConnectAsync(ipAddress, port, cancellation).ConfigureAwait(false);
-
         SslStream? stream = null;
-        if (sslOptions?.IsEnabled == true)
+        try
         {
-            // With no custom roots, the default validation against the system store applies.
-            stream = sslOptions.TrustedRootCertificates == null
-                ? new SslStream(client.GetStream())
-                : new SslStream(client.GetStream(), false, UserCertificateValidationCallback!);
+            await client.ConnectAsync(ipAddress, port, cancellation).ConfigureAwait(false);
 
-            // SslProtocols.None lets the OS pick the protocol version. An empty target host is
-            // passed when none is configured.
-            await stream.AuthenticateAsClientAsync(sslOptions.TargetHost ?? "", clientCertificates, SslProtocols.None, false).ConfigureAwait(false);
+            if (sslOptions?.IsEnabled == true)
+            {
+                // With no custom roots, the default validation against the system store applies.
+                stream = sslOptions.TrustedRootCertificates == null
+                    ? new SslStream(client.GetStream())
+                    : new SslStream(client.GetStream(), false, UserCertificateValidationCallback!);
+
+                // SslProtocols.None lets the OS pick the protocol version. An empty target host is
+                // passed when none is configured.
+                await stream.AuthenticateAsClientAsync(sslOptions.TargetHost ?? "", clientCertificates, SslProtocols.None, false).ConfigureAwait(false);
+            }
+        }
+        catch
+        {
+            stream?.Dispose();
+            client.Dispose();
+            throw;
         }
 
         return (client, stream);
