@@ -45,6 +45,7 @@ namespace Velteto.WelvaVio.OMBlue
         private TaskCompletionSource<object?>? helloRespCompletion;
         private CancellationTokenSource cancel;
         private int isDisposed;
+        private readonly SemaphoreSlim writeLock = new SemaphoreSlim(1, 1);
 
         /// <summary>
         /// One slot per 4-bit sequence number, indexed by seq, so at most 16 reliable frames can be
@@ -86,7 +87,7 @@ namespace Velteto.WelvaVio.OMBlue
             // disposed at once, since nothing else still uses its token.
             Interlocked.Exchange(ref this.cancel, new CancellationTokenSource()).Dispose();
             if (cancellation.CanBeCanceled)
-                cancellation.Register(() => cancel.Cancel()); // cancel after caller cancellation
+                cancellation.Register(() => Close()); // cancel after caller cancellation
 
             try
             {
@@ -287,12 +288,6 @@ namespace Velteto.WelvaVio.OMBlue
                 byte receivedAck = (byte)(ppData[4] >> 4 & 0xF);
                 byte receivedSeq = (byte)(ppData[4] & 0xF);
                 (byte expectedSeq, byte lastAck) = this.sequenceTracker.Receive(isReliable, receivedSeq, receivedAck);
-                if (isReliable && receivedSeq != expectedSeq)
-                {
-                    Log.Default.Warn("BlueSession: RX discard package. Wrong seq no. Expected: {0}, Actual: {1}", expectedSeq, receivedSeq);
-                    Stats.IncrementDiscardReceivedPackagesWrongSequence();
-                    return;
-                }
 
                 // Frees every queue slot from the one after the previous ack up to and including
                 // the new ack. Example: lastAck 3, ack 5 frees slots 4 and 5; equal acks free
@@ -308,6 +303,13 @@ namespace Velteto.WelvaVio.OMBlue
                         this.txQueue[i].cts.Cancel();
                         this.txQueue[i] = (null, null!);
                     }
+                }
+
+                if (isReliable && receivedSeq != expectedSeq)
+                {
+                    Log.Default.Warn("BlueSession: RX discard package. Wrong seq no. Expected: {0}, Actual: {1}", expectedSeq, receivedSeq);
+                    Stats.IncrementDiscardReceivedPackagesWrongSequence();
+                    return;
                 }
 
                 Stats.IncrementTotalPackagesReceived();
@@ -523,20 +525,28 @@ namespace Velteto.WelvaVio.OMBlue
                 int retryCount = 0;
                 while (!token.IsCancellationRequested)
                 {
-                    // The ack nibble and checksum are rewritten before every attempt, so a resent
-                    // frame carries the current ack.
-                    ApplyAck(message.Span, this.sequenceTracker.GetAndSendTXAck());
-
-                    if (Log.Default.IsTraceEnabled())
-                        Log.Default.Trace("BL OutputStream write: {0}", BitConverter.ToString(message.ToArray()));
-
-                    if (retryCount > 0)
+                    await this.writeLock.WaitAsync(token).ConfigureAwait(false);
+                    try
                     {
-                        Log.Default.Warn("BL Re-send package. Retry cound: " + retryCount);
-                        Stats.IncrementRESendPackages();
-                    }
+                        // The ack nibble and checksum are rewritten before every attempt, so a resent
+                        // frame carries the current ack.
+                        ApplyAck(message.Span, this.sequenceTracker.GetAndSendTXAck());
 
-                    await outputStream.WriteAsync(message, token).ConfigureAwait(false);
+                        if (Log.Default.IsTraceEnabled())
+                            Log.Default.Trace("BL OutputStream write: {0}", BitConverter.ToString(message.ToArray()));
+
+                        if (retryCount > 0)
+                        {
+                            Log.Default.Warn("BL Re-send package. Retry cound: " + retryCount);
+                            Stats.IncrementRESendPackages();
+                        }
+
+                        await outputStream.WriteAsync(message, token).ConfigureAwait(false);
+                    }
+                    finally
+                    {
+                        this.writeLock.Release();
+                    }
                     Stats.IncrementTotalPackagesSend();
                     Stats.AddTotalBytesSend(message.Length);
 
