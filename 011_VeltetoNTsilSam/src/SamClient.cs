@@ -61,9 +61,9 @@ namespace Velteto.NTsil.Sam
                 throw new ArgumentNullException(nameof(transport));
 
             // Claims the slot atomically, so a second concurrent Connect fails instead of
-            // replacing a live transport. The transport stays stored even when this throws, so the
+            // replacing a live transport. The existing transport stays stored when this throws, so the
             // instance cannot be reconnected until Close runs.
-            if (Interlocked.Exchange(ref client, transport) != null)
+            if (Interlocked.CompareExchange(ref client, transport, null) != null)
                 throw new IOException("Client is already open");
             try
             {
