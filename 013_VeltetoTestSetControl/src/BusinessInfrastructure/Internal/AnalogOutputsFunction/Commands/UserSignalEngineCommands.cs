@@ -29,7 +29,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
             return engine.EnqueueTask<IEnumerable<KeyValuePair<object, int>>>(client =>
             {
                 var allocatedUserSignals = new Dictionary<object, int>();
-                // This free command must stay first. The result parsing below counts from index 0,
+                // This free command must stay first. The result parsing below skips index 0,
                 // so it relies on the same number of responses as commands, in order.
                 var commands = new List<string> {"out:user:free"};
                 foreach (var userSignal in userSignals)
@@ -37,9 +37,9 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
                     commands.Add(Format("out:user:alloc?({0})", userSignal.Value));
                 }
                 var result = client.Exec(commands);
-                // The index starts at 0, and the first response is read as the id for the first
-                // allocation.
-                var i = 0;
+                // The index starts at 1, past the free reply, and the second response is read as the
+                // id for the first allocation.
+                var i = 1;
                 // Enumeration order of the same unchanged dictionary matches the loop that built
                 // the alloc commands, so response i pairs with entry i.
                 foreach (var userSignal in userSignals)
