@@ -45,10 +45,12 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.BinaryInputsFun
                                                SC.Format("sys:res:get?({0}, {1})", 1, (int)(ResourceGroup.BinaryOutputs)), SC.Format("sys:res:get?({0}, {1})", 2, (int)(ResourceGroup.BinaryOutputs))
                                            });
             int modulesCount = SC.ParseInt(SC.ParseResult(results[0])[0]);
-            // Bricks from query 1 of both groups are merged, and bricks from query 2 likewise; the
-            // brick numbers of the two groups share one list.
-            int[] lockedBricks = SC.ParseResult(results[1]).Select(SC.ParseInt).Concat(SC.ParseResult(results[3]).Select(SC.ParseInt)).ToArray();
-            int[] ownedBricks = SC.ParseResult(results[2]).Select(SC.ParseInt).Concat(SC.ParseResult(results[4]).Select(SC.ParseInt)).ToArray();
+            // Bricks from query 1 and query 2 are kept apart per group, since input and output
+            // bricks may share numbers.
+            int[] lockedBricks = SC.ParseResult(results[1]).Select(SC.ParseInt).ToArray();
+            int[] ownedBricks = SC.ParseResult(results[2]).Select(SC.ParseInt).ToArray();
+            int[] lockedOutputBricks = SC.ParseResult(results[3]).Select(SC.ParseInt).ToArray();
+            int[] ownedOutputBricks = SC.ParseResult(results[4]).Select(SC.ParseInt).ToArray();
 
             // Second round trip: one config query per module, numbered from 1, since the group
             // count is known only after this.
@@ -90,8 +92,10 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.BinaryInputsFun
                     // "bininp" counts as an output brick.
                     ResourceGroup resourceGroup = groupConfig[8] == "bininp" ? ResourceGroup.BinaryInputs : ResourceGroup.BinaryOutputs;
                     int brickIndex = SC.ParseInt(groupConfig[9]);
-                    // An input counts as locked if its brick shows up in either resource list.
-                    bool locked = lockedBricks.Contains(brickIndex) || ownedBricks.Contains(brickIndex);
+                    // An input counts as locked if its brick shows up in either resource list of its group.
+                    bool locked = resourceGroup == ResourceGroup.BinaryInputs
+                                      ? lockedBricks.Contains(brickIndex) || ownedBricks.Contains(brickIndex)
+                                      : lockedOutputBricks.Contains(brickIndex) || ownedOutputBricks.Contains(brickIndex);
 
                     for (int b = 1; b <= binaryInputs; b++)
                     {
