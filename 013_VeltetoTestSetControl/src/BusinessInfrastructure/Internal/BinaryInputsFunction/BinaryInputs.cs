@@ -168,9 +168,10 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.BinaryInputsFun
 
             return this.lockedBinaryInputs.Select(x =>
                                                   {
-                                                      // Throws KeyNotFoundException for a held input whose
-                                                      // module has not yet reported a mask.
-                                                      bool isClosed = (this.binaryInputChangedDictionary[x.ModuleIndex] & (1 << x.BitmaskIndex)) != 0;
+                                                      // A held input whose module has not yet reported a
+                                                      // mask is treated as open.
+                                                      this.binaryInputChangedDictionary.TryGetValue(x.ModuleIndex, out uint moduleMask);
+                                                      bool isClosed = (moduleMask & (1 << x.BitmaskIndex)) != 0;
 
                                                       return new BinaryInputState(x, isClosed);
                                                   }).ToArray<IBinaryInputState>();
