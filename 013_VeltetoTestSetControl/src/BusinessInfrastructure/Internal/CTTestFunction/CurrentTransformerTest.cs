@@ -101,6 +101,8 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.CTTestFunction
         {
             if (this.on)
             {
+                this.on = false;
+
                 await this.Engine.EnqueueTask(x => x.Exec("ct:off")).ConfigureAwait(false);
             }
 
