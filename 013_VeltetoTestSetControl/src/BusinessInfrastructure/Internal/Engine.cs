@@ -309,6 +309,11 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
                     // Here, we check all conditions for cancellation, right before we potentially
                     // send a command to the test set. This is important in order to support the
                     // cancellation semantics of the connect sequence.
+                    if (cancellationToken.IsCancellationRequested)
+                    {
+                        this.ProcessException(taskItem, null);
+                    }
+
                     cancellationToken.ThrowIfCancellationRequested();
 
                     try
@@ -319,6 +324,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
                         if (client == null)
                         {
                             // GoOffline has been called which disposed the client while we were waiting or blocked.
+                            this.ProcessException(taskItem, null);
                             break;
                         }
 
