@@ -149,9 +149,21 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
 
 			// Order matters: sampling is switched to external, the buffer is cleared, and then
 			// binary sampling is enabled, so stale entries are never reported.
-			await engine.EnqueueTask(client => client.Exec("inp:buf:sam(ext)",
-				"inp:buf:clr",
-				SC.Cmd($"inp:buf:sam(bin,{(logAnalogOutputChanges ? "on" : "bin")})")));
+			try
+			{
+				await engine.EnqueueTask(client => client.Exec("inp:buf:sam(ext)",
+					"inp:buf:clr",
+					SC.Cmd($"inp:buf:sam(bin,{(logAnalogOutputChanges ? "on" : "bin")})")));
+			}
+			catch
+			{
+				if (IsObserving == true)
+				{
+					IsObserving = false;
+				}
+
+				throw;
+			}
 
 			pollingTask.IsEnabled = true;
 			// Every 20 minutes a signal event with index 1 is written. Its channel is outside the
