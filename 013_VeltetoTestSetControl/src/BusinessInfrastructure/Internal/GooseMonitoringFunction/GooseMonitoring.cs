@@ -25,9 +25,9 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.GooseMonitoring
                 throw new ArgumentNullException("gooseStatusChanged");
             }
 
-            // The exchange stores the new callback before checking the old one. On the
-            // duplicate-run error, the new callback has already replaced the old one.
-            if (Interlocked.Exchange(ref this.callback, gooseStatusChanged) != null)
+            // The exchange stores the new callback only when none is set. On the
+            // duplicate-run error, the old callback stays in place.
+            if (Interlocked.CompareExchange(ref this.callback, gooseStatusChanged, null) != null)
             {
                 throw new InvalidOperationException("Goose monitoring is already running.");
             }
