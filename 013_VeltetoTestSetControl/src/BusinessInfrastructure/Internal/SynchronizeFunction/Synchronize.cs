@@ -372,8 +372,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.SynchronizeFunc
 				// This only happens when synced, connected to Auto IRIG-B module and then disconnected
 				InternalSyncStatus = InternalSyncStatus.NotConnected;
 			}
-
-			if (internalStatus != InternalSyncStatus.ReadyToInitialize || internalStatus > InternalSyncStatus)
+			else if (internalStatus != InternalSyncStatus.ReadyToInitialize || internalStatus > InternalSyncStatus)
 			{
 				InternalSyncStatus = internalStatus;
 			}
