@@ -74,6 +74,7 @@ internal class DeviceDiscoveryService
 		isSearching = true;
 		multicastLock.Value.Acquire();
 		var listeners = new List<DiscoveryListener>();
+		var startTasks = new List<Task>();
 		try
 		{
 			// Starts one browse per service type and completes only when all have reported
@@ -83,8 +84,9 @@ internal class DeviceDiscoveryService
 				var completionSource = new TaskCompletionSource<object>();
 				var discoveryListener = CreateDiscoveryListener();
 				listeners.Add(discoveryListener);
-				// Listeners are kept even when start fails, so a later Stop still tries to stop
-				// them.
+				startTasks.Add(completionSource.Task);
+				// Listeners are kept so Stop can stop them; those whose start fails are dropped
+				// again below.
 				discoveryListeners.Add(discoveryListener);
 
 				discoveryListener.DiscoveryStarted = (_) => completionSource.TrySetResult(null);
@@ -97,9 +99,14 @@ internal class DeviceDiscoveryService
 		}
 		catch (Exception)
 		{
-			// Undoes the running flag and the lock so a later Start can try again.
-			isSearching = false;
-			multicastLock.Value.Release();
+			// Stops the browses that did start, which also undoes the running flag and the lock so
+			// a later Start can try again.
+			for (var i = 0; i < listeners.Count; i++)
+			{
+				if (!startTasks[i].IsCompletedSuccessfully)
+					discoveryListeners.Remove(listeners[i]);
+			}
+			await Stop().ConfigureAwait(false);
 			throw;
 		}
 		finally
