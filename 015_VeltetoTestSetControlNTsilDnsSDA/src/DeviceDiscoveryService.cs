@@ -28,6 +28,11 @@ internal class DeviceDiscoveryService
 	/// </summary>
 	private readonly Lazy<WifiManager.MulticastLock> multicastLock;
 	private volatile bool isSearching;
+	/// <summary>
+	/// NSD handles one resolve at a time, so services found while a resolve runs wait here.
+	/// </summary>
+	private readonly Queue<NsdServiceInfo> pendingResolves = new Queue<NsdServiceInfo>();
+	private bool isResolving;
 
 	// How to implement a using Multicast_Lock
 	// - http://stackoverflow.com/a/6164197
@@ -178,8 +183,57 @@ internal class DeviceDiscoveryService
 		if (serviceInfo == null)
 			return;
 		Log.Default.Trace("Android: Resolve service. name: " + serviceInfo.ServiceName + "; type: " + serviceInfo.ServiceType);
+		lock (pendingResolves)
+		{
+			if (isResolving)
+			{
+				pendingResolves.Enqueue(serviceInfo);
+				return;
+			}
+
+			isResolving = true;
+		}
+
+		Resolve(serviceInfo);
+	}
+
+	private void Resolve(NsdServiceInfo serviceInfo)
+	{
 		// A found service has no address yet; it has to be resolved before it can be reported.
-		nsdManager.Value.ResolveService(serviceInfo, new ResolveListener(ServiceResolveFailed, ServiceResolved));
+		nsdManager.Value.ResolveService(serviceInfo, new ResolveListener(
+			(info, errorCode) =>
+			{
+				ServiceResolveFailed(info, errorCode);
+				ResolveNext();
+			},
+			info =>
+			{
+				try
+				{
+					ServiceResolved(info);
+				}
+				finally
+				{
+					ResolveNext();
+				}
+			}));
+	}
+
+	private void ResolveNext()
+	{
+		NsdServiceInfo next;
+		lock (pendingResolves)
+		{
+			if (pendingResolves.Count == 0)
+			{
+				isResolving = false;
+				return;
+			}
+
+			next = pendingResolves.Dequeue();
+		}
+
+		Resolve(next);
 	}
 
 	private void ServiceLost(NsdServiceInfo serviceInfo)
