@@ -52,7 +52,7 @@ public class CmeppClient : ClientBase
     {
         if (transport is null)
             throw new ArgumentNullException(nameof(transport));
-        if (Interlocked.Exchange(ref this.client, transport) is not null)
+        if (Interlocked.CompareExchange(ref this.client, transport, null) is not null)
             throw new InvalidOperationException("Client is already open");
 
         try

@@ -35,9 +35,9 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.EdsiFunction
                 throw new ArgumentNullException(nameof(edsiChanged));
             }
 
-            // Exchange stores the new callback even when one already exists, so a second call
-            // replaces the first callback before throwing.
-            if (Interlocked.Exchange(ref callback, edsiChanged) != null)
+            // The exchange stores the new callback only when none is set. On the duplicate-run
+            // error, the old callback stays in place.
+            if (Interlocked.CompareExchange(ref callback, edsiChanged, null) != null)
             {
                 throw new InvalidOperationException("eDSI observing is already running.");
             }
