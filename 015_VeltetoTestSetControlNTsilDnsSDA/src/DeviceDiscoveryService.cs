@@ -28,6 +28,11 @@ internal class DeviceDiscoveryService
 	/// </summary>
 	private readonly Lazy<WifiManager.MulticastLock> multicastLock;
 	private volatile bool isSearching;
+	/// <summary>
+	/// NSD handles one resolve at a time, so services found while a resolve runs wait here.
+	/// </summary>
+	private readonly Queue<NsdServiceInfo> pendingResolves = new Queue<NsdServiceInfo>();
+	private bool isResolving;
 
 	// How to implement a using Multicast_Lock
 	// - http://stackoverflow.com/a/6164197
@@ -74,6 +79,7 @@ internal class DeviceDiscoveryService
 		isSearching = true;
 		multicastLock.Value.Acquire();
 		var listeners = new List<DiscoveryListener>();
+		var startTasks = new List<Task>();
 		try
 		{
 			// Starts one browse per service type and completes only when all have reported
@@ -83,8 +89,9 @@ internal class DeviceDiscoveryService
 				var completionSource = new TaskCompletionSource<object>();
 				var discoveryListener = CreateDiscoveryListener();
 				listeners.Add(discoveryListener);
-				// Listeners are kept even when start fails, so a later Stop still tries to stop
-				// them.
+				startTasks.Add(completionSource.Task);
+				// Listeners are kept so Stop can stop them; those whose start fails are dropped
+				// again below.
 				discoveryListeners.Add(discoveryListener);
 
 				discoveryListener.DiscoveryStarted = (_) => completionSource.TrySetResult(null);
@@ -97,9 +104,14 @@ internal class DeviceDiscoveryService
 		}
 		catch (Exception)
 		{
-			// Undoes the running flag and the lock so a later Start can try again.
-			isSearching = false;
-			multicastLock.Value.Release();
+			// Stops the browses that did start, which also undoes the running flag and the lock so
+			// a later Start can try again.
+			for (var i = 0; i < listeners.Count; i++)
+			{
+				if (!startTasks[i].IsCompletedSuccessfully)
+					discoveryListeners.Remove(listeners[i]);
+			}
+			await Stop().ConfigureAwait(false);
 			throw;
 		}
 		finally
@@ -171,8 +183,57 @@ internal class DeviceDiscoveryService
 		if (serviceInfo == null)
 			return;
 		Log.Default.Trace("Android: Resolve service. name: " + serviceInfo.ServiceName + "; type: " + serviceInfo.ServiceType);
+		lock (pendingResolves)
+		{
+			if (isResolving)
+			{
+				pendingResolves.Enqueue(serviceInfo);
+				return;
+			}
+
+			isResolving = true;
+		}
+
+		Resolve(serviceInfo);
+	}
+
+	private void Resolve(NsdServiceInfo serviceInfo)
+	{
 		// A found service has no address yet; it has to be resolved before it can be reported.
-		nsdManager.Value.ResolveService(serviceInfo, new ResolveListener(ServiceResolveFailed, ServiceResolved));
+		nsdManager.Value.ResolveService(serviceInfo, new ResolveListener(
+			(info, errorCode) =>
+			{
+				ServiceResolveFailed(info, errorCode);
+				ResolveNext();
+			},
+			info =>
+			{
+				try
+				{
+					ServiceResolved(info);
+				}
+				finally
+				{
+					ResolveNext();
+				}
+			}));
+	}
+
+	private void ResolveNext()
+	{
+		NsdServiceInfo next;
+		lock (pendingResolves)
+		{
+			if (pendingResolves.Count == 0)
+			{
+				isResolving = false;
+				return;
+			}
+
+			next = pendingResolves.Dequeue();
+		}
+
+		Resolve(next);
 	}
 
 	private void ServiceLost(NsdServiceInfo serviceInfo)
