@@ -1,4 +1,4 @@
-// Stand-in for the CMC relay test set: the device's end of one OMBlue link, the peer of 010's OMBlueSession, with
+// Stand-in for the CMC relay test set: the device's end of one OMBlue link, the peer of Velteto.WelvaVio.OMBlue's OMBlueSession, with
 // its framing (OPCode, ChecksumHelper, InfoIndex) and channels (OMBlueChannel). It answers Hello and GetInfo with the
 // device's identity, opens the CMEP channel that the app asks for and serves CMEP on it through DeviceServer, and
 // acknowledges each reliable frame; a repeated one is dropped. Its own frames are sent once: its loopback link loses none.

@@ -1,5 +1,5 @@
 // Stand-in for the CMC relay test set: the security side of a NET3 board. On 127.0.0.1 it serves the security
-// service that 011's SamClient speaks (TLS, one JSON object per line each way) and secure CMEP (TLS, the same
+// service that Velteto.NTsil.Sam's SamClient speaks (TLS, one JSON object per line each way) and secure CMEP (TLS, the same
 // CMEP handling as DeviceServer). It makes its own self-signed certificate at start: the server certificate of
 // both ports and the issuer of the client certificates it signs for the password it was started with. At
 // security level 2 ("verify-mutual") secure CMEP takes only clients with a certificate it signed.
@@ -21,7 +21,7 @@ namespace CmcDevice
         /// </summary>
         public const int DefaultServicePort = 4201;
         /// <summary>
-        /// The secure CMEP port that ServiceAddressHelper (013) falls back to (capability key SCMEP).
+        /// The secure CMEP port that ServiceAddressHelper (Velteto.TestSetControl) falls back to (capability key SCMEP).
         /// </summary>
         public const int DefaultSecurePort = 4200;
         const int protocolVersion = 1;

@@ -9,7 +9,7 @@ using Xunit;
 namespace Velteto.CmcSwift.Tests.Bluetooth
 {
     /// <summary>
-    /// CMEP through 001's BluetoothTransportClient on 010's OMBlueSession, over the stand-in device's Bluetooth side.
+    /// CMEP through Velteto.CmcSwift.Droid's BluetoothTransportClient on Velteto.WelvaVio.OMBlue's OMBlueSession, over the stand-in device's Bluetooth side.
     /// </summary>
     // Every stand-in device advertises itself in the services file that the discovery tests watch.
     [Collection("CMCSWIFT_NSD_SERVICES")]

@@ -7,7 +7,7 @@ using Xunit;
 namespace Velteto.CmcSwift.Tests.Discovery;
 
 /// <summary>
-/// Discovery through 015's DeviceControlFactory, as TestSetService creates it, with the Android NSD stand-in's
+/// Discovery through Velteto.TestSetControl.NTsil.DnsSDAdapter's DeviceControlFactory, as TestSetService creates it, with the Android NSD stand-in's
 /// services file (CMCSWIFT_NSD_SERVICES) in place of the network.
 /// </summary>
 [Collection(NsdManager.ServicesVariable)]

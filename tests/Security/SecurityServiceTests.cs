@@ -10,7 +10,7 @@ using Xunit;
 namespace Velteto.CmcSwift.Tests.Security
 {
     /// <summary>
-    /// 011's SamClient and secure CMEP over 009's TcpTransportClient, against the stand-in device's security side.
+    /// Velteto.NTsil.Sam's SamClient and secure CMEP over Velteto.NTsil's TcpTransportClient, against the stand-in device's security side.
     /// </summary>
     // Every stand-in device advertises itself in the services file that the discovery tests watch.
     [Collection("CMCSWIFT_NSD_SERVICES")]

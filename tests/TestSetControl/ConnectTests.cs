@@ -12,7 +12,7 @@ using Xunit;
 namespace Velteto.CmcSwift.Tests.TestSetControl;
 
 /// <summary>
-/// The device-control library as 005's TestSetService builds it (015's discovery, 013's controller on the host
+/// The device-control library as Velteto.CmcSwift.Presentation's TestSetService builds it (Velteto.TestSetControl.NTsil.DnsSDAdapter's discovery, Velteto.TestSetControl's controller on the host
 /// thread), against the stand-in device that advertises itself in the NSD stand-in's services file.
 /// </summary>
 [Collection(NsdManager.ServicesVariable)]
@@ -34,7 +34,7 @@ public sealed class ConnectTests : IDisposable
     }
 
     /// <summary>
-    /// 013 leaves resource info to the app (005's TestSetResourceInfo, not in the build); any bytes do here.
+    /// Velteto.TestSetControl leaves resource info to the app (Velteto.CmcSwift.Presentation's TestSetResourceInfo, not in the build); any bytes do here.
     /// </summary>
     private sealed class ResourceInfo : IResourceInfoService
     {
@@ -43,7 +43,7 @@ public sealed class ConnectTests : IDisposable
 
     private DeviceServer StartDevice(string model, string serial)
     {
-        // On CMEP's port: 015 hands on no port from discovery, so the library connects to 2200.
+        // On CMEP's port: Velteto.TestSetControl.NTsil.DnsSDAdapter hands on no port from discovery, so the library connects to 2200.
         var device = new DeviceServer();
         device.State.Model = model;
         device.State.SerialNumber = serial;
@@ -53,7 +53,7 @@ public sealed class ConnectTests : IDisposable
     }
 
     /// <summary>
-    /// Creates the controller on the host thread with 005's options and starts discovery; once discovery has
+    /// Creates the controller on the host thread with Velteto.CmcSwift.Presentation's options and starts discovery; once discovery has
     /// found the serial and the host thread has done what that posted, returns the controller's test sets.
     /// </summary>
     private async Task<IReadOnlyList<ITestSet>> DiscoverAsync(string serial)
@@ -99,7 +99,7 @@ public sealed class ConnectTests : IDisposable
         Assert.Equal((TestSetType.Cmc356, "AB123", "L.2.68.0007", NetBoardVersion.NET2, true),
             (testSet.TestSetType, testSet.SerialNumber, testSet.FirmwareVersion, testSet.NetBoardVersion, testSet.IsFirmwareCompatible));
 
-        // 005 connects and associates on the host (UI) thread, where the test set raises its events.
+        // Velteto.CmcSwift.Presentation connects and associates on the host (UI) thread, where the test set raises its events.
         await host.DispatchAsync(() => testSet.ConnectAsync());
         await Until(() => testSet.IsOnline && testSet.IsAssociatedToThisClient.HasValue);
         Assert.False(testSet.IsAssociatedToThisClient);
