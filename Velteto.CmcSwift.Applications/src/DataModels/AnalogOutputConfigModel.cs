@@ -37,18 +37,18 @@ public class AnalogOutputConfigModel : Model
         // plus sign.
         char c = Convert.ToChar(160);
         this.Groups = groups;
-        this.GroupsName = string.Join(c.ToString() + "+" + (object)c, groups.Select<AnalogOutputGroup, string>((Func<AnalogOutputGroup, string>)(x => x.Name)));
+        this.GroupsName = string.Join(c.ToString() + "+" + c, groups.Select(x => x.Name));
         this.Configs = configs;
         this.target = target;
         this.addSorted = addSorted;
         // Preselects the first wiring already present in target, so a model rebuilt over an
         // existing list shows the current choice.
-        this.selectedConfig = configs.FirstOrDefault<AnalogOutputInfo>((Func<AnalogOutputInfo, bool>)(y => target.Any<AnalogOutputConfig>((Func<AnalogOutputConfig, bool>)(z => z.WiringImageIndex == y.WiringImageIndex))));
+        this.selectedConfig = configs.FirstOrDefault(y => target.Any(z => z.WiringImageIndex == y.WiringImageIndex));
         // Assigning through the property rather than the field runs Remove/Add, but IsSelected is
         // still false here, so nothing is added to target yet.
-        if (this.selectedConfig == null && configs.Any<AnalogOutputInfo>())
+        if (this.selectedConfig == null && configs.Any())
             this.SelectedConfig = configs[0];
-        this.IsNotAvailableMessage = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} {1}", (object)this.GroupsName, signalType == SignalType.V ? (object)Resources.UsedAsCurrentOutput : (object)Resources.UsedAsVoltageOutput);
+        this.IsNotAvailableMessage = string.Format(System.Globalization.CultureInfo.CurrentCulture, "{0} {1}", this.GroupsName, signalType == SignalType.V ? Resources.UsedAsCurrentOutput : Resources.UsedAsVoltageOutput);
     }
 
     public bool IsAvailable { get; }
@@ -70,7 +70,7 @@ public class AnalogOutputConfigModel : Model
                 this.RemoveOutputConfig();
             else
                 this.AddOutputConfig(value);
-            this.SetProperty<bool>(ref this.isSelected, value, nameof(IsSelected));
+            this.SetProperty(ref this.isSelected, value, nameof(IsSelected));
         }
     }
 
@@ -96,7 +96,7 @@ public class AnalogOutputConfigModel : Model
             // The previous wiring is kept so its entry can be removed once the new selection is
             // stored.
             AnalogOutputInfo actualSelectedConfig = this.selectedConfig;
-            if (!this.SetProperty<AnalogOutputInfo>(ref this.selectedConfig, value, nameof(SelectedConfig)))
+            if (!this.SetProperty(ref this.selectedConfig, value, nameof(SelectedConfig)))
                 return;
             // Removal runs only when the selection really changed and this model is selected;
             // otherwise the previous wiring has no entry in target.
@@ -110,7 +110,7 @@ public class AnalogOutputConfigModel : Model
     {
         // Adds only while selected and only if no entry with this wiring index exists, so target
         // never holds duplicate wirings.
-        if (this.selectedConfig == null || !actualSelected || !this.target.All<AnalogOutputConfig>((Func<AnalogOutputConfig, bool>)(x => x.WiringImageIndex != this.selectedConfig.WiringImageIndex)))
+        if (this.selectedConfig == null || !actualSelected || !this.target.All(x => x.WiringImageIndex != this.selectedConfig.WiringImageIndex))
             return;
         // The insert goes through the caller's delegate, which decides where in target the entry
         // goes.
@@ -125,7 +125,7 @@ public class AnalogOutputConfigModel : Model
             return;
         // Single requires exactly one entry with this wiring index; zero or several throw
         // InvalidOperationException.
-        this.target.Remove(this.target.Single<AnalogOutputConfig>((Func<AnalogOutputConfig, bool>)(x => x.WiringImageIndex == analogOutputInfo.WiringImageIndex)));
+        this.target.Remove(this.target.Single(x => x.WiringImageIndex == analogOutputInfo.WiringImageIndex));
     }
 
     internal sealed class Comparer : IEqualityComparer<AnalogOutputConfigModel>
@@ -135,12 +135,12 @@ public class AnalogOutputConfigModel : Model
         /// <summary>
         /// Two nulls compare unequal here, and the selection state counts toward equality.
         /// </summary>
-        public bool Equals(AnalogOutputConfigModel x, AnalogOutputConfigModel y) => x != null && y != null && x.SignalType == y.SignalType && x.TestSetType == y.TestSetType && ((IEnumerable<AnalogOutputGroup>)x.Groups).SequenceEqual<AnalogOutputGroup>((IEnumerable<AnalogOutputGroup>)y.Groups) && ((IEnumerable<AnalogOutputInfo>)x.Configs).SequenceEqual<AnalogOutputInfo>((IEnumerable<AnalogOutputInfo>)y.Configs) && x.IsAvailable == y.IsAvailable && x.IsSelected == y.IsSelected && x.IsChained == y.IsChained;
+        public bool Equals(AnalogOutputConfigModel x, AnalogOutputConfigModel y) => x != null && y != null && x.SignalType == y.SignalType && x.TestSetType == y.TestSetType && x.Groups.SequenceEqual(y.Groups) && x.Configs.SequenceEqual(y.Configs) && x.IsAvailable == y.IsAvailable && x.IsSelected == y.IsSelected && x.IsChained == y.IsChained;
 
         /// <summary>
         /// Aggregate with no seed throws on an empty Groups or Configs list. XOR also cancels out
         /// repeated elements, so that case only gives a weaker hash.
         /// </summary>
-        public int GetHashCode(AnalogOutputConfigModel obj) => obj.SignalType.GetHashCode() ^ obj.TestSetType.GetHashCode() ^ obj.Groups.Select<AnalogOutputGroup, int>((Func<AnalogOutputGroup, int>)(x => ((object)x).GetHashCode())).Aggregate<int>((Func<int, int, int>)((result, next) => next ^ result)) ^ obj.Configs.Select<AnalogOutputInfo, int>((Func<AnalogOutputInfo, int>)(x => ((object)x).GetHashCode())).Aggregate<int>((Func<int, int, int>)((result, next) => next ^ result)) ^ obj.IsAvailable.GetHashCode() ^ obj.IsSelected.GetHashCode() ^ obj.IsChained.GetHashCode();
+        public int GetHashCode(AnalogOutputConfigModel obj) => obj.SignalType.GetHashCode() ^ obj.TestSetType.GetHashCode() ^ obj.Groups.Select(x => x.GetHashCode()).Aggregate((result, next) => next ^ result) ^ obj.Configs.Select(x => x.GetHashCode()).Aggregate((result, next) => next ^ result) ^ obj.IsAvailable.GetHashCode() ^ obj.IsSelected.GetHashCode() ^ obj.IsChained.GetHashCode();
     }
 }

@@ -49,13 +49,13 @@ public class AnalogOutputSignalModel : Model
                     // Group "4-6" numbers its channels 4..6, so channel index 0 shows as 4; any
                     // other group starts at 1.
                     int configNumber = groupsName == "4-6" ? i + 4 : i + 1;
-                    string str = config.ChannelsCount == 3 ? string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.Output + " {0}{1}: {2}", (object)groupName, (object)configNumber, (object)config.Name) : string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.Output + " {0}: {1}", (object)groupName, (object)config.Name);
+                    string str = config.ChannelsCount == 3 ? string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.Output + " {0}{1}: {2}", groupName, configNumber, config.Name) : string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.Output + " {0}: {1}", groupName, config.Name);
                     // ChannelNumber is 1-based; UpdateNames subtracts 1 to get back the channel
                     // index.
                     neutralConfigurations.Add(new AnalogOutputNeutralConfigModel(neutralConfig, (uint)(i + 1), str));
                 }
             }
-            AvailableNeutralConfigs = (IReadOnlyList<AnalogOutputNeutralConfigModel>)neutralConfigurations;
+            AvailableNeutralConfigs = neutralConfigurations;
         }
         // Builds the names last, because it may select a neutral from AvailableNeutralConfigs,
         // which must already be filled.
@@ -69,19 +69,19 @@ public class AnalogOutputSignalModel : Model
     public bool IsSelected
     {
         get => this.isSelected;
-        set => this.SetProperty<bool>(ref this.isSelected, value, nameof(IsSelected));
+        set => this.SetProperty(ref this.isSelected, value, nameof(IsSelected));
     }
 
     public string GroupsName
     {
         get => this.groupsName;
-        private set => this.SetProperty<string>(ref this.groupsName, value, nameof(GroupsName));
+        private set => this.SetProperty(ref this.groupsName, value, nameof(GroupsName));
     }
 
     public string ConfigName
     {
         get => this.configName;
-        private set => this.SetProperty<string>(ref this.configName, value, nameof(ConfigName));
+        private set => this.SetProperty(ref this.configName, value, nameof(ConfigName));
     }
 
     private string signalName = "";
@@ -89,7 +89,7 @@ public class AnalogOutputSignalModel : Model
     public string SignalName
     {
         get => this.signalName;
-        private set => this.SetProperty<string>(ref this.signalName, value, nameof(SignalName));
+        private set => this.SetProperty(ref this.signalName, value, nameof(SignalName));
     }
 
     private string fullSignalName = "";
@@ -97,7 +97,7 @@ public class AnalogOutputSignalModel : Model
     public string FullSignalName
     {
         get => this.fullSignalName;
-        private set => this.SetProperty<string>(ref this.fullSignalName, value, nameof(FullSignalName));
+        private set => this.SetProperty(ref this.fullSignalName, value, nameof(FullSignalName));
     }
 
     public bool IsNeutralEnabled
@@ -105,7 +105,7 @@ public class AnalogOutputSignalModel : Model
         get => this.isNeutralEnabled;
         set
         {
-            if (!this.SetProperty<bool>(ref this.isNeutralEnabled, value, nameof(IsNeutralEnabled)))
+            if (!this.SetProperty(ref this.isNeutralEnabled, value, nameof(IsNeutralEnabled)))
                 return;
             this.UpdateNeutrals();
         }
@@ -151,7 +151,7 @@ public class AnalogOutputSignalModel : Model
         {
             // Setting this to null does not re-enter here with a model, because the setter skips
             // null values.
-            this.SelectedNeutralConfig = (AnalogOutputNeutralConfigModel)null;
+            this.SelectedNeutralConfig = null;
             this.Signal.Config.ClearZeroConfig();
             this.UpdateNames();
         }
@@ -173,8 +173,8 @@ public class AnalogOutputSignalModel : Model
             string resiOutVoltage = this.Signal.SignalType == SignalType.V ? Resources.VNauto : Resources.INauto;
             this.SignalName = this.SignalName + " " + resiOutVoltage;
             this.GroupsName = this.GroupsName + " + " + str;
-            if (this.AvailableNeutralConfigs.Any<AnalogOutputNeutralConfigModel>())
-                this.SelectedNeutralConfig = this.AvailableNeutralConfigs.Single<AnalogOutputNeutralConfigModel>((Func<AnalogOutputNeutralConfigModel, bool>)(x => x.Config == this.Signal.Config.ZeroConfig && (int)x.ChannelNumber == (int)this.Signal.Config.ZeroChannelNumber));
+            if (this.AvailableNeutralConfigs.Any())
+                this.SelectedNeutralConfig = this.AvailableNeutralConfigs.Single(x => x.Config == this.Signal.Config.ZeroConfig && x.ChannelNumber == this.Signal.Config.ZeroChannelNumber);
         }
         this.FullSignalName = string.Format(System.Globalization.CultureInfo.CurrentCulture, this.ConfigName + " " + Resources.OutputWithSeparatorAndNo, this.GroupsName);
     }

@@ -19,15 +19,15 @@ public abstract class AnalogOutputSystemCoreModel : Model
     protected AnalogOutputSystemCoreModel(AnalogOutputSystem system)
     {
         this.System = system;
-        List<string> stringList1 = new List<string>();
-        List<string> stringList2 = new List<string>();
-        foreach (SystemSignal signal in (IEnumerable<SystemSignal>)system.Signals)
+        List<string> groupNames = new List<string>();
+        List<string> configNames = new List<string>();
+        foreach (SystemSignal signal in system.Signals)
         {
-            stringList1.Add(AnalogOutputSystemCoreModel.GetGroupName(signal.Signal));
-            stringList2.Add(AnalogOutputSystemCoreModel.GetConfigName(signal.Signal));
+            groupNames.Add(AnalogOutputSystemCoreModel.GetGroupName(signal.Signal));
+            configNames.Add(AnalogOutputSystemCoreModel.GetConfigName(signal.Signal));
         }
-        this.GroupNames = (IReadOnlyList<string>)stringList1;
-        this.ConfigNames = (IReadOnlyList<string>)stringList2;
+        this.GroupNames = groupNames;
+        this.ConfigNames = configNames;
     }
 
     public AnalogOutputSystem System { get; }
@@ -39,14 +39,14 @@ public abstract class AnalogOutputSystemCoreModel : Model
     private static string GetGroupName(IAnalogOutputSignal signal)
     {
         TestSetCapability testSetCapability = ServiceLocator.Get<ITestSetCapabilityProvider>(signal.Config).Capability;
-        string groupsName1 = testSetCapability.GetGroupsName(signal.SignalType, signal.Config.WiringImageIndex, signal.ConfigChannelIndex);
-        string str = "| " + Resources.Output + " " + groupsName1;
+        string groupsName = testSetCapability.GetGroupsName(signal.SignalType, signal.Config.WiringImageIndex, signal.ConfigChannelIndex);
+        string str = "| " + Resources.Output + " " + groupsName;
         if (signal.Config.ZeroConfig != null)
         {
             // The neutral part always uses channel index 0, unlike AnalogOutputSignalModel, which
             // uses the stored channel number.
-            string groupsName2 = testSetCapability.GetGroupsName(signal.SignalType, signal.Config.ZeroConfig.WiringImageIndex, 0);
-            return str + " + " + groupsName2;
+            string neutralGroupsName = testSetCapability.GetGroupsName(signal.SignalType, signal.Config.ZeroConfig.WiringImageIndex, 0);
+            return str + " + " + neutralGroupsName;
         }
         else
             return str;
@@ -75,9 +75,9 @@ public abstract class AnalogOutputSystemCoreModel : Model
         /// </summary>
         internal static int GetOrder(AnalogOutputSystemCoreModel obj)
         {
-            if (obj == null || ((IReadOnlyCollection<SystemSignal>)obj.System.Signals).Count >= 2)
+            if (obj == null || obj.System.Signals.Count >= 2)
                 return 0;
-            return ((IReadOnlyCollection<SystemSignal>)obj.System.Signals).First<SystemSignal>().Signal.SignalType != SignalType.V ? 2 : 1;
+            return obj.System.Signals.First().Signal.SignalType != SignalType.V ? 2 : 1;
         }
     }
 }

@@ -17,6 +17,6 @@ public class AnalogOutputSystemModel : AnalogOutputSystemCoreModel
     public bool IsSelected
     {
         get => this.isSelected;
-        set => this.SetProperty<bool>(ref this.isSelected, value, nameof(IsSelected));
+        set => this.SetProperty(ref this.isSelected, value, nameof(IsSelected));
     }
 }
