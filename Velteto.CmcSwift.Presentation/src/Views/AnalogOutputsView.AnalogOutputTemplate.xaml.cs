@@ -10,7 +10,7 @@ namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class AnalogOutputsView : OContentPage, IAnalogOutputsView, System.Waf.Applications.IView
 {
-    private sealed partial class bu
+    private sealed partial class AnalogOutputTemplate
     {
         /// <summary>
         /// Builds the item view for one analog output signal; the returned tree binds to that

@@ -25,7 +25,7 @@ public partial class AnalogOutputsView : OContentPage, IAnalogOutputsView
     /// <summary>
     /// The view of one analog output signal, built for this page (see <see cref="AnalogOutputView"/>).
     /// </summary>
-    internal View CreateAnalogOutputView() => (View)new bu(this).LoadDataTemplate();
+    internal View CreateAnalogOutputView() => (View)new AnalogOutputTemplate(this).LoadDataTemplate();
 
     protected override void OnAppearing()
     {
@@ -63,10 +63,10 @@ public partial class AnalogOutputsView : OContentPage, IAnalogOutputsView
        wiringImageControl.Clear();
     }
 
-    private sealed partial class bu
+    private sealed partial class AnalogOutputTemplate
     {
         private readonly AnalogOutputsView root;
 
-        internal bu(AnalogOutputsView root) => this.root = root;
+        internal AnalogOutputTemplate(AnalogOutputsView root) => this.root = root;
     }
 }

@@ -31,7 +31,7 @@ public partial class EventsContentView : ContentView
 		Resources.Add("CauseEventTemplate", causeEventTemplate);
 		var effectEventTemplate = new DataTemplate(LoadEffectEventTemplate);
 		Resources.Add("EffectEventTemplate", effectEventTemplate);
-		var overloadEventTemplate = new DataTemplate(new cl().LoadDataTemplate);
+		var overloadEventTemplate = new DataTemplate(new OverloadEventTemplate().LoadDataTemplate);
 		Resources.Add("OverloadEventTemplate", overloadEventTemplate);
 
 		var eventItemTemplateSelector = new EventItemTemplateSelector

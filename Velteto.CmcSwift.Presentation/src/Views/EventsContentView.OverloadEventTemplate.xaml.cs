@@ -7,7 +7,7 @@ namespace Velteto.CmcSwift.Presentation.Views
 {
         public partial class EventsContentView : ContentView
         {
-            private sealed partial class cl {
+            private sealed partial class OverloadEventTemplate {
                 internal object LoadDataTemplate() {
                     // The 2-unit bottom padding lets this white background show under the shaded
                     // strip, leaving a white line between rows.

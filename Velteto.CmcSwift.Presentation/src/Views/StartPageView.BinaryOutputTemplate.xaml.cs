@@ -12,7 +12,7 @@ namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class StartPageView : OContentPage, IStartPageView
 {
-	private sealed partial class ct
+	private sealed partial class BinaryOutputTemplate
 	{
 		internal object? LoadDataTemplate()
 		{

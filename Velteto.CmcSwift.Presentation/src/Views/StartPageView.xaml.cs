@@ -23,7 +23,7 @@ public partial class StartPageView : IStartPageView
         BindableLayout.SetItemTemplate(this.vSignalsLayout, this.CreateAnalogOutputTemplate());
         BindableLayout.SetItemTemplate(this.iSignalsLayout, this.CreateAnalogOutputTemplate());
         BindableLayout.SetItemTemplate(this.binaryInputsLayout, this.CreateBinaryInputTemplate());
-        BindableLayout.SetItemTemplate(this.binaryOutputsLayout, new DataTemplate(() => new ct().LoadDataTemplate()));
+        BindableLayout.SetItemTemplate(this.binaryOutputsLayout, new DataTemplate(() => new BinaryOutputTemplate().LoadDataTemplate()));
     }
 
     public Task ToggleMenu()

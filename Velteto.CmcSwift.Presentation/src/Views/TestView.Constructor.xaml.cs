@@ -26,7 +26,7 @@ public partial class TestView : ExecutionContentPage, ITestView
         settingTemplates.V3BalancedTemplate = new DataTemplate(new V3BalancedSettingTemplate { parentValues = [this] }.LoadDataTemplate);
         settingTemplates.V3I3BalancedTemplate = CreateV3I3BalancedSettingTemplate();
         settingTemplates.V3I3FaultTemplate = CreateV3I3FaultSettingTemplate();
-        settingTemplates.I3FaultTemplate = new DataTemplate(new dm().LoadDataTemplate);
+        settingTemplates.I3FaultTemplate = new DataTemplate(new I3FaultTemplate().LoadDataTemplate);
         BindableLayout.SetItemTemplate(binaryOutputsList, new DataTemplate(createBinaryOutputButton));
         BindableLayout.SetItemTemplate(binaryInputsList, CreateBinaryInputTemplate());
     }

@@ -8,7 +8,7 @@ namespace Velteto.CmcSwift.Presentation.Views;
 
 public partial class TestView : ExecutionContentPage, ITestView, System.Waf.Applications.IView, IExecutionAware
 {
-    private sealed partial class dm
+    private sealed partial class I3FaultTemplate
     {
         #region Methods
 
