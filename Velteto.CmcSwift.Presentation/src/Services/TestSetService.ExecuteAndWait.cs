@@ -49,48 +49,48 @@ internal partial class TestSetService : Model, ITestSetService
 
 		void DeclareSequence(ISequence sequence, IAnalogOutputs analogOutputs)
 		{
-			BinaryEventTrigger[] array = (from x in Root.SignalPool.BinaryInputSignals
+			BinaryEventTrigger[] binaryTriggers = (from x in Root.SignalPool.BinaryInputSignals
 				where x.SwitchOffTrigger
 				select x into x
 				select GetBinaryInput(execTestSet.BinaryInputs.LockedBinaryInputs, x.Config) into x
 				select new BinaryEventTrigger(x)).ToArray();
-			OverloadTrigger[] array2 = ((!Root.SignalPool.SwitchOffOverloadTrigger) ? Array.Empty<OverloadTrigger>() : (from x in from x in channelMap
+			OverloadTrigger[] overloadTriggers = ((!Root.SignalPool.SwitchOffOverloadTrigger) ? Array.Empty<OverloadTrigger>() : (from x in from x in channelMap
 				where x.Item1.SignalType == SignalType.I
 				select x
 				select x.Item3 into x
 				select new OverloadTrigger(x)).ToArray());
-			bool num = array.Any();
-			bool flag = array2.Any();
+			bool hasBinaryTriggers = binaryTriggers.Any();
+			bool hasOverloadTriggers = overloadTriggers.Any();
 			// A sequence can wait on only one trigger set, so binary and overload switch-off
 			// triggers together are rejected before any declaration starts.
-			if (num && flag)
+			if (hasBinaryTriggers && hasOverloadTriggers)
 			{
 				throw new InvalidOperationException("Binary and Overload triggers must not be used at the same time.");
 			}
 			sequence.BeginDeclaration();
-			if (num)
+			if (hasBinaryTriggers)
 			{
 				ISequenceLabel jumpLabel = sequence.CreateLabel();
 				ISequenceLabel sequenceLabel = sequence.CreateLabel();
 				// Loops on jumpLabel until any trigger fires, then continues at the label that
 				// signals the event and jumps to the end label.
-				sequence.Wait(jumpLabel, new OrTrigger(array), sequenceLabel, TimeSpan.Zero, jumpLabel);
+				sequence.Wait(jumpLabel, new OrTrigger(binaryTriggers), sequenceLabel, TimeSpan.Zero, jumpLabel);
 				execTestSet.EventBuffer.SignalEvent(5);
 				sequence.Wait(sequenceLabel, TimeSpan.Zero, sequence.EndLabel);
 			}
-			else if (flag)
+			else if (hasOverloadTriggers)
 			{
-				ISequenceLabel jumpLabel2 = sequence.CreateLabel();
-				ISequenceLabel sequenceLabel2 = sequence.CreateLabel();
-				sequence.Wait(jumpLabel2, new OrTrigger(array2), sequenceLabel2, TimeSpan.Zero, jumpLabel2);
+				ISequenceLabel jumpLabel = sequence.CreateLabel();
+				ISequenceLabel sequenceLabel = sequence.CreateLabel();
+				sequence.Wait(jumpLabel, new OrTrigger(overloadTriggers), sequenceLabel, TimeSpan.Zero, jumpLabel);
 				execTestSet.EventBuffer.SignalEvent(6);
-				sequence.Wait(sequenceLabel2, TimeSpan.Zero, sequence.EndLabel);
+				sequence.Wait(sequenceLabel, TimeSpan.Zero, sequence.EndLabel);
 			}
 			else
 			{
 				// Without triggers the sequence loops on itself until it is cancelled.
-				ISequenceLabel jumpLabel3 = sequence.CreateLabel();
-				sequence.Wait(jumpLabel3, TimeSpan.Zero, jumpLabel3);
+				ISequenceLabel jumpLabel = sequence.CreateLabel();
+				sequence.Wait(jumpLabel, TimeSpan.Zero, jumpLabel);
 			}
 			analogOutputs.Disable();
 			analogOutputs.Clear();
@@ -168,7 +168,7 @@ internal partial class TestSetService : Model, ITestSetService
 			await sequence.UploadAsync();
 			// In polarity-check mode the sequence runs without the cancel token; cancellation
 			// instead stops it by setting counter 0 to 0 through the registered callback.
-			Task task2 = sequence.ExecuteAsync(polCheckMode ? default(CancellationToken) : linkedToken);
+			Task sequenceTask = sequence.ExecuteAsync(polCheckMode ? default(CancellationToken) : linkedToken);
 			if (polCheckMode)
 			{
 				linkedToken.Register(delegate
@@ -193,15 +193,15 @@ internal partial class TestSetService : Model, ITestSetService
 				analogOutputChangedService = Root.AnalogOutputChangedService;
 				analogOutputChangedService.Changed += OnChanged;
 			}
-			catch (Exception reason2)
+			catch (Exception reason)
 			{
 				if (cancellationReason == null)
 				{
-					cancellationReason = reason2;
+					cancellationReason = reason;
 				}
 				TryCancel(cancellationSource);
 			}
-			await task2;
+			await sequenceTask;
 			// Turns a cancelled run into an OperationCanceledException even when the sequence task
 			// itself finished normally.
 			linkedToken.ThrowIfCancellationRequested();
@@ -221,34 +221,34 @@ internal partial class TestSetService : Model, ITestSetService
 			{
 				throw;
 			}
-			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetDisconnectedException ex2)
+			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetDisconnectedException ex)
 			{
 				// A disconnect during cancellation is swallowed, so the caller sees the
 				// cancellation and not a fault.
 				if (!cancellation.IsCancellationRequested)
 				{
-					throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: Disconnected", TestSetError.Disconnected, ex2);
+					throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: Disconnected", TestSetError.Disconnected, ex);
 				}
 			}
-			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex3) when ((uint)(ex3.EngineErrorCode - 20) <= 1u)
+			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex) when (ex.EngineErrorCode is EngineErrorCode.AmplifiersSwitchedOffBecauseOfEmergencyOff or EngineErrorCode.AmplifiersSwitchedOffBecauseOfDisarm)
 			{
-				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifiersSwitchedOffBecauseOfDisarmOrEmergencyOff", TestSetError.AmplifiersSwitchedOffBecauseOfDisarmOrEmergencyOff, ex3);
+				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifiersSwitchedOffBecauseOfDisarmOrEmergencyOff", TestSetError.AmplifiersSwitchedOffBecauseOfDisarmOrEmergencyOff, ex);
 			}
-			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex4) when (ex4.EngineErrorCode == EngineErrorCode.AmplifiersSwitchedOff)
+			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex) when (ex.EngineErrorCode == EngineErrorCode.AmplifiersSwitchedOff)
 			{
-				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifierSwitchedOff", TestSetError.AmplifierSwitchedOff, ex4);
+				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifierSwitchedOff", TestSetError.AmplifierSwitchedOff, ex);
 			}
-			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex5) when (ex5.EngineErrorCode == EngineErrorCode.AmplifiersSwitchedOffBecauseOfOverTemperature || ex5.EngineErrorCode == EngineErrorCode.OverTemperature)
+			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex) when (ex.EngineErrorCode == EngineErrorCode.AmplifiersSwitchedOffBecauseOfOverTemperature || ex.EngineErrorCode == EngineErrorCode.OverTemperature)
 			{
-				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifierSwitchedOffOverTemperature", TestSetError.AmplifierSwitchedOffOverTemperature, ex5);
+				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: AmplifierSwitchedOffOverTemperature", TestSetError.AmplifierSwitchedOffOverTemperature, ex);
 			}
-			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex6) when (ex6.EngineErrorCode == EngineErrorCode.EventBufferOverrun)
+			catch (global::Velteto.TestSetControl.BusinessInfrastructure.TestSetException ex) when (ex.EngineErrorCode == EngineErrorCode.EventBufferOverrun)
 			{
-				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: EventBufferOverrun", TestSetError.EventBufferOverrun, ex6);
+				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: EventBufferOverrun", TestSetError.EventBufferOverrun, ex);
 			}
-			catch (Exception ex7)
+			catch (Exception ex)
 			{
-				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: Unknown", TestSetError.Unknown, ex7);
+				throw new global::Velteto.CmcSwift.Applications.Services.TestSetException("Analog outputs error: Unknown", TestSetError.Unknown, ex);
 			}
 		}
 
