@@ -76,10 +76,8 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
                 // options. A null result falls back to a plain connection, and the address lookup
                 // is told which case applies.
                 SslClientOptions sslClientOptions = ((netBoardVersion < NetBoardVersion.NET3 || options.SslClientOptionsCallback == null) ? null : options.SslClientOptionsCallback(new SslClientContext(deviceInfo.Model, deviceInfo.SerialNumber)).GetAwaiter().GetResult());
-                (IPAddress iPAddress, int port) cmepAddress = ServiceAddressHelper.GetCmepAddress(deviceInfo, sslClientOptions != null);
-                IPAddress item = cmepAddress.Item1;
-                int item2 = cmepAddress.Item2;
-                testSetClient.ConnectAsync(item, item2, options.AssociationHostInfo, sslClientOptions, SendReceiveTimeout, cancellationToken).GetAwaiter().GetResult();
+                (IPAddress cmepIPAddress, int cmepPort) = ServiceAddressHelper.GetCmepAddress(deviceInfo, sslClientOptions != null);
+                testSetClient.ConnectAsync(cmepIPAddress, cmepPort, options.AssociationHostInfo, sslClientOptions, SendReceiveTimeout, cancellationToken).GetAwaiter().GetResult();
                 // Remembered so that Upload picks the mobile timeout.
                 isConnectedToMobileConnection = isMobileConnection;
                 List<string> list = new List<string>();
@@ -87,10 +85,8 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
                 // at Warn level or finer.
                 if (isTestSetLoggingEnabled && (Log.CMEngine.IsTraceEnabled() || Log.CMEngine.IsInfoEnabled() || Log.CMEngine.IsWarnEnabled()))
                 {
-                    (IPAddress iPAddress2, int port2) lapAddress = ServiceAddressHelper.GetLapAddress(deviceInfo);
-                    IPAddress item3 = lapAddress.Item1;
-                    int item4 = lapAddress.Item2;
-                    logReader.ConnectAsync(item3, item4, 0, SendReceiveTimeout, cancellationToken).GetAwaiter().GetResult();
+                    (IPAddress lapIPAddress, int lapPort) = ServiceAddressHelper.GetLapAddress(deviceInfo);
+                    logReader.ConnectAsync(lapIPAddress, lapPort, 0, SendReceiveTimeout, cancellationToken).GetAwaiter().GetResult();
                     logReader.SetLevelAsync(GetLogLevel(Log.CMEngine.Switch.Level), null, SendReceiveTimeout).GetAwaiter().GetResult();
                     // The device level requested matches the finest level enabled locally: trace
                     // gives 3, info gives 2, warn gives 1.
