@@ -161,25 +161,25 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
             {
                 // The low 16 bits minus 512 give the engine error number. For example, status
                 // 0x0203 gives 3.
-                int num = (response.Status & 0xFFFF) - 512;
+                int errorNumber = (response.Status & 0xFFFF) - 512;
                 try
                 {
                     // If this lookup itself fails, an IOException replaces the device error.
-                    response = testSetClient.ExecuteAsync(SC.Format("sys:text:err?({0}, {1})", num, 0), timeout ?? SendReceiveTimeout).GetAwaiter().GetResult();
+                    response = testSetClient.ExecuteAsync(SC.Format("sys:text:err?({0}, {1})", errorNumber, 0), timeout ?? SendReceiveTimeout).GetAwaiter().GetResult();
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    throw new IOException("Communication error.", ex2);
+                    throw new IOException("Communication error.", ex);
                 }
                 string result = response.Result;
-                Log.Default.Warn(testSetId, "Execute error: {0} -> {1} {2}", command, num, result);
+                Log.Default.Warn(testSetId, "Execute error: {0} -> {1} {2}", command, errorNumber, result);
                 if (string.IsNullOrEmpty(result))
                 {
                     // When the device has no text, a fallback such as "(ENG3) Unknown error." is
                     // used.
-                    result = "(ENG" + num + ") Unknown error.";
+                    result = "(ENG" + errorNumber + ") Unknown error.";
                 }
-                throw new DeviceEngineException(result, null, (DeviceErrorCode)num);
+                throw new DeviceEngineException(result, null, (DeviceErrorCode)errorNumber);
             }
             Log.Default.Info(testSetId, "Execute: {0} -> {1}", command, response.Result);
             return response.Result;
@@ -252,7 +252,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
             bool unsubscribe = false;
             // Unsubscribing with no subscriber leaves the count at 0 and sends nothing, so the
             // count never goes negative.
-            int num = subscriptionCount.AddOrUpdate(notificationType, 0, delegate(NotificationType _, int x)
+            int remaining = subscriptionCount.AddOrUpdate(notificationType, 0, delegate(NotificationType _, int x)
             {
                 if (x <= 0)
                 {
@@ -262,7 +262,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
                 return x - 1;
             });
             // The device is told only when the last subscriber leaves.
-            if (!unsubscribe || num != 0)
+            if (!unsubscribe || remaining != 0)
             {
                 return;
             }

@@ -336,7 +336,7 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
                     var triple = (AnalogOutputTuple)(r.SignalType == SignalType.Voltage
                         ? this.GetVoltageTuple(r.WiringImageIndex)
                         : this.GetCurrentTuple(r.WiringImageIndex));
-                    int num = triple.TripleNumber;
+                    int tripleNumber = triple.TripleNumber;
                     int amplifierNumber = ((VirtualAmplifierConfiguration)triple.AmplifierConfig).AmplifierNumber;
                     // The range is clamped to the amplifier maximum and then raised to at least
                     // 5000. For example, a request of 300 with a maximum of 12500 becomes 5000,
@@ -348,9 +348,9 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal.AnalogOutputsFu
                     // it.
                     return new[]
                     {
-                        SC.Cmd($"amp:route({SignalTypeHelper.ToCmd(r.SignalType)}({num}), clr)"),
+                        SC.Cmd($"amp:route({SignalTypeHelper.ToCmd(r.SignalType)}({tripleNumber}), clr)"),
                         SC.Cmd($"amp:def({amplifierNumber}, virt, {SignalTypeHelper.ToCmd(r.SignalType)}, {value}, 0, 3000)"),
-                        SC.Cmd($"amp:route({SignalTypeHelper.ToCmd(r.SignalType)}({num}), {amplifierNumber})"),
+                        SC.Cmd($"amp:route({SignalTypeHelper.ToCmd(r.SignalType)}({tripleNumber}), {amplifierNumber})"),
                     };
                 })
                 .SelectMany(x => x).ToArray()));
