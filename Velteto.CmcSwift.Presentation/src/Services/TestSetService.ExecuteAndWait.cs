@@ -51,14 +51,10 @@ internal partial class TestSetService : Model, ITestSetService
 		{
 			BinaryEventTrigger[] binaryTriggers = (from x in Root.SignalPool.BinaryInputSignals
 				where x.SwitchOffTrigger
-				select x into x
-				select GetBinaryInput(execTestSet.BinaryInputs.LockedBinaryInputs, x.Config) into x
-				select new BinaryEventTrigger(x)).ToArray();
-			OverloadTrigger[] overloadTriggers = ((!Root.SignalPool.SwitchOffOverloadTrigger) ? Array.Empty<OverloadTrigger>() : (from x in from x in channelMap
+				select new BinaryEventTrigger(GetBinaryInput(execTestSet.BinaryInputs.LockedBinaryInputs, x.Config))).ToArray();
+			OverloadTrigger[] overloadTriggers = !Root.SignalPool.SwitchOffOverloadTrigger ? Array.Empty<OverloadTrigger>() : (from x in channelMap
 				where x.Item1.SignalType == SignalType.I
-				select x
-				select x.Item3 into x
-				select new OverloadTrigger(x)).ToArray());
+				select new OverloadTrigger(x.Item3)).ToArray();
 			bool hasBinaryTriggers = binaryTriggers.Any();
 			bool hasOverloadTriggers = overloadTriggers.Any();
 			// A sequence can wait on only one trigger set, so binary and overload switch-off
