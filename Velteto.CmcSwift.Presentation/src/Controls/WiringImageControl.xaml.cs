@@ -359,7 +359,7 @@ public partial class WiringImageControl : ContentView
                     // The neutrals N1 to N3 go into the right column, level with L1 to L3.
                     SetNames("", PhaseConfig.PhaseName1, PhaseConfig.PhaseName2, PhaseConfig.PhaseName3, "", "", PhaseConfig.PhaseNameN1, PhaseConfig.PhaseNameN2, PhaseConfig.PhaseNameN3);
                 }
-                if (testSetType == TestSetType.Cmc353)
+                else
                 {
                     SetNames("", "", "", PhaseConfig.PhaseNameL, PhaseConfig.PhaseNameN);
                 }
