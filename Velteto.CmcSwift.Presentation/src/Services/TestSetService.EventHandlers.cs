@@ -101,13 +101,14 @@ internal partial class TestSetService : Model, ITestSetService
 
             var auxDCState = AuxDCState;
             AuxDCOutputState auxDCOutputState;
-            // Aux DC is reported as Failed only while it is enabled and the safety state is
-            // SafeLocked. The previous voltage is always carried over.
+            // Enabled aux DC is reported as on but not armed while the safety state is safe
+            // (interlock key or safe to wire) or has failed. The previous voltage is always
+            // carried over.
             if (!auxDCState.IsEnabled)
             {
                 auxDCOutputState = AuxDCOutputState.Off;
             }
-            else if (SafetyState == ServiceSafetyState.SafeLocked)
+            else if (SafetyState is ServiceSafetyState.SafeLocked or ServiceSafetyState.Safe or ServiceSafetyState.FailSafe)
             {
                 auxDCOutputState = AuxDCOutputState.OnButNotArmed;
             }
