@@ -66,9 +66,10 @@ public abstract class OCommandView : OContentView
         if (newValue is ICommand newCommand)
         {
             newCommand.CanExecuteChanged += OnCommandCanExecuteChanged;
-            // Re-evaluates at once, since the new command may already be non-executable.
-            OnCommandCanExecuteChanged();
         }
+        // Re-evaluates at once, since the new command may already be non-executable and a null
+        // one no longer disables.
+        OnCommandCanExecuteChanged();
     }
 
     /// <summary>
