@@ -79,6 +79,27 @@ public sealed class ExecutionTests() : AdvertisedDeviceTests("cmcswift-execution
     }
 
     [Fact]
+    public async Task A_fan_check_failure_ignored_for_one_test_set_is_asked_again_once_another_is_chosen()
+    {
+        device.State.FailedChecks.Add("fan");
+        var page = await OpenAndConnect(x => x.TestPageCommand);
+        await OnHost(() => ExecutionBarCommand(page).Execute(null));
+        await Until(() => AnswerFanCheckFailed());
+        await Until(() => Output("v1:1").On);
+        await OnHost(() => Execution.StopCommand.Execute(null));
+        await Until(() => !TestSetService.IsExecuting);
+
+        await OnHost(() =>
+        {
+            var chosen = TestSetService.SelectedTestSet!;
+            TestSetService.SelectedTestSet = TestSetService.AvailableTestSets.First(x => x != chosen);
+            TestSetService.SelectedTestSet = chosen;
+        });
+        await OnHost(() => ExecutionBarCommand(page).Execute(null));
+        await Until(() => AnswerFanCheckFailed());
+    }
+
+    [Fact]
     public async Task An_overload_the_device_reports_while_executing_reaches_the_user()
     {
         var page = await OpenAndConnect(x => x.TestPageCommand);
@@ -193,6 +214,17 @@ public sealed class ExecutionTests() : AdvertisedDeviceTests("cmcswift-execution
 
     private int EventRows() => shell.CurrentPage.GetVisualTreeDescendants().OfType<VerticalStackLayout>()
         .Single(x => x.AutomationId == "eventList").Children.Count;
+
+    /// <summary>
+    /// Taps "ignore and continue" on the fan check failure that the phone shows and that is not answered yet.
+    /// </summary>
+    private static bool AnswerFanCheckFailed()
+    {
+        var texts = new System.Resources.ResourceManager("Velteto.CmcSwift.Applications.Properties.Resources", typeof(IExecutionService).Assembly);
+        var alert = HostWindowHandler.Shown.OfType<AlertArguments>().LastOrDefault(x => x.Message == texts.GetString("FanCheckFailedText") && !x.Result.Task.IsCompleted);
+        alert?.SetResult(true);
+        return alert != null;
+    }
 
     /// <summary>
     /// Picks the button of the action sheet that the phone shows and that is not answered yet.

@@ -151,7 +151,7 @@ internal partial class TestSetService : Model, ITestSetService
 
 					var today = DateTime.UtcNow.Date;
 					// A ground wire break is acknowledged per UTC day, unlike the other warnings,
-					// which stay ignored for the service's lifetime once accepted.
+					// which, once accepted, stay ignored until another test set is selected.
 					if (execTestSet.GroundWireBreakOccurred && ignoreGroundWireBreakDate != today)
 					{
 						if (await ignoreGroundWireBreak())

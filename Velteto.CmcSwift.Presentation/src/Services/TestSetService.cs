@@ -152,9 +152,9 @@ internal partial class TestSetService : Model, ITestSetService
                     throw new InvalidOperationException("TestSet must be one of the AvailableTestSets.");
                 }
                 // Ignore choices made for the previous test set are reset so the new one asks
-                // again; the fan check flag is not reset here.
+                // again.
                 ignoreGroundWireBreakDate = default;
-                ignoreTaintedFlag = ignoreRtcBatteryEmptyFlag = false;
+                ignoreTaintedFlag = ignoreRtcBatteryEmptyFlag = ignoreFanCheckFailedFlag = false;
             }
         }
     }
