@@ -168,7 +168,8 @@ public class LapClient : ClientBase
     }
     private async Task Write(CancellationToken cancellation, LapOPCode opCode, params object[] parameters)
     {
-        var messageLength = requestHeaderSize + parameters.Select(LapPrimitives.GetByteCount).Sum();
+        // A string goes out after its length, so it counts that length too.
+        var messageLength = requestHeaderSize + parameters.Select(x => x is string str ? LapPrimitives.GetByteCount(str.Length) + LapPrimitives.GetByteCount(str) : LapPrimitives.GetByteCount(x)).Sum();
 
         var io = this.netIO;
         if (io is null)
