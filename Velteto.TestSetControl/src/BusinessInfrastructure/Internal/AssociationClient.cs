@@ -135,10 +135,11 @@ namespace Velteto.TestSetControl.BusinessInfrastructure.Internal
                 // the requested state. If we would do this before the "sys:a:set(request)", the timer would
                 // immediately recognize the connection as active and thus claim the connection when
                 // it is idle.
-                cancellationToken.Register(this.CancelAssociation);
                 // One-shot timer; the callback re-arms it while the association is not granted
-                // yet.
+                // yet. It is armed before the cancellation is registered, because a token that is
+                // already canceled runs CancelAssociation at once, which stops the timer.
                 this.associationTimer.Change(this.engine.Options.StatusPollingDelay, Timeout.Infinite);
+                cancellationToken.Register(this.CancelAssociation);
             }
             catch (Exception exception)
             {
