@@ -50,12 +50,13 @@ public class OPasswordEntry : OTextEntry
 
     /// <summary>
     /// Null removes the transformation so the text shows in plain; the password method masks it.
-    /// Needs the inner entry to have a handler.
+    /// Does nothing while the inner entry has no handler.
     /// </summary>
     private void OnShowPasswordPropertyChanged()
     {
 #if ANDROID
-        ((EntryHandler)Entry.Handler!).PlatformView.TransformationMethod = ShowPassword ? null : PasswordTransformationMethod.Instance;
+        if (Entry?.Handler is EntryHandler handler)
+            handler.PlatformView.TransformationMethod = ShowPassword ? null : PasswordTransformationMethod.Instance;
 #endif
     }
 }
