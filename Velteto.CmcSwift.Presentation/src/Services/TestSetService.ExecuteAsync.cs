@@ -283,10 +283,6 @@ internal partial class TestSetService : Model, ITestSetService
 
 			analogOutputQueue.Clear();
 
-			// Disconnects only when the event buffer is no longer observing.
-			if (execTestSet?.EventBuffer.IsObserving == false)
-				execTestSet.Disconnect();
-
 			// Stop and unrequest analog outputs
 			try
 			{
@@ -315,6 +311,11 @@ internal partial class TestSetService : Model, ITestSetService
 				// requested.
 				execTestSet?.Disconnect();
 			}
+
+			// Disconnects only when the event buffer is no longer observing, once the outputs are
+			// off and released.
+			if (execTestSet?.EventBuffer.IsObserving == false)
+				execTestSet.Disconnect();
 
 			channelMap.Clear();
 			execTestSet = null;
