@@ -168,8 +168,7 @@ public class LapClient : ClientBase
     }
     private async Task Write(CancellationToken cancellation, LapOPCode opCode, params object[] parameters)
     {
-        // A string goes out after its length, so it counts that length too.
-        var messageLength = requestHeaderSize + parameters.Select(x => x is string str ? LapPrimitives.GetByteCount(str.Length) + LapPrimitives.GetByteCount(str) : LapPrimitives.GetByteCount(x)).Sum();
+        var messageLength = requestHeaderSize + parameters.Select(LapPrimitives.GetByteCount).Sum();
 
         var io = this.netIO;
         if (io is null)

@@ -9,10 +9,13 @@ internal class LapPrimitives
     public static byte[] GetBytes(string value) => encoding.GetBytes(value);
     public static string ReadString(byte[] source) => encoding.GetString(source);
 
+    /// <summary>
+    /// What a request parameter takes on the wire; a string goes out after its 4-byte length.
+    /// </summary>
     public static int GetByteCount(object value)
     {
         if (value is string str)
-            return encoding.GetByteCount(str);
+            return sizeof(int) + encoding.GetByteCount(str);
         return BinaryPrimitives.GetByteCount(value);
     }
 
