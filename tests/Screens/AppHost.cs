@@ -15,6 +15,11 @@ internal static class AppHost
     public static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
     /// <summary>
+    /// The app's own texts, to find what a screen or an alert shows.
+    /// </summary>
+    public static readonly System.Resources.ResourceManager Texts = new("Velteto.CmcSwift.Applications.Properties.Resources", typeof(IExecutionService).Assembly);
+
+    /// <summary>
     /// Builds the app, creates its window as the host does and waits until the window shows its first page.
     /// </summary>
     public static async Task<(IServiceProvider Services, NavigationPage Shell)> StartApp()

@@ -1,4 +1,3 @@
-using System.Resources;
 using Android.Net.Nsd;
 using MauiHost;
 using Microsoft.Maui.Controls.Internals;
@@ -56,8 +55,7 @@ public sealed class ConnectTests() : AdvertisedDeviceTests("cmcswift-connect")
         await OpenTestPage();
 
         await OnHost(() => Execution.ConnectAndObserveCommand.Execute(null));
-        var texts = new ResourceManager("Velteto.CmcSwift.Applications.Properties.Resources", typeof(IExecutionService).Assembly);
-        await Until(() => HostWindowHandler.Shown.OfType<AlertArguments>().Any(x => x.Title == texts.GetString("IncompatibleFirmwareVersionTitle")));
+        await Until(() => HostWindowHandler.Shown.OfType<AlertArguments>().Any(x => x.Title == Texts.GetString("IncompatibleFirmwareVersionTitle")));
         Assert.False(TestSetService.IsConnected);
         Assert.Empty(device.State.Locks);
     }

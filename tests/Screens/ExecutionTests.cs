@@ -220,8 +220,7 @@ public sealed class ExecutionTests() : AdvertisedDeviceTests("cmcswift-execution
     /// </summary>
     private static bool AnswerFanCheckFailed()
     {
-        var texts = new System.Resources.ResourceManager("Velteto.CmcSwift.Applications.Properties.Resources", typeof(IExecutionService).Assembly);
-        var alert = HostWindowHandler.Shown.OfType<AlertArguments>().LastOrDefault(x => x.Message == texts.GetString("FanCheckFailedText") && !x.Result.Task.IsCompleted);
+        var alert = HostWindowHandler.Shown.OfType<AlertArguments>().LastOrDefault(x => x.Message == Texts.GetString("FanCheckFailedText") && !x.Result.Task.IsCompleted);
         alert?.SetResult(true);
         return alert != null;
     }
